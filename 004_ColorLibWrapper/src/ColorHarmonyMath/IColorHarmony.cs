@@ -1,0 +1,13 @@
+using ColorLibWrapper.ColorConverters;
+using ColorLibWrapper.ColorSpace;
+
+namespace ColorLibWrapper.ColorHarmonyMath
+{
+    /// <summary>
+    /// Turns one LCh color into the full set of related schemes.
+    /// </summary>
+    public interface IColorHarmony
+    {
+        IHarmonyResultSet Harmonize(LCh lch);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Dymo
+{
+    /// <summary>
+    /// Orientation of a label template.
+    /// </summary>
+    public enum Orientation
+    {
+        Landscape,
+        Portrait
+    }
+}

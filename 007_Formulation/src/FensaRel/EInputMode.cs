@@ -1,0 +1,11 @@
+namespace Formulation.FensaRel
+{
+    public enum EInputMode
+    {
+        /// <summary>
+        /// Starts at 1, leaving 0 unused.
+        /// </summary>
+        InputModeWeight = 1,
+        InputModeVolume
+    }
+}

@@ -1,0 +1,7 @@
+namespace WombatDao
+{
+    public interface IFormulaBookToFandeckRGB
+    {
+        void Update();
+    }
+}

@@ -1,0 +1,9 @@
+namespace WombatLegacy.Formulation {
+    /// <summary>
+    /// Formulate does nothing; calling it has no effect.
+    /// </summary>
+    public class Formulation {
+        public void Formulate() {
+        }
+    }
+}
