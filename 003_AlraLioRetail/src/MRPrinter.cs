@@ -111,7 +111,7 @@ namespace AlraLio.Retail
 
             //Create label file list in sub directory language
             strNewLanguageSubDir = GetLanguageSubDir(strNewLanguage);
-            var directoryLabelFiles = new DirectoryInfo(templatePath + strNewLanguageSubDir);
+            var directoryLabelFiles = new DirectoryInfo(Path.Combine(TMPLATE_DIR, strNewLanguageSubDir));
             var arrLabelFile = directoryLabelFiles.GetFiles();
 
             string strSearchLabeIDString;
@@ -135,7 +135,7 @@ namespace AlraLio.Retail
             //Find the File that has LABELID_
             foreach (FileInfo file in arrLabelFile)
             {
-                Printer.ReadLabelFile(templatePath + strNewLanguageSubDir + file.Name);
+                Printer.ReadLabelFile(file.FullName);
                 if (Printer.FindObject(strSearchLabeIDString) > 0)
                 {
                     sNewTemplate = strNewLanguageSubDir + file.Name;
@@ -195,13 +195,13 @@ namespace AlraLio.Retail
                 {
                     //Create label file list in sub directory language
                     strNewLanguageSubDir = GetLanguageSubDir(strNewLanguage);
-                    var directoryLabelFiles = new DirectoryInfo(templatePath + strNewLanguageSubDir);
+                    var directoryLabelFiles = new DirectoryInfo(Path.Combine(TMPLATE_DIR, strNewLanguageSubDir));
                     var aFiles = directoryLabelFiles.GetFiles();
 
                     //Find the File that has LABELID_
                     foreach (FileInfo file in aFiles)
                     {
-                        Printer.ReadLabelFile(templatePath + strNewLanguageSubDir + file.Name);
+                        Printer.ReadLabelFile(file.FullName);
                         if (Printer.FindObject(strLabelID) > 0)
                         {
                             sNewTemplate = strNewLanguageSubDir + file.Name;

@@ -6,6 +6,7 @@ namespace Dymo
     public enum Orientation
     {
         Landscape,
-        Portrait
+        Portrait,
+        OrientationLandscape = Landscape
     }
 }

@@ -757,6 +757,8 @@ namespace Dymo
         {
             FALSE = 0,
             TRUE = 1,
+            BOOL_FALSE = FALSE,
+            BOOL_TRUE = TRUE,
         }
 
         public enum ORIENTATION
@@ -852,6 +854,7 @@ namespace Dymo
         public enum ROTATION
         {
             ROTATE_0 = 0,
+            ROTATION_0 = ROTATE_0,
             ROTATE_90 = 90,
             ROTATE_180 = 180,
             ROTATE_270 = 270,
