@@ -5,12 +5,22 @@ set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build Back.sln -c Release -nologo -v q
+# The label engine stand-in, next to the test assembly where DllImport("labels") finds it.
+gcc -shared -fPIC -O2 -o tests/bin/Release/liblabels.so stubs/Labels/labels.c -ldl
 
 if [ "${1:-}" = test ]; then
   runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+  # The printing tests need a printer: CUPS with a PDF printer, started here if it is not running.
+  cupspid=
+  if command -v cupsd >/dev/null && ! lpstat -r >/dev/null 2>&1; then
+    cupsd -f & cupspid=$!
+    for _ in $(seq 50); do lpstat -r >/dev/null 2>&1 && break; sleep 0.1; done
+  fi
+  lpstat -v PDF >/dev/null 2>&1 || lpadmin -p PDF -E -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd 2>/dev/null || true
   set +e
-  mono "$runner" tests/bin/Release/Tests.dll -noshadow -xml tests/bin/results.xml
+  xvfb-run -a mono "$runner" tests/bin/Release/Tests.dll -noshadow -xml tests/bin/results.xml
   rc=$?
+  [ -n "$cupspid" ] && kill "$cupspid"
   set -e
   python3 - <<'PY'
 import xml.etree.ElementTree as ET

@@ -25,6 +25,7 @@ namespace AlraLio.Retail.LabelDesigner
             m_model.SubscribeFilteredListChanged(FillListInView);
             m_model.SubscribeSelectionChanged(SetSizeInView);
             m_model.SubscribeAcceptEnabledChanged(SetAcceptEnabledInView);
+            SetOrientationFilterInModel();
         }
 
         private void SetAcceptEnabledInView()

@@ -103,7 +103,7 @@ namespace AlraLio.Retail.LabelDesigner
             {
                 // A name that is null or not in the filtered list falls back to index 0, the first
                 // unfiltered entry, which need not pass the filter.
-                if (_indexMap.ContainsKey(value))
+                if (value != null && _indexMap.ContainsKey(value))
                 {
                     _displayIndex = (int)_indexMap[value];
                 }
@@ -239,7 +239,7 @@ namespace AlraLio.Retail.LabelDesigner
                     LabelInfo labelInfo = _parser.GetLabelInfo(_definitionList[_displayIndex]);
                     // Sizes are taken to be in twips, 1440 per inch: a width of 2880 shows as
                     // 2.00".
-                    return String.Format("{0:F2}\" x {1:F2}\"", labelInfo.Width / 1440, labelInfo.Height / 1440);
+                    return String.Format("{0:F2}\" x {1:F2}\"", labelInfo.Width / 1440.0, labelInfo.Height / 1440.0);
                 }
                 return "";
             }

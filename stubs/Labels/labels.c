@@ -1,0 +1,544 @@
+/*
+ * Stand-in for the native label engine "labels" that 006_Dymo (Dymo.Printer) calls through
+ * DllImport and 003_AlraLioRetail (MRPrinter) drives. Not the maker's engine: a plain replacement
+ * that lets the project's code run. Built with gcc into liblabels.so next to the test assembly
+ * (see build.sh), where Mono's DllImport("labels") finds it.
+ *
+ * It keeps one current label (name, paper, size and a z-ordered list of objects) and offers the
+ * exports the callers use: ReadLabelFile, GetLabelInfo, EnumLabelObjects, EnumVariableObjects,
+ * FindObject, GetInfo, GetAttributesEx, SetAttributesEx, AddObject, DeleteLabelObject,
+ * BringObjectToFront, PrintLabel and OutputXY. Records follow Dymo.Printer's Pack=1 layouts;
+ * units are twips; an int result of -1 means success. An object's RECT is read as its callers fill
+ * it: left, top, then width and height in the right and bottom fields.
+ *
+ * Label file format (its own, plain text, one line per item, fields separated by tabs):
+ *   LABEL <label name, a Labels.def section>
+ *   PAPER <paper name>
+ *   SIZE <width> <height>                       paper size in twips
+ *   TEXT <name> <left> <top> <width> <height> <rotation> <variable 0|1> <justify> <vjustify> <font> <text>
+ *   GRAPHIC <name> <left> <top> <width> <height> <rotation> <image file>
+ *   RECTANGLE <name> <left> <top> <width> <height> <rotation> <filled> <border> <border colour> <fill colour>
+ *   LINE <name> <left> <top> <width> <height> <rotation> <thickness> <colour>
+ * Fonts read "Name, size, Style". In text, \n stands for a line break, \t for a tab and \\ for \.
+ * Lines starting with # are skipped.
+ *
+ * OutputXY draws the label through the drawing context it is handed: under Mono an HDC from
+ * Graphics.GetHdc is libgdiplus' GpGraphics, so the flat GDI+ API draws on it. PrintLabel
+ * writes the label as PostScript and hands it to CUPS with "lp -d <printer> -n <copies>";
+ * 0 copies prints nothing.
+ */
+#include <dlfcn.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+
+#define OK (-1)
+#define FAIL 0
+
+enum { T_TEXT, T_ADDRESS, T_GRAPHIC, T_RECTANGLE, T_LINE, T_BARCODE, T_COUNTER, T_DATE_TIME, T_CIRCULAR_TEXT };
+static const char *TYPE_NAMES[] = { "TEXT", "ADDRESS", "GRAPHIC", "RECTANGLE", "LINE", "BARCODE", "COUNTER", "DATE-TIME", "CIRCULAR-TEXT" };
+
+#pragma pack(push, 1)
+typedef struct { int left, top, right, bottom; } RECT_;
+typedef struct { int x, y; } POINT_;
+typedef struct { int ObjID, ObjType; char ObjName[64]; RECT_ Size; int Rotate; } OBJECTINFO;
+typedef struct { char LabelName[64]; char PaperName[64]; POINT_ PaperSize, BitMapSize; int LabelCount; POINT_ LabelSize; } LABELINFO;
+typedef struct {
+    char *Text; char Font1[64], Font2[64]; unsigned Justify; int VertJustify; int Mirrored, Vertical;
+    unsigned TextColor, BackColor; int IsRichText; int Effects;
+} TEXTBLOCK;
+typedef struct { TEXTBLOCK *TextInfo; int Variable; } TEXTATTR;
+typedef struct { int Source; char FileName[260]; void *hPicture, *Palette, *Window; int Border, BorderColor; } GRAPHICATTR;
+typedef struct { int Filled, Border; unsigned BorderColor, FillColor; } RECTATTR;
+typedef struct { int Length, Orient, Thickness; unsigned Color; } LINEATTR;
+#pragma pack(pop)
+
+typedef struct {
+    int id, type, rotation;
+    char name[64];
+    RECT_ rect;
+    TEXTBLOCK text;       /* TEXT: text.Text is owned here */
+    int variable;
+    GRAPHICATTR graphic;
+    RECTATTR rectangle;
+    LINEATTR line;
+} OBJECT;
+
+static struct {
+    char labelName[64], paperName[64];
+    POINT_ paperSize;
+    OBJECT *objects;      /* z-order: first is at the back */
+    int count, capacity, nextId;
+} label;
+
+static void copy_name(char *dst, const char *src, size_t n)
+{
+    snprintf(dst, n, "%s", src ? src : "");
+}
+
+static void clear_label(void)
+{
+    for (int i = 0; i < label.count; i++)
+        free(label.objects[i].text.Text);
+    label.count = 0;
+    label.nextId = 1;
+    label.labelName[0] = label.paperName[0] = 0;
+    label.paperSize.x = label.paperSize.y = 0;
+}
+
+static OBJECT *new_object(int type, const char *name, RECT_ rect, int rotation)
+{
+    if (label.count == label.capacity) {
+        label.capacity = label.capacity ? label.capacity * 2 : 16;
+        label.objects = realloc(label.objects, label.capacity * sizeof(OBJECT));
+    }
+    OBJECT *o = &label.objects[label.count++];
+    memset(o, 0, sizeof *o);
+    o->id = label.nextId++;
+    o->type = type;
+    o->rotation = rotation;
+    o->rect = rect;
+    copy_name(o->name, name, sizeof o->name);
+    copy_name(o->text.Font1, "Verdana, 10, Regular", 64);
+    copy_name(o->text.Font2, "Verdana, 10, Regular", 64);
+    o->text.BackColor = 0xFFFFFF;
+    o->text.Text = strdup("");
+    return o;
+}
+
+static int index_of(int id)
+{
+    for (int i = 0; i < label.count; i++)
+        if (label.objects[i].id == id)
+            return i;
+    return -1;
+}
+
+static char *unescape(char *s)
+{
+    char *r = s, *w = s;
+    for (; *r; r++) {
+        if (*r == '\\' && r[1]) {
+            r++;
+            *w++ = *r == 'n' ? '\n' : *r == 't' ? '\t' : *r;
+        } else
+            *w++ = *r;
+    }
+    *w = 0;
+    return s;
+}
+
+/* Splits a line at tabs; returns the number of fields. */
+static int split(char *line, char **fields, int max)
+{
+    int n = 0;
+    line[strcspn(line, "\r\n")] = 0;
+    while (n < max) {
+        fields[n++] = line;
+        char *tab = strchr(line, '\t');
+        if (!tab) break;
+        *tab = 0;
+        line = tab + 1;
+    }
+    return n;
+}
+
+int ReadLabelFile(const char *file)
+{
+    FILE *f = fopen(file, "r");
+    if (!f) return FAIL;
+    clear_label();
+    char line[4096], *fl[16];
+    int ok = 1;
+    while (ok && fgets(line, sizeof line, f)) {
+        int n = split(line, fl, 16);
+        if (!fl[0][0] || fl[0][0] == '#') continue;
+        if (!strcmp(fl[0], "LABEL") && n >= 2) { copy_name(label.labelName, fl[1], 64); continue; }
+        if (!strcmp(fl[0], "PAPER") && n >= 2) { copy_name(label.paperName, fl[1], 64); continue; }
+        if (!strcmp(fl[0], "SIZE") && n >= 2) { ok = sscanf(fl[1], "%d %d", &label.paperSize.x, &label.paperSize.y) == 2; continue; }
+        RECT_ r;
+        int type, rot;
+        for (type = 0; type < 9 && strcmp(fl[0], TYPE_NAMES[type]); type++);
+        if (n < 4 || sscanf(fl[2], "%d %d %d %d", &r.left, &r.top, &r.right, &r.bottom) != 4 || sscanf(fl[3], "%d", &rot) != 1) {
+            ok = 0;
+            break;
+        }
+        if (type == T_TEXT && n >= 9) {
+            OBJECT *o = new_object(type, fl[1], r, rot);
+            o->variable = atoi(fl[4]);
+            o->text.Justify = (unsigned)atoi(fl[5]);
+            o->text.VertJustify = atoi(fl[6]);
+            copy_name(o->text.Font1, fl[7], 64);
+            copy_name(o->text.Font2, fl[7], 64);
+            free(o->text.Text);
+            o->text.Text = strdup(unescape(fl[8]));
+        } else if (type == T_GRAPHIC && n >= 5) {
+            OBJECT *o = new_object(type, fl[1], r, rot);
+            copy_name(o->graphic.FileName, unescape(fl[4]), 260);
+        } else if (type == T_RECTANGLE && n >= 8) {
+            OBJECT *o = new_object(type, fl[1], r, rot);
+            o->rectangle.Filled = atoi(fl[4]);
+            o->rectangle.Border = atoi(fl[5]);
+            o->rectangle.BorderColor = (unsigned)strtoul(fl[6], 0, 0);
+            o->rectangle.FillColor = n > 7 ? (unsigned)strtoul(fl[7], 0, 0) : 0xFFFFFF;
+        } else if (type == T_LINE && n >= 6) {
+            OBJECT *o = new_object(type, fl[1], r, rot);
+            o->line.Thickness = atoi(fl[4]);
+            o->line.Color = (unsigned)strtoul(fl[5], 0, 0);
+        } else
+            ok = 0;   /* other object types are not kept by this stand-in */
+    }
+    fclose(f);
+    if (!ok) clear_label();
+    return ok ? OK : FAIL;
+}
+
+void GetLabelInfo(LABELINFO *info)
+{
+    memset(info, 0, sizeof *info);
+    copy_name(info->LabelName, label.labelName, 64);
+    copy_name(info->PaperName, label.paperName, 64);
+    info->PaperSize = label.paperSize;
+    info->LabelSize = label.paperSize;
+    info->LabelCount = 1;
+}
+
+static void fill_info(OBJECTINFO *info, const OBJECT *o)
+{
+    memset(info, 0, sizeof *info);
+    info->ObjID = o->id;
+    info->ObjType = o->type;
+    copy_name(info->ObjName, o->name, 64);
+    info->Size = o->rect;
+    info->Rotate = o->rotation;
+}
+
+/* With no buffer, answers the bytes needed; else fills as many records as fit. */
+static int enum_objects(void *buffer, int nBytes, int variableOnly)
+{
+    int needed = 0, written = 0;
+    for (int i = 0; i < label.count; i++) {
+        const OBJECT *o = &label.objects[i];
+        if (variableOnly && !(o->type == T_TEXT && o->variable)) continue;
+        needed += sizeof(OBJECTINFO);
+        if (buffer && written + (int)sizeof(OBJECTINFO) <= nBytes) {
+            fill_info((OBJECTINFO *)((char *)buffer + written), o);
+            written += sizeof(OBJECTINFO);
+        }
+    }
+    return buffer ? written : needed;
+}
+
+int EnumLabelObjects(void *buffer, int nBytes) { return enum_objects(buffer, nBytes, 0); }
+int EnumVariableObjects(void *buffer, int nBytes) { return enum_objects(buffer, nBytes, 1); }
+
+int FindObject(const char *name)
+{
+    for (int i = 0; i < label.count; i++)
+        if (!strcmp(label.objects[i].name, name))
+            return label.objects[i].id;
+    return 0;
+}
+
+int GetInfo(OBJECTINFO *info)
+{
+    int i = index_of(info->ObjID);
+    if (i < 0) return FAIL;
+    fill_info(info, &label.objects[i]);
+    return OK;
+}
+
+/* Copies a text block in, keeping this object's own copy of the text. */
+static void set_text(OBJECT *o, const TEXTBLOCK *tb)
+{
+    char *text = strdup(tb->Text ? tb->Text : "");
+    free(o->text.Text);
+    o->text = *tb;
+    o->text.Text = text;
+}
+
+int GetAttributesEx(int id, void *attr)
+{
+    int i = index_of(id);
+    if (i < 0) return FAIL;
+    OBJECT *o = &label.objects[i];
+    if (!attr)
+        return o->type == T_TEXT ? (int)strlen(o->text.Text) + 1 : 0;
+    switch (o->type) {
+    case T_TEXT: {
+        TEXTATTR *ta = attr;
+        ta->Variable = o->variable;
+        if (ta->TextInfo) {
+            char *buffer = ta->TextInfo->Text;
+            *ta->TextInfo = o->text;
+            ta->TextInfo->Text = buffer;
+            if (buffer) strcpy(buffer, o->text.Text);
+        }
+        return OK;
+    }
+    case T_GRAPHIC: memcpy(attr, &o->graphic, sizeof o->graphic); return OK;
+    case T_RECTANGLE: memcpy(attr, &o->rectangle, sizeof o->rectangle); return OK;
+    case T_LINE: memcpy(attr, &o->line, sizeof o->line); return OK;
+    }
+    return FAIL;
+}
+
+int SetAttributesEx(int id, void *attr)
+{
+    int i = index_of(id);
+    if (i < 0 || !attr) return FAIL;
+    OBJECT *o = &label.objects[i];
+    switch (o->type) {
+    case T_TEXT: {
+        TEXTATTR *ta = attr;
+        o->variable = ta->Variable;
+        if (ta->TextInfo) set_text(o, ta->TextInfo);
+        return OK;
+    }
+    case T_GRAPHIC: memcpy(&o->graphic, attr, sizeof o->graphic); return OK;
+    case T_RECTANGLE: memcpy(&o->rectangle, attr, sizeof o->rectangle); return OK;
+    case T_LINE: memcpy(&o->line, attr, sizeof o->line); return OK;
+    }
+    return FAIL;
+}
+
+int AddObject(const char *type, const char *name, RECT_ rect, int rotation, void *attr)
+{
+    int t;
+    for (t = 0; t < 9 && strcmp(type, TYPE_NAMES[t]); t++);
+    if (t != T_TEXT && t != T_GRAPHIC && t != T_RECTANGLE && t != T_LINE) return 0;
+    OBJECT *o = new_object(t, name, rect, rotation);
+    if (attr) SetAttributesEx(o->id, attr);
+    return o->id;
+}
+
+int DeleteLabelObject(int id)
+{
+    int i = index_of(id);
+    if (i < 0) return FAIL;
+    free(label.objects[i].text.Text);
+    memmove(&label.objects[i], &label.objects[i + 1], (label.count - i - 1) * sizeof(OBJECT));
+    label.count--;
+    return OK;
+}
+
+int BringObjectToFront(int id)
+{
+    int i = index_of(id);
+    if (i < 0) return FAIL;
+    OBJECT o = label.objects[i];
+    memmove(&label.objects[i], &label.objects[i + 1], (label.count - i - 1) * sizeof(OBJECT));
+    label.objects[label.count - 1] = o;
+    return OK;
+}
+
+/* "Name, size, Style" -> parts; size in points. */
+static void parse_font(const char *spec, char *family, size_t n, float *size, int *bold, int *italic)
+{
+    char buf[64];
+    copy_name(buf, spec, sizeof buf);
+    char *comma = strchr(buf, ',');
+    *size = 10;
+    *bold = *italic = 0;
+    if (comma) {
+        *comma = 0;
+        float s = (float)atof(comma + 1);
+        if (s > 0) *size = s;
+        char *style = strchr(comma + 1, ',');
+        if (style) {
+            *bold = strstr(style, "Bold") != NULL;
+            *italic = strstr(style, "Italic") != NULL;
+        }
+    }
+    copy_name(family, buf, n);
+}
+
+/* ---- drawing through libgdiplus (the HDC Mono hands out is a GpGraphics) ---- */
+typedef struct { float X, Y, Width, Height; } RECTF_;
+static struct {
+    int loaded;
+    int (*SaveGraphics)(void *, unsigned *);
+    int (*RestoreGraphics)(void *, unsigned);
+    int (*SetPageUnit)(void *, int);
+    int (*SetPageScale)(void *, float);
+    int (*CreateFontFamilyFromName)(const unsigned short *, void *, void **);
+    int (*GetGenericFontFamilySansSerif)(void **);
+    int (*CreateFont)(void *, float, int, int, void **);
+    int (*CreateSolidFill)(unsigned, void **);
+    int (*CreatePen1)(unsigned, float, int, void **);
+    int (*CreateStringFormat)(int, int, void **);
+    int (*SetStringFormatAlign)(void *, int);
+    int (*SetStringFormatLineAlign)(void *, int);
+    int (*DrawString)(void *, const unsigned short *, int, void *, const RECTF_ *, void *, void *);
+    int (*DrawRectangleI)(void *, void *, int, int, int, int);
+    int (*FillRectangleI)(void *, void *, int, int, int, int);
+    int (*DrawLineI)(void *, void *, int, int, int, int);
+    int (*LoadImageFromFile)(const unsigned short *, void **);
+    int (*DrawImageRectI)(void *, void *, int, int, int, int);
+    int (*DisposeImage)(void *);
+    int (*DeleteFont)(void *);
+    int (*DeleteFontFamily)(void *);
+    int (*DeleteBrush)(void *);
+    int (*DeletePen)(void *);
+    int (*DeleteStringFormat)(void *);
+} gp;
+
+static int load_gdiplus(void)
+{
+    if (gp.loaded) return gp.loaded > 0;
+    void *h = dlopen("libgdiplus.so.0", RTLD_LAZY);
+    gp.loaded = -1;
+    if (!h) return 0;
+#define GP(name) if (!(*(void **)&gp.name = dlsym(h, "Gdip" #name))) return 0
+    GP(SaveGraphics); GP(RestoreGraphics); GP(SetPageUnit); GP(SetPageScale);
+    GP(CreateFontFamilyFromName); GP(GetGenericFontFamilySansSerif); GP(CreateFont);
+    GP(CreateSolidFill); GP(CreatePen1); GP(CreateStringFormat); GP(SetStringFormatAlign);
+    GP(SetStringFormatLineAlign); GP(DrawString); GP(DrawRectangleI); GP(FillRectangleI);
+    GP(DrawLineI); GP(LoadImageFromFile); GP(DrawImageRectI); GP(DisposeImage); GP(DeleteFont);
+    GP(DeleteFontFamily); GP(DeleteBrush); GP(DeletePen); GP(DeleteStringFormat);
+#undef GP
+    gp.loaded = 1;
+    return 1;
+}
+
+static unsigned short *widen(const char *s)
+{
+    size_t n = strlen(s);
+    unsigned short *w = malloc((n + 1) * sizeof *w);
+    for (size_t i = 0; i <= n; i++) w[i] = (unsigned char)s[i];
+    return w;
+}
+
+static unsigned argb(unsigned colorref) /* 0x00BBGGRR -> 0xFFRRGGBB */
+{
+    return 0xFF000000u | ((colorref & 0xFF) << 16) | (colorref & 0xFF00) | ((colorref >> 16) & 0xFF);
+}
+
+static void draw_text(void *g, const OBJECT *o, int x, int y)
+{
+    char family[64];
+    float size;
+    int bold, italic;
+    void *fam = NULL, *font = NULL, *brush = NULL, *fmt = NULL;
+    parse_font(o->text.Font1, family, sizeof family, &size, &bold, &italic);
+    unsigned short *wfamily = widen(family), *wtext = widen(o->text.Text);
+    if (gp.CreateFontFamilyFromName(wfamily, NULL, &fam) != 0)
+        gp.GetGenericFontFamilySansSerif(&fam);
+    /* the font size is in points, the page in twips (20 per point) */
+    gp.CreateFont(fam, size * 20, (bold ? 1 : 0) | (italic ? 2 : 0), 0 /* UnitWorld: twips */, &font);
+    gp.CreateSolidFill(argb(o->text.TextColor), &brush);
+    gp.CreateStringFormat(0, 0, &fmt);
+    unsigned justify = o->text.Justify & 0xF;
+    gp.SetStringFormatAlign(fmt, justify == 1 || justify == 3 ? 1 : justify == 2 ? 2 : 0);
+    gp.SetStringFormatLineAlign(fmt, o->text.VertJustify == 0 ? 0 : o->text.VertJustify == 2 ? 2 : 1);
+    RECTF_ r = { (float)(x + o->rect.left), (float)(y + o->rect.top), (float)o->rect.right, (float)o->rect.bottom };
+    gp.DrawString(g, wtext, -1, font, &r, fmt, brush);
+    gp.DeleteStringFormat(fmt);
+    gp.DeleteBrush(brush);
+    gp.DeleteFont(font);
+    gp.DeleteFontFamily(fam);
+    free(wfamily);
+    free(wtext);
+}
+
+int OutputXY(int x, int y, void *hdc)
+{
+    if (!hdc || !load_gdiplus()) return FAIL;
+    unsigned state;
+    gp.SaveGraphics(hdc, &state);
+    gp.SetPageUnit(hdc, 4 /* UnitInch */);
+    gp.SetPageScale(hdc, 1.0f / 1440);
+    for (int i = 0; i < label.count; i++) {
+        const OBJECT *o = &label.objects[i];
+        int l = x + o->rect.left, t = y + o->rect.top, w = o->rect.right, h = o->rect.bottom;
+        void *pen = NULL, *brush = NULL, *image = NULL;
+        switch (o->type) {
+        case T_TEXT:
+            draw_text(hdc, o, x, y);
+            break;
+        case T_RECTANGLE:
+            if (o->rectangle.Filled) {
+                gp.CreateSolidFill(argb(o->rectangle.FillColor), &brush);
+                gp.FillRectangleI(hdc, brush, l, t, w, h);
+                gp.DeleteBrush(brush);
+            }
+            if (o->rectangle.Border) {
+                gp.CreatePen1(argb(o->rectangle.BorderColor), 15.0f * o->rectangle.Border, 0, &pen);
+                gp.DrawRectangleI(hdc, pen, l, t, w, h);
+                gp.DeletePen(pen);
+            }
+            break;
+        case T_LINE:
+            gp.CreatePen1(argb(o->line.Color), 15.0f * (o->line.Thickness ? o->line.Thickness : 1), 0, &pen);
+            gp.DrawLineI(hdc, pen, l, t, l + w, t + h);
+            gp.DeletePen(pen);
+            break;
+        case T_GRAPHIC:
+            if (o->graphic.Source == 1 && o->graphic.hPicture) {
+                /* an HBITMAP from Mono's Bitmap.GetHbitmap is a libgdiplus bitmap */
+                gp.DrawImageRectI(hdc, o->graphic.hPicture, l, t, w, h);
+            } else if (o->graphic.FileName[0]) {
+                unsigned short *wfile = widen(o->graphic.FileName);
+                if (gp.LoadImageFromFile(wfile, &image) == 0) {
+                    gp.DrawImageRectI(hdc, image, l, t, w, h);
+                    gp.DisposeImage(image);
+                }
+                free(wfile);
+            }
+            break;
+        }
+    }
+    gp.RestoreGraphics(hdc, state);
+    return OK;
+}
+
+/* ---- direct printing: PostScript through CUPS ---- */
+static void ps_string(FILE *f, const char *s, size_t n)
+{
+    fputc('(', f);
+    for (size_t i = 0; i < n; i++) {
+        if (s[i] == '(' || s[i] == ')' || s[i] == '\\') fputc('\\', f);
+        fputc(s[i], f);
+    }
+    fputc(')', f);
+}
+
+int PrintLabel(const char *device, const char *port, int quantity, int showDialog)
+{
+    (void)port;
+    (void)showDialog;
+    if (!device || quantity < 0) return FAIL;
+    if (quantity == 0) return OK;
+    char command[512];
+    snprintf(command, sizeof command, "lp -s -d '%s' -n %d -t '%s' -", device, quantity, label.labelName);
+    FILE *f = popen(command, "w");
+    if (!f) return FAIL;
+    double w = label.paperSize.x / 20.0, h = label.paperSize.y / 20.0;
+    fprintf(f, "%%!PS-Adobe-3.0\n%%%%BoundingBox: 0 0 %d %d\n%%%%Pages: 1\n%%%%EndComments\n", (int)w, (int)h);
+    fprintf(f, "<< /PageSize [%g %g] >> setpagedevice\n%%%%Page: 1 1\n", w, h);
+    for (int i = 0; i < label.count; i++) {
+        const OBJECT *o = &label.objects[i];
+        double left = o->rect.left / 20.0, top = h - o->rect.top / 20.0;
+        if (o->type == T_TEXT) {
+            char family[64];
+            float size;
+            int bold, italic;
+            parse_font(o->text.Font1, family, sizeof family, &size, &bold, &italic);
+            fprintf(f, "/Helvetica%s findfont %g scalefont setfont\n", bold ? "-Bold" : "", size);
+            const char *line = o->text.Text;
+            for (int row = 1; *line || row == 1; row++) {
+                size_t n = strcspn(line, "\n");
+                fprintf(f, "%g %g moveto ", left, top - row * size * 1.2);
+                ps_string(f, line, n);
+                fputs(" show\n", f);
+                line += n;
+                if (*line == '\n') line++;
+                else break;
+            }
+        } else if (o->type == T_RECTANGLE || o->type == T_LINE) {
+            fprintf(f, "%g %g %g %g rectstroke\n", left, top - o->rect.bottom / 20.0, o->rect.right / 20.0, o->rect.bottom / 20.0);
+        }
+    }
+    fputs("showpage\n%%EOF\n", f);
+    return pclose(f) == 0 ? OK : FAIL;
+}
