@@ -23,9 +23,9 @@
  * Lines starting with # are skipped.
  *
  * OutputXY draws the label through the drawing context it is handed: under Mono an HDC from
- * Graphics.GetHdc is libgdiplus' GpGraphics, so the flat GDI+ API draws on it. PrintLabel
- * writes the label as PostScript and hands it to CUPS with "lp -d <printer> -n <copies>";
- * 0 copies prints nothing.
+ * Graphics.GetHdc is libgdiplus' GpGraphics, so the flat GDI+ API draws on it (x, y in twips). PrintLabel
+ * writes the label's text and frames as PostScript and hands it to CUPS with
+ * "lp -d <printer> -n <copies> -o media=<paper name>"; 0 copies prints nothing.
  */
 #include <dlfcn.h>
 #include <stdio.h>
@@ -143,9 +143,19 @@ static int split(char *line, char **fields, int max)
     return n;
 }
 
+/* The callers build Windows paths; '\\' separates folders as '/' does. */
+static FILE *open_file(const char *file, const char *mode)
+{
+    char path[4096];
+    snprintf(path, sizeof path, "%s", file);
+    for (char *c = path; *c; c++)
+        if (*c == '\\') *c = '/';
+    return fopen(path, mode);
+}
+
 int ReadLabelFile(const char *file)
 {
-    FILE *f = fopen(file, "r");
+    FILE *f = file ? open_file(file, "r") : NULL;
     if (!f) return FAIL;
     clear_label();
     char line[4096], *fl[16];
@@ -357,10 +367,14 @@ static void parse_font(const char *spec, char *family, size_t n, float *size, in
 typedef struct { float X, Y, Width, Height; } RECTF_;
 static struct {
     int loaded;
+    int (*ReleaseDC)(void *, void *);
+    int (*GetDC)(void *, void **);
     int (*SaveGraphics)(void *, unsigned *);
     int (*RestoreGraphics)(void *, unsigned);
-    int (*SetPageUnit)(void *, int);
-    int (*SetPageScale)(void *, float);
+    int (*GetDpiX)(void *, float *);
+    int (*GetDpiY)(void *, float *);
+    int (*GetPageUnit)(void *, int *);
+    int (*GetPageScale)(void *, float *);
     int (*CreateFontFamilyFromName)(const unsigned short *, void *, void **);
     int (*GetGenericFontFamilySansSerif)(void **);
     int (*CreateFont)(void *, float, int, int, void **);
@@ -390,7 +404,7 @@ static int load_gdiplus(void)
     gp.loaded = -1;
     if (!h) return 0;
 #define GP(name) if (!(*(void **)&gp.name = dlsym(h, "Gdip" #name))) return 0
-    GP(SaveGraphics); GP(RestoreGraphics); GP(SetPageUnit); GP(SetPageScale);
+    GP(ReleaseDC); GP(GetDC); GP(SaveGraphics); GP(RestoreGraphics); GP(GetDpiX); GP(GetDpiY); GP(GetPageUnit); GP(GetPageScale);
     GP(CreateFontFamilyFromName); GP(GetGenericFontFamilySansSerif); GP(CreateFont);
     GP(CreateSolidFill); GP(CreatePen1); GP(CreateStringFormat); GP(SetStringFormatAlign);
     GP(SetStringFormatLineAlign); GP(DrawString); GP(DrawRectangleI); GP(FillRectangleI);
@@ -414,6 +428,10 @@ static unsigned argb(unsigned colorref) /* 0x00BBGGRR -> 0xFFRRGGBB */
     return 0xFF000000u | ((colorref & 0xFF) << 16) | (colorref & 0xFF00) | ((colorref >> 16) & 0xFF);
 }
 
+static float dpiX, dpiY;   /* the caller's page units per inch */
+#define PX(t) ((t) * dpiX / 1440)
+#define PY(t) ((t) * dpiY / 1440)
+
 static void draw_text(void *g, const OBJECT *o, int x, int y)
 {
     char family[64];
@@ -424,14 +442,13 @@ static void draw_text(void *g, const OBJECT *o, int x, int y)
     unsigned short *wfamily = widen(family), *wtext = widen(o->text.Text);
     if (gp.CreateFontFamilyFromName(wfamily, NULL, &fam) != 0)
         gp.GetGenericFontFamilySansSerif(&fam);
-    /* the font size is in points, the page in twips (20 per point) */
-    gp.CreateFont(fam, size * 20, (bold ? 1 : 0) | (italic ? 2 : 0), 0 /* UnitWorld: twips */, &font);
+    gp.CreateFont(fam, size, (bold ? 1 : 0) | (italic ? 2 : 0), 3 /* UnitPoint */, &font);
     gp.CreateSolidFill(argb(o->text.TextColor), &brush);
-    gp.CreateStringFormat(0, 0, &fmt);
+    gp.CreateStringFormat(0x4000 /* no clipping */, 0, &fmt);
     unsigned justify = o->text.Justify & 0xF;
     gp.SetStringFormatAlign(fmt, justify == 1 || justify == 3 ? 1 : justify == 2 ? 2 : 0);
     gp.SetStringFormatLineAlign(fmt, o->text.VertJustify == 0 ? 0 : o->text.VertJustify == 2 ? 2 : 1);
-    RECTF_ r = { (float)(x + o->rect.left), (float)(y + o->rect.top), (float)o->rect.right, (float)o->rect.bottom };
+    RECTF_ r = { PX(x + o->rect.left), PY(y + o->rect.top), PX(o->rect.right), PY(o->rect.bottom) };
     gp.DrawString(g, wtext, -1, font, &r, fmt, brush);
     gp.DeleteStringFormat(fmt);
     gp.DeleteBrush(brush);
@@ -444,13 +461,32 @@ static void draw_text(void *g, const OBJECT *o, int x, int y)
 int OutputXY(int x, int y, void *hdc)
 {
     if (!hdc || !load_gdiplus()) return FAIL;
+    /* libgdiplus refuses to draw while the DC is handed out: release it for the drawing and
+       take it again for the caller, who releases it in turn */
+    if (gp.ReleaseDC(hdc, hdc) != 0) return FAIL;
     unsigned state;
     gp.SaveGraphics(hdc, &state);
-    gp.SetPageUnit(hdc, 4 /* UnitInch */);
-    gp.SetPageScale(hdc, 1.0f / 1440);
+    /* draw in the caller's page units (libgdiplus draws no text on a print surface switched to
+       pixels). Display units are 1/100 inch on a printer and pixels elsewhere. */
+    static const float PER_INCH[] = { 0, 0, 0, 72, 1, 300, 25.4f };
+    int unit = 1;
+    float scale = 1;
+    dpiX = dpiY = 96;
+    gp.GetDpiX(hdc, &dpiX);
+    gp.GetDpiY(hdc, &dpiY);
+    gp.GetPageUnit(hdc, &unit);
+    gp.GetPageScale(hdc, &scale);
+    if (unit == 1 && dpiX >= 150)
+        dpiX = dpiY = 100;
+    else if (unit >= 3 && unit <= 6)
+        dpiX = dpiY = PER_INCH[unit];
+    if (scale > 0) {
+        dpiX /= scale;
+        dpiY /= scale;
+    }
     for (int i = 0; i < label.count; i++) {
         const OBJECT *o = &label.objects[i];
-        int l = x + o->rect.left, t = y + o->rect.top, w = o->rect.right, h = o->rect.bottom;
+        int l = (int)PX(x + o->rect.left), t = (int)PY(y + o->rect.top), w = (int)PX(o->rect.right), h = (int)PY(o->rect.bottom);
         void *pen = NULL, *brush = NULL, *image = NULL;
         switch (o->type) {
         case T_TEXT:
@@ -463,13 +499,13 @@ int OutputXY(int x, int y, void *hdc)
                 gp.DeleteBrush(brush);
             }
             if (o->rectangle.Border) {
-                gp.CreatePen1(argb(o->rectangle.BorderColor), 15.0f * o->rectangle.Border, 0, &pen);
+                gp.CreatePen1(argb(o->rectangle.BorderColor), PX(15.0f * o->rectangle.Border), 0 /* UnitWorld */, &pen);
                 gp.DrawRectangleI(hdc, pen, l, t, w, h);
                 gp.DeletePen(pen);
             }
             break;
         case T_LINE:
-            gp.CreatePen1(argb(o->line.Color), 15.0f * (o->line.Thickness ? o->line.Thickness : 1), 0, &pen);
+            gp.CreatePen1(argb(o->line.Color), PX(15.0f * (o->line.Thickness ? o->line.Thickness : 1)), 0 /* UnitWorld */, &pen);
             gp.DrawLineI(hdc, pen, l, t, l + w, t + h);
             gp.DeletePen(pen);
             break;
@@ -489,6 +525,8 @@ int OutputXY(int x, int y, void *hdc)
         }
     }
     gp.RestoreGraphics(hdc, state);
+    void *again;
+    gp.GetDC(hdc, &again);
     return OK;
 }
 
@@ -503,22 +541,38 @@ static void ps_string(FILE *f, const char *s, size_t n)
     fputc(')', f);
 }
 
+/* Quotes a value for the shell, in single quotes. */
+static void shell_quote(char *dst, size_t n, const char *src)
+{
+    size_t w = 0;
+    if (n < 3) return;
+    dst[w++] = '\'';
+    for (; *src && w + 6 < n; src++) {
+        if (*src == '\'') { memcpy(dst + w, "'\\''", 4); w += 4; }
+        else dst[w++] = *src;
+    }
+    dst[w++] = '\'';
+    dst[w] = 0;
+}
+
 int PrintLabel(const char *device, const char *port, int quantity, int showDialog)
 {
     (void)port;
     (void)showDialog;
     if (!device || quantity < 0) return FAIL;
     if (quantity == 0) return OK;
-    char command[512];
-    snprintf(command, sizeof command, "lp -s -d '%s' -n %d -t '%s' -", device, quantity, label.labelName);
+    char printer[256], paper[256], title[256], command[1024];
+    shell_quote(printer, sizeof printer, device);
+    shell_quote(paper, sizeof paper, label.paperName);
+    shell_quote(title, sizeof title, label.labelName);
+    snprintf(command, sizeof command, "lp -s -d %s -n %d -o media=%s -t %s -", printer, quantity, paper, title);
     FILE *f = popen(command, "w");
     if (!f) return FAIL;
-    double w = label.paperSize.x / 20.0, h = label.paperSize.y / 20.0;
-    fprintf(f, "%%!PS-Adobe-3.0\n%%%%BoundingBox: 0 0 %d %d\n%%%%Pages: 1\n%%%%EndComments\n", (int)w, (int)h);
-    fprintf(f, "<< /PageSize [%g %g] >> setpagedevice\n%%%%Page: 1 1\n", w, h);
+    /* the label sits at the top left of the page the printer feeds */
+    fputs("%!PS-Adobe-3.0\n%%Pages: 1\n%%EndComments\n%%Page: 1 1\nclippath pathbbox /top exch def pop pop pop\n", f);
     for (int i = 0; i < label.count; i++) {
         const OBJECT *o = &label.objects[i];
-        double left = o->rect.left / 20.0, top = h - o->rect.top / 20.0;
+        double left = o->rect.left / 20.0, down = o->rect.top / 20.0;
         if (o->type == T_TEXT) {
             char family[64];
             float size;
@@ -526,17 +580,17 @@ int PrintLabel(const char *device, const char *port, int quantity, int showDialo
             parse_font(o->text.Font1, family, sizeof family, &size, &bold, &italic);
             fprintf(f, "/Helvetica%s findfont %g scalefont setfont\n", bold ? "-Bold" : "", size);
             const char *line = o->text.Text;
-            for (int row = 1; *line || row == 1; row++) {
+            for (int row = 1;; row++) {
                 size_t n = strcspn(line, "\n");
-                fprintf(f, "%g %g moveto ", left, top - row * size * 1.2);
+                fprintf(f, "%g top %g sub moveto ", left, down + row * size * 1.2);
                 ps_string(f, line, n);
                 fputs(" show\n", f);
                 line += n;
-                if (*line == '\n') line++;
-                else break;
+                if (*line != '\n') break;
+                line++;
             }
         } else if (o->type == T_RECTANGLE || o->type == T_LINE) {
-            fprintf(f, "%g %g %g %g rectstroke\n", left, top - o->rect.bottom / 20.0, o->rect.right / 20.0, o->rect.bottom / 20.0);
+            fprintf(f, "%g top %g sub %g %g rectstroke\n", left, down + o->rect.bottom / 20.0, o->rect.right / 20.0, o->rect.bottom / 20.0);
         }
     }
     fputs("showpage\n%%EOF\n", f);
