@@ -12,9 +12,9 @@ if [ "${1:-}" = test ]; then
   runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
   # The printing tests need a printer: CUPS with a PDF printer, started here if it is not running.
   cupspid=
-  if command -v cupsd >/dev/null && ! lpstat -r >/dev/null 2>&1; then
+  if command -v cupsd >/dev/null && [ "$(lpstat -r 2>&1)" != "scheduler is running" ]; then
     cupsd -f & cupspid=$!
-    for _ in $(seq 50); do lpstat -r >/dev/null 2>&1 && break; sleep 0.1; done
+    for _ in $(seq 50); do [ "$(lpstat -r 2>&1)" = "scheduler is running" ] && break; sleep 0.1; done
   fi
   lpstat -v PDF >/dev/null 2>&1 || lpadmin -p PDF -E -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd 2>/dev/null || true
   set +e
