@@ -27,7 +27,8 @@ namespace Tests.AlraLioRetail
         public void Dispose()
         {
             Directory.SetCurrentDirectory(_cwd);
-            Directory.Delete(Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(MRPrinter.TMPLATE_DIR))), true);
+            Directory.Delete(MRPrinter.TMPLATE_DIR, true);
+            Directory.Delete(_work, true);
         }
 
         private static string Template(string name, string labelName, string paper, params string[] objects)
@@ -92,11 +93,14 @@ namespace Tests.AlraLioRetail
         [Fact]
         public void PrintInfoWithoutDelimitersOrWithAnUnknownPrinterIsRefused()
         {
+            Template("Job.lbl", "Shipping", "30258 Diskette", "TXT_ColorName_\t100 100 3700 300\t0\t1\t0\t0\tVerdana, 12, Bold\t<Color Name>");
+            int jobs = PrintJobs();
             var printer = new MRPrinter();
             var noDelimiters = Assert.Throws<Exception>(() => printer.PrintTemplate(PrintInfo("PDF", "")));
             Assert.Equal("InvalidLabelTemplateException", noDelimiters.Message);
             var noPrinter = Assert.Throws<Exception>(() => printer.PrintTemplate(PrintInfo("Nowhere", "<Major><Title>Oz</Title></Major>")));
             Assert.Equal("InvalidLabelTemplateException", noPrinter.Message);
+            Assert.Equal(jobs, PrintJobs());
         }
 
         [Fact]
