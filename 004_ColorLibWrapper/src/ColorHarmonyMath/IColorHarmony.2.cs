@@ -33,10 +33,10 @@ namespace ColorLibWrapper.ColorHarmonyMath
     }
 
     /// <summary>
-    /// Produces every harmony family for a single LCh input colour.
+    /// Produces every harmony family for a single LCh input colour. Harmonize is declared in
+    /// IColorHarmony.cs, the other part of this interface.
     /// </summary>
-    public interface IColorHarmony
+    public partial interface IColorHarmony
     {
-        IHarmonyResultSet Harmonize(LCh lch);
     }
 }

@@ -6,7 +6,7 @@ namespace ColorLibWrapper.ColorHarmonyMath
     /// <summary>
     /// Turns one LCh color into the full set of related schemes.
     /// </summary>
-    public interface IColorHarmony
+    public partial interface IColorHarmony
     {
         IHarmonyResultSet Harmonize(LCh lch);
     }

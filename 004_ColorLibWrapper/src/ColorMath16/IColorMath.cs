@@ -6,7 +6,9 @@ namespace ColorLibWrapper.ColorMath16
     {
         Daylight,
         Incandescent,
-        Flourescent
+        Flourescent,
+        D50,
+        D65_10deg = Daylight
     }
 
     /// <summary>
