@@ -7,7 +7,7 @@ namespace ColorLibWrapper.ColorMath16
     {
         /// <summary>
         /// Names of the illuminant/observer pairs, written as illuminant/observer-angle. Eighteen
-        /// entries here, but TristWt holds only three weight sets, so only the first three indices
+        /// entries here, but TristWt holds only four weight sets, so only the first four indices
         /// of an illuminant value can be used with it.
         /// </summary>
         public static readonly string[] ColorLibIlluminants = new string[]
@@ -96,6 +96,28 @@ namespace ColorLibWrapper.ColorMath16
                                                                     0.03692f, 0.00894f, 0.00231f, 0.00017f, -0.00005f,
                                                                     0, 0, 0, 0, 0, 0
                                                                 },
+                                                            },
+                                                            // D50/10: computed from the CIE 1964 colour matching functions and the CIE D50
+                                                            // distribution, reflectance linear between the 20 nm points.
+                                                            {
+                                                                {
+                                                                    0.00328f, 0.02109f, 0.04681f, 0.04543f, 0.01552f,
+                                                                    0.00311f, 0.02259f, 0.06780f, 0.12323f, 0.17096f,
+                                                                    0.18613f, 0.14586f, 0.07627f, 0.02857f, 0.00817f,
+                                                                    0.00229f
+                                                                },
+                                                                {
+                                                                    0.00034f, 0.00240f, 0.00853f, 0.02111f, 0.04264f,
+                                                                    0.07839f, 0.12958f, 0.16809f, 0.17245f, 0.14799f,
+                                                                    0.11125f, 0.06951f, 0.03228f, 0.01137f, 0.00319f,
+                                                                    0.00089f
+                                                                },
+                                                                {
+                                                                    0.01505f, 0.10175f, 0.24237f, 0.26452f, 0.13479f,
+                                                                    0.04102f, 0.01158f, 0.00281f, 0.00021f, 0,
+                                                                    0, 0, 0, 0, 0,
+                                                                    0
+                                                                }
                                                             }
                                                         };
 
@@ -126,7 +148,7 @@ namespace ColorLibWrapper.ColorMath16
             var y = 0.0f;
             var z = 0.0f;
 
-            // An illuminant value outside 0..2 causes IndexOutOfRangeException on the first weight
+            // An illuminant value outside 0..3 causes IndexOutOfRangeException on the first weight
             // lookup.
             var illumIdx = (int) illuminant;
 

@@ -2,6 +2,10 @@ using ColorLibWrapper.ColorSpace;
 
 namespace ColorLibWrapper.ColorMath16
 {
+    /// <summary>
+    /// Each value indexes one weight block of ColorMath (all for the 10 degree observer):
+    /// Daylight D65, Incandescent A, Flourescent F7, D50. D65_10deg names the Daylight block.
+    /// </summary>
     public enum EColorMath16Illuminant
     {
         Daylight,
