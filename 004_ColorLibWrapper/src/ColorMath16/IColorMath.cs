@@ -2,11 +2,17 @@ using ColorLibWrapper.ColorSpace;
 
 namespace ColorLibWrapper.ColorMath16
 {
+    /// <summary>
+    /// Each value indexes one weight block of ColorMath (all for the 10 degree observer):
+    /// Daylight D65, Incandescent A, Flourescent F7, D50. D65_10deg names the Daylight block.
+    /// </summary>
     public enum EColorMath16Illuminant
     {
         Daylight,
         Incandescent,
-        Flourescent
+        Flourescent,
+        D50,
+        D65_10deg = Daylight
     }
 
     /// <summary>
