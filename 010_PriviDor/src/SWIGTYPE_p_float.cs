@@ -1,0 +1,24 @@
+// Binding class the SWIG generator emits for a native float pointer; missing from the tree, written
+// to the shape of SWIGTYPE_p_int.cs.
+using System;
+using System.Runtime.InteropServices;
+
+namespace PriviDor {
+
+public class SWIGTYPE_p_float {
+  private HandleRef swigCPtr;
+
+  internal SWIGTYPE_p_float(IntPtr cPtr, bool futureUse) {
+    swigCPtr = new HandleRef(this, cPtr);
+  }
+
+  protected SWIGTYPE_p_float() {
+    swigCPtr = new HandleRef(null, IntPtr.Zero);
+  }
+
+  internal static HandleRef getCPtr(SWIGTYPE_p_float obj) {
+    return (obj == null) ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
+  }
+}
+
+}
