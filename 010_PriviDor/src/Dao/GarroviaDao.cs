@@ -231,10 +231,11 @@ namespace PriviDor.Dao
                             throw new ApplicationException("Formula Books do not support more than 3 menu options");
                         }
                         // A popup message that is missing or not numeric parses to 0, so the
-                        // record stores spare 0.
+                        // record stores spare 0 and message id 0.
                         int popupMessageIndex;
                         int.TryParse(item.FormulaColorItem.PopupMessage, out popupMessageIndex);
                         universalRecord.SetSpare(popupMessageIndex);
+                        universalRecord.SetMessageID(popupMessageIndex);
                         universalRecord.SetCanSize(GetCanSizeIndex(item.FormulaColorItem.CanSize,
                                                                            matchriteDatabaseConverterData.CanNameVolumeList));
                         // A positive mask maps bits 0 to 4 onto can slots 0 to 4. For example,
@@ -465,7 +466,7 @@ namespace PriviDor.Dao
                                                           string preparingToConvertStatus,
                                                           string readingRecordStatus)
         {
-            if (database.Type != EDatabaseType.FANDECK)
+            if (database.Type != EDatabaseType.Fandeck)
             {
                 throw new ApplicationException("IDatabase type [" +
                     database.Type + "] does not support loading of Fandeck");
@@ -1130,7 +1131,7 @@ namespace PriviDor.Dao
                     var ihalf_shot_flag = new short[MaxColorantsInFormula];
                     var iquarter_shot_flag = new short[MaxColorantsInFormula];
                     var pigmentIds = new string[MaxColorantsInFormula];
-                    var colorantsList = new string[colorants.Count];
+                    var colorantsList = new string[MaxColorantsInFormula];
                     for (var j = 0; j < MaxColorantsInFormula; j++)
                     {
                         ishot1[j] = PriviDor.shortArray_getitem(formulaData1.ishot1, j);
@@ -1196,7 +1197,7 @@ namespace PriviDor.Dao
                 var ihalf_shot_flag = new short[MaxColorantsInFormula];
                 var iquarter_shot_flag = new short[MaxColorantsInFormula];
                 var pigmentIds = new string[MaxColorantsInFormula];
-                var colorantsList = new string[colorants.Count];
+                var colorantsList = new string[MaxColorantsInFormula];
                 for (var j = 0; j < MaxColorantsInFormula; j++)
                 {
                     ishot1[j] = PriviDor.shortArray_getitem(formulaData1.ishot1, j);
