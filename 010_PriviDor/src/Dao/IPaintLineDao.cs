@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using ColorLibWrapper.LabColorModel;
 using SoldaTix;
 using SoldaTix.Paint;
 using SoldaTix.Utility;
