@@ -13,7 +13,6 @@ using SoldaTix.Linking;
 using SoldaTix.Paint;
 using SoldaTix.ProductNames;
 using SoldaTix.Utility;
-using SoldaTix.Utility.Localization;
 using WombatLegacy.Crf;
 using WombatLegacy.Dao;
 using WombatLegacy.Dialogs;
@@ -112,11 +111,11 @@ namespace PriviDor.Dao
                                 for (var j = 0; j < fandeckColor.GetNativeReflectances().Count(); j++)
                                 {
                                     PriviDor.floatArray_setitem(vCol.refls_0_45, j,
-                                                     fandeckColor.GetReflectances16(EGeometry.GEOMETRY_0_45)[j]);
+                                                     (float)fandeckColor.GetReflectances16(EGeometry.GEOMETRY_0_45)[j]);
                                     PriviDor.floatArray_setitem(vCol.refls_alralioIncluded, j,
-                                                     fandeckColor.GetReflectances16(EGeometry.GEOMETRY_ALRALIO_INCLUDED)[j]);
+                                                     (float)fandeckColor.GetReflectances16(EGeometry.GEOMETRY_ALRALIO_INCLUDED)[j]);
                                     PriviDor.floatArray_setitem(vCol.refls_colorgenIncluded, j,
-                                                     fandeckColor.GetReflectances16(EGeometry.GEOMETRY_COLORGEN)[j]);
+                                                     (float)fandeckColor.GetReflectances16(EGeometry.GEOMETRY_COLORGEN)[j]);
                                 }
                                 // vCol is disposed right after being added, which relies on the
                                 // native vector keeping its own copy of the wrapper's data.
