@@ -16,8 +16,6 @@ using WombatLegacy.Formulation;
 
 namespace WombatLegacy.Dao
 {
-    public delegate XDocument LoadXMLFromLocationDelegate(string pathLocation);
-
 	/// <summary>
 	/// Reads an 803 database from XML. Colorant files, gloss data and barcode sets are not used
 	/// here, so those members return fixed empty results or throw.

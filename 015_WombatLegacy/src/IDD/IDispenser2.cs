@@ -9,6 +9,7 @@ namespace IDD {
     /// interface exactly.
     /// </summary>
     [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.InteropServices.Guid("2F97B38E-2523-5775-A8B4-042055A5F101")]
     [System.Runtime.InteropServices.ComEventInterface(typeof(IDispenser2Events), typeof(IDispenser2Events))]
     [System.Runtime.InteropServices.TypeIdentifierAttribute("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_Event")]
     public interface IDispenser2Events_Event

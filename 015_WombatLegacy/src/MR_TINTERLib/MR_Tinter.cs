@@ -30,6 +30,7 @@ namespace MR_TINTERLib {
     /// name.
     /// </summary>
     [ComImport()]
+    [Guid("E08FC7BE-BD5E-4220-B6DB-886EF2862C53")]
     [TypeIdentifier("b504bafa-c0a0-41f6-b5ad-8c0deecb2b72", "MR_TINTERLib._IXRite_MR_TinterEvents_Event")]
     [ComEventInterface(typeof(_IXRite_MR_TinterEvents), typeof(_IXRite_MR_TinterEvents))]
     public interface _IXRite_MR_TinterEvents_Event

@@ -501,5 +501,6 @@ namespace WombatLegacy.Tinters
         public DispenseJob2 DispenseJob { get { return _dispenser2.DispenseJob; } }
         public TCanState CanState { get { return _dispenser2.CanState; } }
         public int CanisterCount { get { return _dispenser2.CanisterCount; } }
+        public int LocaleID { get { return _dispenser2.LocaleID; } set { _dispenser2.LocaleID = value; } }
     }
 }

@@ -1,5 +1,3 @@
-using WombatLegacy.Utility;
-
 namespace WombatLegacy.Tinters
 {
     public class IDDConfigShower : IIDDConfigShower
@@ -17,6 +15,15 @@ namespace WombatLegacy.Tinters
         {
             // The wrapper is created once for each instance.
             _idxController = CreateIdexControllerWrapper();
+        }
+
+        /// <summary>
+        /// Loads the dispenser with the given configuration and opens its editor at the safe level.
+        /// </summary>
+        public void Show(string configFileName)
+        {
+            _idxController.StartInit(configFileName);
+            _idxController.ShowConfigEditorSafe();
         }
     }
 }

@@ -3,12 +3,6 @@ using System;
 namespace WombatLegacy.Tinters
 {
     /// <summary>
-    /// Factory that returns the dispenser wrapper. It is swapped out so tests can supply a
-    /// substitute.
-    /// </summary>
-    public delegate IDispenser2Wrapper CreateDispenser2WrapperHandler();
-
-    /// <summary>
     /// Custom wrapper for IDispenser2 interface
     /// </summary>
     public class IdexControllerWrapper : IIdexControllerWrapper
