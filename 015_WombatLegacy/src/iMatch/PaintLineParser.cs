@@ -670,7 +670,7 @@ namespace WombatLegacy.iMatch
             var list = GetOrderedCans(enabledCanSizes, canList);
 
             var bitMask = 0;
-            for (var i = 0; i < list.Count; i++)
+            for (var i = 0; i < canList.Count; i++)
             {
                 if (enabledCanSizes.Contains(canList[i].Name))
                 {
