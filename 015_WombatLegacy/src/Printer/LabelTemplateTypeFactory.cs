@@ -1,5 +1,3 @@
-using SoldaTix.Printer;
-
 namespace WombatLegacy.Printer
 {
     public class LabelTemplateTypeFactory

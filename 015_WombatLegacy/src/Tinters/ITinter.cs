@@ -3,8 +3,6 @@ namespace WombatLegacy.Tinters
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
 
-    using SoldaTix.ClassExtensions;
-    using SoldaTix.Tinters;
 
     /// <summary>
     /// Tinter Interface
