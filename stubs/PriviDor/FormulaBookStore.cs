@@ -22,7 +22,7 @@ internal sealed class FormulaBookStore {
   public readonly List<string> Colorants = new List<string>();
   public readonly List<FormBookCan> Cans = new List<FormBookCan>();
   public readonly List<FormBookProductLine> ProductLines = new List<FormBookProductLine>();
-  /// <summary>Newest colour first: the book hands its colours out in reverse order of loading.</summary>
+  /// <summary>In the order the book hands them out: the colour of the latest record first.</summary>
   public readonly List<FormBookColor> Colors = new List<FormBookColor>();
 
   public string Name {
@@ -62,16 +62,19 @@ internal sealed class FormulaBookStore {
     if (use.Length + sheen.Length + quality.Length > 0) formula.ProductLine += "#" + use;
     if (sheen.Length + quality.Length > 0) formula.ProductLine += "$" + sheen;
     if (quality.Length > 0) formula.ProductLine += "%" + quality;
-    if (!ProductLines.Any(p => p.ProductLine == use && p.Option2 == sheen && p.Option3 == quality))
-      ProductLines.Add(new FormBookProductLine { ProductLine = use, Option2 = sheen, Option3 = quality });
+    // The book hands its records out last loaded first: the latest record's product line,
+    // colour and formula come first.
+    var line = ProductLines.FirstOrDefault(p => p.ProductLine == use && p.Option2 == sheen && p.Option3 == quality)
+               ?? new FormBookProductLine { ProductLine = use, Option2 = sheen, Option3 = quality };
+    ProductLines.Remove(line);
+    ProductLines.Insert(0, line);
 
     string name = record.Text("ColorName"), number = record.Text("ColorNumber");
-    var color = Colors.FirstOrDefault(c => c.Name == name && c.Number == number);
-    if (color == null) {
-      color = new FormBookColor { Name = name, Number = number };
-      Colors.Insert(0, color);
-    }
-    color.Formulas.Items.Add(formula);
+    var color = Colors.FirstOrDefault(c => c.Name == name && c.Number == number)
+                ?? new FormBookColor { Name = name, Number = number };
+    Colors.Remove(color);
+    Colors.Insert(0, color);
+    color.Formulas.Items.Insert(0, formula);
     return true;
   }
 

@@ -15,7 +15,6 @@ using SoldaTix.ProductNames;
 using SoldaTix.Utility;
 using WombatLegacy.Crf;
 using WombatLegacy.Dao;
-using WombatLegacy.Dialogs;
 
 #pragma warning disable 1591
 
@@ -202,7 +201,7 @@ namespace PriviDor.Dao
 
                 // NOTE: For whatever reason, the fb factory reads the colors backwards so they output non-sequentially
                 // this is the simplest way to create the fb in the correct order
-                foreach (var item in matchriteDatabaseConverterData.MatchriteDatabaseColors.Reverse())
+                foreach (var item in Enumerable.Reverse(matchriteDatabaseConverterData.MatchriteDatabaseColors))
                 {
                     var universalRecord = new CUniversalRecord();
                     try
@@ -811,12 +810,12 @@ namespace PriviDor.Dao
         private IEnumerable<ICanSize> GetCanSizes(IDatabase database)
         {
             // Can sizes are cached per database as well. An open failure in LoadCanSizes is
-            // swallowed and leaves no entry under this key.
+            // swallowed and leaves no entry under this key, so no can sizes are returned.
             if (!_databasesToCanSizes.ContainsKey(database))
             {
                 LoadCanSizes(database);
             }
-            return _databasesToCanSizes[database];
+            return _databasesToCanSizes.ContainsKey(database) ? _databasesToCanSizes[database] : new List<ICanSize>();
         }
 
         private void LoadCanSizes(IDatabase database)
