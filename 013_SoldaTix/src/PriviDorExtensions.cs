@@ -8,13 +8,17 @@ namespace SoldaTix
     {
         extension(IColorCollectionItem colorCollectionItem)
         {
-            /// <summary>The product the colour's formula is for; null for colour items that carry none.</summary>
+            /// <summary>
+            /// The product the colour's formula is for (ColorCollectionItem.Product); null for
+            /// colour items that carry none. Read by name, so code that only logs it does not load
+            /// ColorCollectionItem, whose WPF member Mono cannot load.
+            /// </summary>
             public string Product
             {
                 get
                 {
-                    var item = colorCollectionItem as ColorCollectionItem;
-                    return item == null ? null : item.Product;
+                    var property = colorCollectionItem.GetType().GetProperty("Product");
+                    return property == null ? null : property.GetValue(colorCollectionItem, null) as string;
                 }
             }
         }

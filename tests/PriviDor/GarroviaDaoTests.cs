@@ -174,6 +174,35 @@ namespace Tests.PriviDor
         }
 
         [Fact]
+        public void VolumesAreSplitIntoPartsAndFormulasWithNothingLeftAreSkipped()
+        {
+            var dir = Path.Combine(_data, "volumes");
+            var data = new MatchriteDatabaseConverterData();
+            data.CanNameVolumeList.Add(new CanNameVolume("Quart", 32));
+            data.MatchriteDatabaseColors.Add(Item("Green", "G1", "Interior", null, "Quart", "Deep", "0", 0,
+                new PigmentQuantity { PigmentName = "KX", Amount = 1.125 }, new PigmentQuantity { PigmentName = "B", Amount = 0 }));
+            data.MatchriteDatabaseColors.Add(Item("Grey", "G2", "Interior", null, "Quart", "Deep", "0", 0,
+                new PigmentQuantity { PigmentName = "KX", Amount = 0.001 }));
+            var delimiters = new Delimiters(new DelimiterUnit("Ounces", 1, "", "Y"), new DelimiterUnit("32nds", 32, "", ""),
+                                            new DelimiterUnit("Half", 2, "", ""), null, dir, "", "705-300", "1.0");
+            var logger = new Logger();
+
+            _bookDao.CreateFormulaBook("Volumes", data, delimiters, logger, true, false);
+            File.WriteAllText(Path.Combine(dir, "NAME.DAT"), "705-300\n1.0\nVolumes\nmajor unit=1\nminor unit=32\nsub-minor unit=2\n");
+            File.Move(Path.Combine(dir, "NAME.DAT"), Path.Combine(dir, "name.dat"));
+            var book = _installed.GetFormulaBookDatabaseForPartNumber("705-300");
+
+            Assert.Equal(new[] { "Green" }, _bookDao.GetColorsItemsForFormulaBook(book).Select(c => c.Name).ToArray());
+            var kx = _bookDao.GetFormulasForFormulaBookColorAndNumber(book, "Green", "G1", false).Single().PigmentQuantities.Single();
+            Assert.Equal(new[] { 1f, 4f, 0f }, new[] { kx.MajorAmount, kx.MinorAmount, kx.SubMinorAmount });
+            Assert.Equal(2, logger.Warnings);
+
+            // A fourth menu option cannot be stored.
+            data.MatchriteDatabaseColors[0].FormulaColorItem.Option4Value = "Extra";
+            Assert.Throws<ApplicationException>(() => _bookDao.CreateFormulaBook("Volumes", data, delimiters, logger, true, false));
+        }
+
+        [Fact]
         public void ColourSearchFiltersByNameOrNumberAndProduct()
         {
             CreateBook();
@@ -259,8 +288,9 @@ namespace Tests.PriviDor
         {
             public void LogInfo(string msg) { }
             public void LogError(string msg, int lineNumber, string lineText) { }
-            public void LogWarning(string msg, int lineNumber, string lineText) { }
-            public void LogWarning(string msg) { }
+            public int Warnings;
+            public void LogWarning(string msg, int lineNumber, string lineText) { Warnings++; }
+            public void LogWarning(string msg) { Warnings++; }
             public void LogError(string msg) { }
         }
     }
