@@ -13,10 +13,8 @@ using SoldaTix.Linking;
 using SoldaTix.Paint;
 using SoldaTix.ProductNames;
 using SoldaTix.Utility;
-using SoldaTix.Utility.Localization;
 using WombatLegacy.Crf;
 using WombatLegacy.Dao;
-using WombatLegacy.Dialogs;
 
 #pragma warning disable 1591
 
@@ -112,11 +110,11 @@ namespace PriviDor.Dao
                                 for (var j = 0; j < fandeckColor.GetNativeReflectances().Count(); j++)
                                 {
                                     PriviDor.floatArray_setitem(vCol.refls_0_45, j,
-                                                     fandeckColor.GetReflectances16(EGeometry.GEOMETRY_0_45)[j]);
+                                                     (float)fandeckColor.GetReflectances16(EGeometry.GEOMETRY_0_45)[j]);
                                     PriviDor.floatArray_setitem(vCol.refls_alralioIncluded, j,
-                                                     fandeckColor.GetReflectances16(EGeometry.GEOMETRY_ALRALIO_INCLUDED)[j]);
+                                                     (float)fandeckColor.GetReflectances16(EGeometry.GEOMETRY_ALRALIO_INCLUDED)[j]);
                                     PriviDor.floatArray_setitem(vCol.refls_colorgenIncluded, j,
-                                                     fandeckColor.GetReflectances16(EGeometry.GEOMETRY_COLORGEN)[j]);
+                                                     (float)fandeckColor.GetReflectances16(EGeometry.GEOMETRY_COLORGEN)[j]);
                                 }
                                 // vCol is disposed right after being added, which relies on the
                                 // native vector keeping its own copy of the wrapper's data.
@@ -203,7 +201,7 @@ namespace PriviDor.Dao
 
                 // NOTE: For whatever reason, the fb factory reads the colors backwards so they output non-sequentially
                 // this is the simplest way to create the fb in the correct order
-                foreach (var item in matchriteDatabaseConverterData.MatchriteDatabaseColors.Reverse())
+                foreach (var item in Enumerable.Reverse(matchriteDatabaseConverterData.MatchriteDatabaseColors))
                 {
                     var universalRecord = new CUniversalRecord();
                     try
@@ -231,10 +229,11 @@ namespace PriviDor.Dao
                             throw new ApplicationException("Formula Books do not support more than 3 menu options");
                         }
                         // A popup message that is missing or not numeric parses to 0, so the
-                        // record stores spare 0.
+                        // record stores spare 0 and message id 0.
                         int popupMessageIndex;
                         int.TryParse(item.FormulaColorItem.PopupMessage, out popupMessageIndex);
                         universalRecord.SetSpare(popupMessageIndex);
+                        universalRecord.SetMessageID(popupMessageIndex);
                         universalRecord.SetCanSize(GetCanSizeIndex(item.FormulaColorItem.CanSize,
                                                                            matchriteDatabaseConverterData.CanNameVolumeList));
                         // A positive mask maps bits 0 to 4 onto can slots 0 to 4. For example,
@@ -465,7 +464,7 @@ namespace PriviDor.Dao
                                                           string preparingToConvertStatus,
                                                           string readingRecordStatus)
         {
-            if (database.Type != EDatabaseType.FANDECK)
+            if (database.Type != EDatabaseType.Fandeck)
             {
                 throw new ApplicationException("IDatabase type [" +
                     database.Type + "] does not support loading of Fandeck");
@@ -811,12 +810,12 @@ namespace PriviDor.Dao
         private IEnumerable<ICanSize> GetCanSizes(IDatabase database)
         {
             // Can sizes are cached per database as well. An open failure in LoadCanSizes is
-            // swallowed and leaves no entry under this key.
+            // swallowed and leaves no entry under this key, so no can sizes are returned.
             if (!_databasesToCanSizes.ContainsKey(database))
             {
                 LoadCanSizes(database);
             }
-            return _databasesToCanSizes[database];
+            return _databasesToCanSizes.ContainsKey(database) ? _databasesToCanSizes[database] : new List<ICanSize>();
         }
 
         private void LoadCanSizes(IDatabase database)
@@ -1130,7 +1129,7 @@ namespace PriviDor.Dao
                     var ihalf_shot_flag = new short[MaxColorantsInFormula];
                     var iquarter_shot_flag = new short[MaxColorantsInFormula];
                     var pigmentIds = new string[MaxColorantsInFormula];
-                    var colorantsList = new string[colorants.Count];
+                    var colorantsList = new string[MaxColorantsInFormula];
                     for (var j = 0; j < MaxColorantsInFormula; j++)
                     {
                         ishot1[j] = PriviDor.shortArray_getitem(formulaData1.ishot1, j);
@@ -1196,7 +1195,7 @@ namespace PriviDor.Dao
                 var ihalf_shot_flag = new short[MaxColorantsInFormula];
                 var iquarter_shot_flag = new short[MaxColorantsInFormula];
                 var pigmentIds = new string[MaxColorantsInFormula];
-                var colorantsList = new string[colorants.Count];
+                var colorantsList = new string[MaxColorantsInFormula];
                 for (var j = 0; j < MaxColorantsInFormula; j++)
                 {
                     ishot1[j] = PriviDor.shortArray_getitem(formulaData1.ishot1, j);
