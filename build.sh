@@ -4,6 +4,9 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+# Native stand-in for the licence library Xdbmgr (002_Activation copies it beside its users).
+mkdir -p stubs/Xdbmgr/bin
+${CC:-cc} -shared -fPIC -O2 -o stubs/Xdbmgr/bin/libXdbmgr.so stubs/Xdbmgr/Xdbmgr.c
 dotnet build Back.sln -c Release -nologo -v q
 
 if [ "${1:-}" = test ]; then
