@@ -1,5 +1,6 @@
 using ActivationLauncher.ProductRegister;
 using System;
+using System.Globalization;
 
 namespace ActivationLauncher
 {
@@ -41,9 +42,7 @@ namespace ActivationLauncher
             }
 
             // Arguments are positional and must follow the proxy's parameter order. The two ""
-            // slots and "Web" are fixed. The date uses MM/dd/yyyy, where "/" is the current
-            // culture's date separator, so under de-DE the 5th of March gives "03.05." and the
-            // year.
+            // slots and "Web" are fixed. The date is MM/dd/yyyy with "/" in every culture.
             string[] results = _service.ProcessRegistrationWeb(
                     productCode,
                     version,
@@ -51,7 +50,7 @@ namespace ActivationLauncher
                     "",
                     cboNumber,
                     registrationCode,
-                    string.Format("{0:MM/dd/yyyy}", purchasedDate),
+                    string.Format(CultureInfo.InvariantCulture, "{0:MM/dd/yyyy}", purchasedDate),
                     firstName,
                     lastName,
                     title,
