@@ -31,7 +31,7 @@ namespace ActivationLauncher
     /// </summary>
     public class UserRegistrationInfo : IUserRegistrationInfo
     {
-        public static string FilePath = Path.Combine(
+        public static readonly string FilePath = Path.Combine(
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "AlraLio"),
             "RegistrationInfo.xml");
 
