@@ -127,13 +127,13 @@ namespace SoldaTix.Formulation
         /// Number of smallest dispensable parts (shots) in one fluid ounce. Example: major unit
         /// 1 oz with 48 minor and 2 sub-minor gives 96.
         /// </summary>
-        public static float CalculateSmallestDispensibleUnit(IDelimiters delimiters)
+        public static int CalculateSmallestDispensibleUnit(IDelimiters delimiters)
         {
-            float parts = 1;
+            double parts = 1;
             if (delimiters.MinorUnit > 1) parts *= delimiters.MinorUnit;
             if (delimiters.SubMinorUnit > 1) parts *= delimiters.SubMinorUnit;
             if (delimiters.SubSubMinorUnit > 1) parts *= delimiters.SubSubMinorUnit;
-            return delimiters.MajorUnit > 0 ? parts / delimiters.MajorUnit : parts;
+            return (int)Math.Round(delimiters.MajorUnit > 0 ? parts / delimiters.MajorUnit : parts);
         }
     }
 }

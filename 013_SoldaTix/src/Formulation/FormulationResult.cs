@@ -134,6 +134,11 @@ namespace SoldaTix.Formulation
         public double Volume { get; private set; }
         public List<IPigmentQuantity> PigmentQuantityList { get; private set; }
 
+        public List<IPigmentQuantity> GetPigmentList()
+        {
+            return PigmentQuantityList;
+        }
+
         public override string ToString()
         {
             return String.Format("IsDefault: {0}, CanSize: {1}, Base: {2}, Volume: {3}", IsDefault, CanSize, FormulaBase, Volume);

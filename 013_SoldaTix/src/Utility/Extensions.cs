@@ -24,27 +24,27 @@ namespace SoldaTix.Utility
             return doc.Root;
         }
 
-        public static string GetChildValue(this XElement element, string name)
+        public static string GetChildValue(this XElement element, XName name)
         {
             return XElementUtils.GetChildValue(element, name);
         }
 
-        public static int ChildInt(this XElement element, string name)
+        public static int ChildInt(this XElement element, XName name)
         {
             return XElementUtils.IntValue(element.Element(name));
         }
 
-        public static float ChildFloatEnglish(this XElement element, string name)
+        public static float ChildFloatEnglish(this XElement element, XName name)
         {
             return XElementUtils.ChildFloatEnglish(element, name);
         }
 
-        public static double ChildDoubleEnglish(this XElement element, string name)
+        public static double ChildDoubleEnglish(this XElement element, XName name)
         {
             return XElementUtils.ChildDoubleEnglish(element, name);
         }
 
-        public static double ChildDouble(this XElement element, string name)
+        public static double ChildDouble(this XElement element, XName name)
         {
             return XElementUtils.ChildDouble(element, name);
         }
@@ -116,13 +116,13 @@ namespace SoldaTix.Utility
     /// </summary>
     public static class XElementUtils
     {
-        public static string GetChildValue(XElement element, string name)
+        public static string GetChildValue(XElement element, XName name)
         {
             var child = element == null ? null : element.Element(name);
             return child == null ? string.Empty : child.Value;
         }
 
-        public static string GetAttributeValue(XElement element, string name)
+        public static string GetAttributeValue(XElement element, XName name)
         {
             var attribute = element == null ? null : element.Attribute(name);
             return attribute == null ? string.Empty : attribute.Value;
@@ -148,17 +148,17 @@ namespace SoldaTix.Utility
             return element == null || element.Value.IsEmpty() ? 0 : element.Value.ToInt();
         }
 
-        public static float ChildFloatEnglish(XElement element, string name)
+        public static float ChildFloatEnglish(XElement element, XName name)
         {
             return FloatValueEnglish(element == null ? null : element.Element(name));
         }
 
-        public static double ChildDoubleEnglish(XElement element, string name)
+        public static double ChildDoubleEnglish(XElement element, XName name)
         {
             return DoubleValueEnglish(element == null ? null : element.Element(name));
         }
 
-        public static double ChildDouble(XElement element, string name)
+        public static double ChildDouble(XElement element, XName name)
         {
             return DoubleValue(element == null ? null : element.Element(name));
         }

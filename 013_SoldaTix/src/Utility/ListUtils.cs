@@ -13,6 +13,11 @@ namespace SoldaTix.Utility
             return items.ToList();
         }
 
+        public static List<T> ListWithItems<T>(this T[] items)
+        {
+            return new List<T>(items);
+        }
+
         /// <summary>
         /// The items' text joined with the separator, e.g. {1, 2} with ' ' gives "1 2".
         /// </summary>
