@@ -12,18 +12,12 @@ namespace ActivationLauncher
         private readonly XdbmgrWrapper _xdbmgrWrapper;
 
         public ActivationModel(string productCode, string productName, string cboNumber, EApplicationType applicationType)
-            : this(productCode, productName, cboNumber, applicationType, new XdbmgrWrapper())
-        {
-        }
-
-        public ActivationModel(string productCode, string productName, string cboNumber, EApplicationType applicationType,
-            XdbmgrWrapper xdbmgrWrapper)
         {
             ProductCode = productCode;
             ProductName = productName;
             CboNumber = cboNumber;
             ApplicationType = applicationType;
-            _xdbmgrWrapper = xdbmgrWrapper;
+            _xdbmgrWrapper = new XdbmgrWrapper();
         }
 
         public string ProductCode { get; private set; }

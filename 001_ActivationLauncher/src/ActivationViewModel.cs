@@ -30,17 +30,11 @@ namespace ActivationLauncher
 
         public ActivationViewModel(ActivationModel activationModel, IMessageShower messageShower,
             INetworkConnVerifier networkConnVerifier)
-            : this(activationModel, messageShower, networkConnVerifier, new RegistrationLauncher())
-        {
-        }
-
-        public ActivationViewModel(ActivationModel activationModel, IMessageShower messageShower,
-            INetworkConnVerifier networkConnVerifier, IRegistrationLauncher registrationLauncher)
         {
             _activationModel = activationModel;
             _messageShower = messageShower;
             _networkConnVerifier = networkConnVerifier;
-            _registrationLauncher = registrationLauncher;
+            _registrationLauncher = new RegistrationLauncher();
         }
 
         public string ProductName
