@@ -90,6 +90,7 @@ namespace SoldaTix
         string Number { get; }
         string ColorCollection { get; }
         string PaintDatabasePartNumber { get; }
+        string Product { get; }
         IReflectanceSet ReflectanceSet { get; }
         EDatabaseType ColorCollectionDatabaseType { get; }
     }

@@ -14,7 +14,7 @@ namespace SoldaTix
         float SubMinorUnit { get; }
         float SubSubMinorUnit { get; }
         IList<CanNameVolume> CanNameVolumeList { get; }
-        List<MatchriteDatabaseConverterDataItem> MatchriteDatabaseColors { get; }
+        IList<MatchriteDatabaseConverterDataItem> MatchriteDatabaseColors { get; }
         List<string> ColorantList { get; }
         IEnumerable<BaseBarcodeCsvData> BaseBarcodeCsvData { get; }
         IList<string> CustomMessages { get; }
@@ -44,7 +44,7 @@ namespace SoldaTix
         public float SubMinorUnit { get; set; }
         public float SubSubMinorUnit { get; set; }
         public IList<CanNameVolume> CanNameVolumeList { get; set; }
-        public List<MatchriteDatabaseConverterDataItem> MatchriteDatabaseColors { get; set; }
+        public IList<MatchriteDatabaseConverterDataItem> MatchriteDatabaseColors { get; set; }
         public List<string> ColorantList { get; set; }
         public IEnumerable<BaseBarcodeCsvData> BaseBarcodeCsvData { get; set; }
         public IList<string> CustomMessages { get; set; }
