@@ -320,6 +320,7 @@ namespace InstrumentDrivers
 			instrumentTypes.AddRange(_eyeOneDriver.GetSupportedSpotDevices());
 			instrumentTypes.AddRange(_vs205Driver.GetSupportedSpotDevices());
 			instrumentTypes.AddRange(_ci4X00Driver.GetSupportedSpotDevices());
+			instrumentTypes.AddRange(_ci6XDriver.GetSupportedSpotDevices());
 			instrumentTypes.AddRange(_mr552Driver.GetSupportedSpotDevices());
 			foreach (var instrumentType in _webServiceDriver.GetSupportedSpotDevices().Where(instrumentType => !instrumentTypes.Contains(instrumentType)))
 			{
@@ -341,6 +342,7 @@ namespace InstrumentDrivers
 			instrumentTypes.AddRange(_eyeOneDriver.GetSupportedPortableDevices());
 			instrumentTypes.AddRange(_vs205Driver.GetSupportedPortableDevices());
 			instrumentTypes.AddRange(_ci4X00Driver.GetSupportedPortableDevices());
+			instrumentTypes.AddRange(_ci6XDriver.GetSupportedPortableDevices());
 			instrumentTypes.AddRange(_mr552Driver.GetSupportedPortableDevices());
 			foreach (var instrumentType in _webServiceDriver.GetSupportedPortableDevices().Where(instrumentType => !instrumentTypes.Contains(instrumentType)))
 			{

@@ -33,7 +33,7 @@ namespace InstrumentDrivers.Ci4x00
         /// The plaque colour values are always computed under D50/2, matching the
         /// illuminant/observer used for measurement colour values.
         /// </summary>
-        private const ColorSpace.EIllumObs CalibrationPlaqueIlluminantObserver = ColorSpace.EIllumObs.D50_2;
+        private const EIllumObs CalibrationPlaqueIlluminantObserver = EIllumObs.D50_2;
 
         private const string ReadingModeOption = "Reading_Mode";
         private const string ReadingModeSettingSoftware = "Software";
@@ -604,13 +604,13 @@ namespace InstrumentDrivers.Ci4x00
             Log.Info(string.Format("Measure Completed with Gloss Value: [{0}].", glossReading));
 
             //Convert reflectance curve to L,a,b values and so that we set the instrument measurement return value thus avoiding needing to perform this calculation whenever we need to display L,a,b values
-            XYZ xyz = _colorLib.ReflToXYZ(spectraCurve[0].Reflectance, ColorSpace.EIllumObs.D50_2);
-            ColorSpace.Lab lab = _colorLib.XYZtoCIELab(xyz, ColorSpace.EIllumObs.D50_2);
+            XYZ xyz = _colorLib.ReflToXYZ(spectraCurve[0].Reflectance, EIllumObs.D50_2);
+            Lab lab = _colorLib.XYZtoCIELab(xyz, EIllumObs.D50_2);
             Color rgbColor = _colorLib.XYZtoRGB(xyz);
 
             // The version command is sent twice more here, once for the boot version and once for
             // the firmware version, so every measurement pays for the extra round trips.
-            IMeasurement measurment = new InstrumentMeasurement(spectraCurve, DateTime.Now, glossValue, 0f, lab, xyz, InstrumentType.Ci4x00.ToString(), GetSerialNumber(), GetCalPlaqueSerialNumber(), GetBootVersion(), GetFirmwareVersion(), ColorSpace.EIllumObs.D50_2, rgbColor);
+            IMeasurement measurment = new InstrumentMeasurement(spectraCurve, DateTime.Now, glossValue, 0f, lab, xyz, InstrumentType.Ci4x00.ToString(), GetSerialNumber(), GetCalPlaqueSerialNumber(), GetBootVersion(), GetFirmwareVersion(), EIllumObs.D50_2, rgbColor);
 
             return measurment;
         }

@@ -422,18 +422,17 @@ namespace InstrumentDrivers.Ci5x
 			string bootVersion = GetBootVersion();
 			string firmwareVersion = GetFirmwareVersion();
 
-			return new InstrumentMeasurement(spectralCurves, DateTime.Now, gloss: null, sceGloss: 0f, lab: lab, xyz: xyz, instrumentType: InstrumentType.Ci5x.ToString(), sensor: serialNumber, calPlaque: calPlaqueSerialNumber, bootVersion: bootVersion, firmware: firmwareVersion, illuminant: CalibrationPlaqueIlluminantObserver, color: color);
+			return new InstrumentMeasurement(spectralCurves, DateTime.Now, gloss: null, textureDE: 0f, lab: lab, xyz: xyz, instrumentType: InstrumentType.Ci5x.ToString(), serialNumber: serialNumber, cAlPlaqueSerialNumber: calPlaqueSerialNumber, bootVersion: bootVersion, softwareVersion: firmwareVersion, illumObs: CalibrationPlaqueIlluminantObserver, color: color);
 		}
         
 	    private static List<ISpectralCurve> GetSpectralCurves(IList<string> measuredSpinReflectances)
 	    {
             var values = new List<ISpectralValue>();
             // A 31-item reply is taken as 400–700 nm. A 40-item reply skips its first four items
-            // and then reads only up to index 30. So both shapes yield 400 nm plus ten per step,
-            // e.g. 31 values from 400 to 700 for a 31-item reply.
+            // and then reads the next 31. Both shapes yield 31 values from 400 to 700 nm.
             var index = measuredSpinReflectances.Count == 31 ? 0 : 4;
             var wavelength = 400;
-            for (var i = index; i < 31; i++)
+            for (var i = index; i < index + 31; i++)
             {
                 values.Add(new SpectralValue(wavelength, measuredSpinReflectances[i].ToFloatEnglish()));
                 wavelength += 10;

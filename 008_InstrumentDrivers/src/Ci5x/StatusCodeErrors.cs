@@ -2,6 +2,12 @@ namespace InstrumentDrivers.Ci5x
 {
     public class StatusCodeErrors
     {
+        // The status codes a command reply carries: done, still running (OP_PENDING) and no
+        // result yet (OP_NONE_YET).
+        public const string SuccessStatusCode = "0x00";
+        public const string BusyStatusCode = "0x05";
+        public const string PleaseWaitStatusCode = "0x07";
+
         /// <summary>
         /// Matches the exact string form, with upper-case hex digits and two digits after "0x";
         /// "0x0b" or "0xB" falls to the unknown message.

@@ -6,11 +6,6 @@ namespace InstrumentDrivers.InstrumentDriverService {
     using System.ComponentModel;
     
     
-    /// <remarks/>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.0.30319.1")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Web.Services.WebServiceBindingAttribute(Name="IInstrumentDriverManagerWebServiceHttpBinding", Namespace="InstrumentDriverManagerWebService")]
     public partial class IInstrumentDriverManagerWebService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         /// <remarks/>

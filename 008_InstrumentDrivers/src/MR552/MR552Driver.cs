@@ -560,6 +560,7 @@ namespace InstrumentDrivers.MR552
                 DisconnectCalibration();
 
                 // the device calibration calls are synchronous
+                CalibrateSuccess(calibrationType);
             }
             catch (Exception e)
             {
