@@ -5,6 +5,10 @@ set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build Back.sln -c Release -nologo -v q
+# Instrument stand-ins used by the 008 tests: native libraries beside the tests, and the
+# instrument service (the tests start it).
+bash stubs/Instruments/build.sh "$PWD/tests/bin/Release"
+dotnet build stubs/InstrumentService/InstrumentService.csproj -c Release -nologo -v q
 
 if [ "${1:-}" = test ]; then
   runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)

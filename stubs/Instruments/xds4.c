@@ -138,10 +138,10 @@ int IsDataReady(void)
     return 0;
 }
 int GetWavelengths(void) { return WL; }
-int GetAngles(void) { return current < 0 ? 0 : angles_of[current]; }
+int GetAngles(void) { return nsamples ? angles_of[0] : 0; }   /* the instrument's angles: as many as the first sample has */
 int GetWavelengthValue(int i) { return 400 + 10 * i; }
 const char *GetAngleValue(int angle) { return DIALECT == 0 ? (angle == 0 ? "SPIN" : "SPEX") : "45"; }
-float GetSpectralData(int angle, int wl) { return current < 0 ? 0 : samples[current][angle * WL + wl]; }
+float GetSpectralData(int angle, int wl) { return current < 0 || angle >= angles_of[current] ? 0 : samples[current][angle * WL + wl]; }
 int GetSampleCount(void) { return connected ? nsamples : 0; }
 static int chosen = 1;
 void SetCurrentSample(int index) { chosen = index; }
