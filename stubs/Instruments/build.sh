@@ -13,3 +13,5 @@ xds4 Ci62 Ci62 "White;Black" 0
 xds4 Ci64 Ci64 "White;Black" 0
 xds4 552 MR552 "White" 2
 xds4 vs205 VS205 "White" 1
+gcc -shared -fPIC -O2 -o "$out/libusbconnect.so" usbconnect.c
+gcc -shared -fPIC -O2 -o "$out/libEyeOne.so" eyeone.c

@@ -4,7 +4,8 @@
  * $INSTRUMENT_STANDIN_DIR/<LIBRARY>.txt. Without that file no instrument answers on any port and
  * Connect fails. Each line of the file holds 31 comma-separated reflectances (percent, 400-700 nm),
  * or 62 (specular included, then excluded); a line starting "plaque," holds the white calibration
- * plaque. The other lines are the stored samples (1-based) and, in turn, the readings that
+ * plaque, and for the serial MR552 a line "port,<name>" names the port it sits on (default COM1).
+ * The other lines are the stored samples (1-based) and, in turn, the readings that
  * Measure takes. XYZ replies are computed from the reflectances (equal-energy illuminant,
  * analytic fit of the CIE 1931 observer). Built once per library name by build.sh (-DLIBRARY,
  * -DMODEL, -DCALSTEPS, -DDIALECT: 0 text commands (Ci4x00, Ci6x), 1 VS205 codes, 2 MR552 codes).
@@ -20,7 +21,7 @@
 #define MAXS 512
 
 static int connected, calibrated, error_code, current = -1, reading_count, data_ready, pressure;
-static char error_text[256] = "", reply[4096], area[32] = "Large", lamps[32] = "Dual_Lamp", port[64] = "";
+static char error_text[256] = "", reply[4096], area[32] = "Large", lamps[32] = "Dual_Lamp", port[64] = "", device_port[64];
 static float samples[MAXS][2 * WL], plaque[WL];
 static int angles_of[MAXS], nsamples, has_plaque;
 static time_t file_time, loaded;
@@ -40,9 +41,11 @@ static int load(void)
     fstat(fileno(f), &st);
     file_time = st.st_mtime;
     nsamples = 0; has_plaque = 0;
+    strcpy(device_port, "COM1");
     while (fgets(line, sizeof line, f) && nsamples < MAXS) {
         float v[2 * WL]; int n = 0, is_plaque = strncmp(line, "plaque,", 7) == 0;
         char *p = line + (is_plaque ? 7 : 0), *tok;
+        if (strncmp(line, "port,", 5) == 0) { sscanf(line + 5, "%63[^\r\n]", device_port); continue; }
         for (tok = strtok(p, ",\r\n"); tok && n < 2 * WL; tok = strtok(NULL, ",\r\n")) v[n++] = (float)atof(tok);
         if (is_plaque && n == WL) { memcpy(plaque, v, sizeof plaque); has_plaque = 1; }
         else if (n == WL || n == 2 * WL) { memcpy(samples[nsamples], v, n * sizeof(float)); angles_of[nsamples++] = n / WL; }
@@ -82,7 +85,7 @@ static void timestamp(int index, char *out, size_t n)
 int Connect(void)
 {
     if (DIALECT == 2 && !port[0]) { set_error(2, "No connection method set"); return 0; }
-    if (!load() || nsamples == 0) { set_error(1, "No instrument found"); connected = 0; return 0; }
+    if (!load() || nsamples == 0 || (DIALECT == 2 && strcmp(port, device_port) != 0)) { set_error(1, "No instrument found"); connected = 0; return 0; }
     if (!loaded) loaded = time(NULL);
     connected = 1; ok(); return 1;
 }

@@ -199,6 +199,44 @@ namespace Tests.InstrumentDrivers
         }
 
         [Fact]
+        public void Ci5xCalibratesAndTakesTheThirtyOneValuesFrom400nmOfAFortyValueReply()
+        {
+            var reply = Enumerable.Range(0, 40).Select(i => 20.0 + i).ToArray();
+            Write(_standIns.Folder, "usbconnect.txt", "plaque," + string.Join(",", Enumerable.Repeat("92.5", 33)), Line(reply));
+            var manager = NewManager();
+            var reports = new Reports(manager);
+            manager.GetSpotDeviceAutoConnection(InstrumentType.Ci5x);
+            Assert.True(manager.IsCalibrationRequired());
+            manager.PollForCalibration(ECalibrationType.White);
+            Assert.Equal("success White", reports.NextCalibration());
+
+            manager.ConnectForSpotMeasurement();
+            manager.PollForSpotMeasurement();
+            var measurement = reports.NextMeasurement();
+            manager.DisconnectSpotMeasurement();
+
+            var curve = measurement.SpectralCurves.Single();
+            Assert.Equal(reply.Skip(4).Take(31).Select(v => (float)v), Values(curve));
+            Assert.Equal(700, curve.Values.Last().WaveLength);
+            Assert.Equal("SNCi520001", measurement.SerialNumber);
+        }
+
+        [Fact]
+        public void Mr552FindsItsSerialPortAndReportsItsCalibration()
+        {
+            Write(_standIns.Folder, "552.txt", "port,COM2", PlaqueLine, Line(Curve(9)));
+            var settings = new Settings();
+            var manager = new InstrumentDriverManager(_timer, settings);
+            var reports = new Reports(manager);
+            manager.GetSpotDeviceAutoConnection(InstrumentType.MR552);
+            Assert.Equal("COM2", settings.ConnectionMethod552);
+
+            manager.PerformSpotCalibration(ECalibrationType.White);
+
+            Assert.Equal("success White", reports.NextCalibration());
+        }
+
+        [Fact]
         public void ServiceInstrumentCalibratesAndMeasuresThroughTheWebService()
         {
             Write(_standIns.Folder, "RM400.txt", PlaqueLine, Line(Curve(8)));
