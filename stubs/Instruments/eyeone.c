@@ -1,7 +1,7 @@
 /*
  * Stand-in for EyeOne.dll (cdecl, ANSI), which InstrumentDrivers' EyeOneWrapper calls. No device
  * is driven: the instrument is connected when $INSTRUMENT_STANDIN_DIR/EyeOne.txt exists. Each
- * line holds one reading of 36 comma-separated reflectances (380-730 nm); the readings are taken
+ * line holds one reading of 36 comma-separated reflectances (0-1, 380-730 nm); the readings are taken
  * in turn. The key counts as pressed whenever it is asked about. Results are the
  * EyeOneErrorType values of the driver: 0 no error, 2 not connected, 3 not calibrated, 8 no data.
  */

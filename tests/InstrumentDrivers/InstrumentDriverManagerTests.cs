@@ -237,6 +237,26 @@ namespace Tests.InstrumentDrivers
         }
 
         [Fact]
+        public void EyeOneCalibratesAndMeasuresFrom400nmOfItsSpectrum()
+        {
+            var spectrum = Enumerable.Range(0, 36).Select(i => 0.25 + i / 100.0).ToArray();
+            Write(_standIns.Folder, "EyeOne.txt", Line(spectrum));
+            var manager = NewManager();
+            var reports = new Reports(manager);
+            manager.GetSpotDeviceAutoConnection(InstrumentType.EyeOne);
+            manager.PerformSpotCalibration(ECalibrationType.White);
+            Assert.Equal("success White", reports.NextCalibration());
+
+            manager.ConnectForSpotMeasurement();
+            manager.PerformSpotMeasurement();
+            var measurement = reports.NextMeasurement();
+            manager.DisconnectSpotMeasurement();
+
+            Assert.Equal(spectrum.Skip(2).Take(31).Select(v => (float)v * 100), Values(measurement.SpectralCurves.Single()));
+            Assert.Equal("EO0001", measurement.SerialNumber);
+        }
+
+        [Fact]
         public void ServiceInstrumentCalibratesAndMeasuresThroughTheWebService()
         {
             Write(_standIns.Folder, "RM400.txt", PlaqueLine, Line(Curve(8)));
