@@ -10,6 +10,10 @@ ${CC:-cc} -shared -fPIC -O2 -o stubs/Xdbmgr/bin/libXdbmgr.so stubs/Xdbmgr/Xdbmgr
 dotnet build Back.sln -c Release -nologo -v q
 # The label engine stand-in, next to the test assembly where DllImport("labels") finds it.
 gcc -shared -fPIC -O2 -o tests/bin/Release/liblabels.so stubs/Labels/labels.c -ldl
+# Instrument stand-ins used by the 008 tests: native libraries beside the tests, and the
+# instrument service (the tests start it).
+bash stubs/Instruments/build.sh "$PWD/tests/bin/Release"
+dotnet build stubs/InstrumentService/InstrumentService.csproj -c Release -nologo -v q
 
 if [ "${1:-}" = test ]; then
   runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
