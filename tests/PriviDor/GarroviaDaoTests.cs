@@ -268,6 +268,7 @@ namespace Tests.PriviDor
             public string PaintDatabasePartNumber { get; set; }
             public IReflectanceSet ReflectanceSet { get; set; }
             public EDatabaseType ColorCollectionDatabaseType { get; set; }
+            public string Product { get; set; }
         }
 
         private class Reporter : IProgressReporter
