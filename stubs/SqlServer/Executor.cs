@@ -91,13 +91,15 @@ namespace SqlServerStandIn
     {
         static long _transactions;
         readonly Catalog _catalog;
+        readonly Instance _instance;
+        readonly Session _session;
         SqliteConnection _conn;
         public string Database { get; private set; }
         public long TransactionId { get; private set; }
         Output _out;
         string _server;
 
-        public Executor(Catalog catalog) { _catalog = catalog; }
+        public Executor(Instance instance, Session session) { _instance = instance; _catalog = instance.Catalog; _session = session; }
 
         bool InMaster => string.Equals(Database, "master", StringComparison.OrdinalIgnoreCase);
 
@@ -132,6 +134,13 @@ namespace SqlServerStandIn
             c.CreateFunction("db_name", () => Database);
             c.CreateFunction("db_id", (string n) => _catalog.Find(n ?? Database) == null ? (object)DBNull.Value : DbId(n ?? Database));
             c.CreateFunction("db_id", () => DbId(Database));
+            c.CreateFunction("spid", () => (long)_session.Spid);
+            c.CreateFunction("serverproperty", (string n) => (n ?? "").ToLowerInvariant() switch
+            {
+                "instancedefaultdatapath" or "instancedefaultlogpath" => _catalog.DataDirectory + Path.DirectorySeparatorChar,
+                "productversion" => "11.0.2100.60", "machinename" => Environment.MachineName, "instancename" => _instance.Name,
+                "servername" => _instance.ServerName, "edition" => "Stand-in", _ => (object)DBNull.Value
+            });
         }
 
         object DbId(string name)
@@ -222,7 +231,9 @@ namespace SqlServerStandIn
                     _out.Count(0, 0);
                     return;
                 }
-                case "SET": case "DECLARE": case "PRINT": case "CHECKPOINT": case "DBCC": case "GRANT": case "DENY": case "REVOKE":
+                case "DBCC": Dbcc(t, w1); return;
+                case "KILL": Kill(Sig(t, 1).Text); return;
+                case "SET": case "DECLARE": case "PRINT": case "CHECKPOINT": case "GRANT": case "DENY": case "REVOKE":
                     _out.Count(0, 0);
                     return;
                 case "BEGIN" when w1 == "TRAN" || w1 == "TRANSACTION" || w1 == "":
@@ -244,7 +255,7 @@ namespace SqlServerStandIn
                 case "TRUNCATE":
                     Sql(Translator.Lex("DELETE FROM " + Translator.Emit(t.Skip(t.FindIndex(x => x.Is("TABLE")) + 1))), p, 0xC4);
                     return;
-                case "BACKUP": Backup(t); return;
+                case "BACKUP": Backup(t, p); return;
                 case "RESTORE": Restore(t, p); return;
             }
             if (w1 == "DATABASE")
@@ -285,7 +296,11 @@ namespace SqlServerStandIn
         void Sql(List<Tok> t, Dictionary<string, object> p, int cmd)
         {
             var names = new HashSet<string>();
-            string text = Translator.Translate(t, InMaster, names);
+            string processes = null;
+            if (t.Any(x => x.Is("sysprocesses") || x.Is("dm_exec_sessions")))
+                processes = "(SELECT column1 AS spid, column1 AS session_id, column2 AS dbid, column2 AS database_id FROM (VALUES " +
+                    string.Join(", ", _instance.Sessions().Select(s => "(" + s.Spid + ", " + (DbId(s.Executor.Database ?? "master") is long id ? id : 0) + ")")) + "))";
+            string text = Translator.Translate(t, InMaster, names, processes);
             using var c = _conn.CreateCommand();
             c.CommandText = text;
             c.CommandTimeout = 600;
@@ -453,7 +468,7 @@ namespace SqlServerStandIn
             string name = Sig(t, 2).Name;
             var data = FileNames(t, out var logs);
             bool attach = t.Any(x => x.Is("ATTACH") || x.Is("ATTACH_REBUILD_LOG"));
-            string file = data.FirstOrDefault() ?? Path.Combine(_catalog.Directory, name + ".mdf");
+            string file = data.FirstOrDefault() ?? Path.Combine(_catalog.DataDirectory, name + ".mdf");
             string log = logs.FirstOrDefault();
             if (attach) Attach(name, file, log);
             else
@@ -575,19 +590,54 @@ namespace SqlServerStandIn
             _out.Count(0, 0);
         }
 
-        string DiskOf(List<Tok> t)
+        static string Value(Tok v, Dictionary<string, object> p) =>
+            v.Kind == K.Param && p.TryGetValue(v.Text.Substring(1), out var pv) ? Convert.ToString(pv, CultureInfo.InvariantCulture) : v.Kind == K.Str ? v.Name : null;
+
+        static string DiskOf(List<Tok> t, Dictionary<string, object> p)
         {
             int d = t.FindIndex(x => x.Is("DISK"));
             int v = d < 0 ? -1 : Translator.NextSig(t, Translator.NextSig(t, d + 1) + 1);
-            if (v < 0 || v >= t.Count || t[v].Kind != K.Str) throw new SqlError(102, "Incorrect syntax: DISK = 'file' expected.");
-            return Path.GetFullPath(t[v].Name);
+            string disk = v < 0 || v >= t.Count ? null : Value(t[v], p);
+            if (disk == null) throw new SqlError(102, "Incorrect syntax: DISK = 'file' expected.");
+            return Path.GetFullPath(disk);
         }
 
-        void Backup(List<Tok> t)
+        void Dbcc(List<Tok> t, string command)
+        {
+            if (command == "SHRINKDATABASE" || command == "SHRINKFILE")
+            {
+                var arg = t.SkipWhile(x => !x.IsPunct("(")).Skip(1).FirstOrDefault(x => x.Kind != K.Space);
+                var entry = arg == null || arg.Kind == K.Num ? _catalog.Find(Database) : _catalog.Find(arg.Name);
+                if (entry == null) throw new SqlError(2520, "Could not find database '" + arg?.Name + "'.");
+                using var c = Catalog.Open(entry.File);
+                using var cmd = c.CreateCommand();
+                cmd.CommandText = "VACUUM";
+                cmd.ExecuteNonQuery();
+            }
+            else if (command == "CHECKDB" || command == "CHECKTABLE")
+            {
+                using var cmd = _conn.CreateCommand();
+                cmd.CommandText = "PRAGMA main.quick_check";
+                var result = Convert.ToString(cmd.ExecuteScalar());
+                if (result != "ok") throw new SqlError(8939, "Table error: " + result);
+            }
+            _out.Count(0, 0);
+        }
+
+        void Kill(string spidText)
+        {
+            int spid = int.Parse(spidText, CultureInfo.InvariantCulture);
+            if (spid == _session.Spid) throw new SqlError(6104, "Cannot use KILL to kill your own process.");
+            var target = _instance.Sessions().FirstOrDefault(s => s.Spid == spid) ?? throw new SqlError(6106, "Process ID " + spid + " is not an active process ID.");
+            target.Dispose();
+            _out.Count(0, 0);
+        }
+
+        void Backup(List<Tok> t, Dictionary<string, object> p)
         {
             string name = Sig(t, 2).Name;
             var entry = _catalog.Find(name) ?? throw new SqlError(911, "Database '" + name + "' does not exist. Make sure that the name is entered correctly.");
-            string disk = DiskOf(t);
+            string disk = DiskOf(t, p);
             if (File.Exists(disk)) File.Delete(disk);
             using var c = Catalog.Open(entry.File);
             using var cmd = c.CreateCommand();
@@ -600,7 +650,7 @@ namespace SqlServerStandIn
         void Restore(List<Tok> t, Dictionary<string, object> p)
         {
             string kind = Sig(t, 1).Text.ToUpperInvariant();
-            string disk = DiskOf(t);
+            string disk = DiskOf(t, p);
             bool valid = File.Exists(disk) && IsSqliteFile(disk);
             if (kind == "VERIFYONLY")
             {
@@ -613,16 +663,16 @@ namespace SqlServerStandIn
             if (!valid) throw new SqlError(3241, "The media family on device '" + disk + "' is incorrectly formed. SQL Server cannot process this media family.");
             var moves = new List<string>();
             for (int i = 0; i < t.Count; i++)
-                if (t[i].Is("TO") && i > 0 && t.Take(i).LastOrDefault(x => x.Kind != K.Space)?.Kind == K.Str)
+                if (t[i].Is("TO") && i > 0 && t.Take(i).LastOrDefault(x => x.Kind != K.Space)?.Kind is K.Str or K.Param)
                 {
                     int v = Translator.NextSig(t, i + 1);
-                    if (v < t.Count && t[v].Kind == K.Str) moves.Add(Path.GetFullPath(t[v].Name));
+                    if (v < t.Count && Value(t[v], p) is string target) moves.Add(Path.GetFullPath(target));
                 }
             var existing = _catalog.Find(name);
             bool replace = t.Any(x => x.Is("REPLACE"));
             if (existing != null && !replace)
                 throw new SqlError(3154, "The backup set holds a backup of a database other than the existing '" + name + "' database.");
-            string file = moves.FirstOrDefault(m => !m.EndsWith(".ldf", StringComparison.OrdinalIgnoreCase)) ?? existing?.File ?? Path.Combine(_catalog.Directory, name + ".mdf");
+            string file = moves.FirstOrDefault(m => !m.EndsWith(".ldf", StringComparison.OrdinalIgnoreCase)) ?? existing?.File ?? Path.Combine(_catalog.DataDirectory, name + ".mdf");
             string log = moves.FirstOrDefault(m => m.EndsWith(".ldf", StringComparison.OrdinalIgnoreCase)) ?? existing?.Log;
             if (existing != null)
             {

@@ -45,6 +45,7 @@ namespace SqlServerStandIn
         public readonly Catalog Catalog;
         readonly List<TcpListener> _listeners = new List<TcpListener>();
         readonly List<Session> _sessions = new List<Session>();
+        int _lastSpid = 50;
         public int Port { get; private set; }
         public string ServerName => Environment.MachineName + "\\" + Name;
 
@@ -74,11 +75,13 @@ namespace SqlServerStandIn
                 try { client = listener.AcceptTcpClient(); }
                 catch (Exception) { return; }
                 client.NoDelay = true;
-                var session = new Session(this, client);
+                var session = new Session(this, client, Interlocked.Increment(ref _lastSpid));
                 lock (_sessions) _sessions.Add(session);
                 new Thread(() => { session.Run(); lock (_sessions) _sessions.Remove(session); }) { IsBackground = true }.Start();
             }
         }
+
+        public List<Session> Sessions() { lock (_sessions) return _sessions.ToList(); }
 
         public void Stop()
         {
@@ -146,13 +149,15 @@ namespace SqlServerStandIn
     sealed class Catalog
     {
         public readonly string Directory;
+        public readonly string DataDirectory;
         public readonly string MasterFile;
         readonly object _lock = new object();
 
         public Catalog(string directory)
         {
             Directory = directory;
-            System.IO.Directory.CreateDirectory(directory);
+            DataDirectory = Path.Combine(directory, "DATA");
+            System.IO.Directory.CreateDirectory(DataDirectory);
             MasterFile = Path.Combine(directory, "master.mdf");
             using var c = Open(MasterFile);
             Exec(c, "CREATE TABLE IF NOT EXISTS sysdatabases (dbid INTEGER PRIMARY KEY AUTOINCREMENT, name NVARCHAR(128) COLLATE NOCASE UNIQUE, filename NVARCHAR(260), logfile NVARCHAR(260), crdate DATETIME)");

@@ -18,13 +18,15 @@ namespace SqlServerStandIn
         int _packetSize = 4096;
         string _loginDatabase = "master";
         public readonly Executor Executor;
+        public readonly int Spid;
 
-        public Session(Instance instance, TcpClient client)
+        public Session(Instance instance, TcpClient client, int spid)
         {
+            Spid = spid;
             _instance = instance;
             _client = client;
             _stream = client.GetStream();
-            Executor = new Executor(instance.Catalog);
+            Executor = new Executor(instance, this);
         }
 
         public void Run()
@@ -39,7 +41,7 @@ namespace SqlServerStandIn
                     switch (type)
                     {
                         case PacketType.PreLogin: PreLogin(w); break;
-                        case PacketType.Login7: if (!Login(payload, w)) { w.Send(_stream, _packetSize); return; } break;
+                        case PacketType.Login7: if (!Login(payload, w)) { w.Send(_stream, _packetSize, Spid); return; } break;
                         case PacketType.SqlBatch: Batch(payload, w); break;
                         case PacketType.Rpc: Rpc(payload, w); break;
                         case PacketType.TransactionManager: TransactionManager(payload, w); break;
@@ -49,7 +51,7 @@ namespace SqlServerStandIn
                             w.Done(0xFD, 0x02, 0, 0);
                             break;
                     }
-                    w.Send(_stream, _packetSize);
+                    w.Send(_stream, _packetSize, Spid);
                 }
             }
             catch (IOException) { }

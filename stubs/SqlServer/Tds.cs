@@ -213,7 +213,7 @@ namespace SqlServerStandIn
 
         static decimal Pow10(int n) { decimal r = 1; for (int i = 0; i < n; i++) r *= 10; return r; }
 
-        public void Send(Stream stream, int packetSize)
+        public void Send(Stream stream, int packetSize, int spid)
         {
             var data = _ms.ToArray();
             int max = packetSize - 8, offset = 0;
@@ -225,6 +225,7 @@ namespace SqlServerStandIn
                 var packet = new byte[n + 8];
                 packet[0] = PacketType.Reply; packet[1] = (byte)(last ? 1 : 0);
                 packet[2] = (byte)((n + 8) >> 8); packet[3] = (byte)(n + 8);
+                packet[4] = (byte)(spid >> 8); packet[5] = (byte)spid;
                 packet[6] = packetId++;
                 Array.Copy(data, offset, packet, 8, n);
                 stream.Write(packet, 0, packet.Length);

@@ -270,11 +270,15 @@ namespace SqlServerStandIn
         static readonly Dictionary<string, string> InformationSchema = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             ["TABLES"] = "(SELECT name AS TABLE_NAME, 'dbo' AS TABLE_SCHEMA, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table', 'view'))",
-            ["COLUMNS"] = "(SELECT m.name AS TABLE_NAME, 'dbo' AS TABLE_SCHEMA, p.name AS COLUMN_NAME, p.type AS DATA_TYPE, p.cid + 1 AS ORDINAL_POSITION FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table')",
+            ["COLUMNS"] = "(SELECT m.name AS TABLE_NAME, 'dbo' AS TABLE_SCHEMA, p.name AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION, " +
+                "lower(CASE WHEN instr(p.type, '(') > 0 THEN substr(p.type, 1, instr(p.type, '(') - 1) ELSE p.type END) AS DATA_TYPE, " +
+                "CASE WHEN instr(p.type, '(') = 0 THEN NULL WHEN CAST(substr(p.type, instr(p.type, '(') + 1) AS INTEGER) = 2147483647 THEN -1 " +
+                "ELSE CAST(substr(p.type, instr(p.type, '(') + 1) AS INTEGER) END AS CHARACTER_MAXIMUM_LENGTH, " +
+                "CASE WHEN p.\"notnull\" THEN 'NO' ELSE 'YES' END AS IS_NULLABLE FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table')",
         };
 
         /// <summary>Translates one statement's tokens to SQLite text; parameter names come out in lower case.</summary>
-        public static string Translate(List<Tok> t, bool inMaster, ISet<string> parameters)
+        public static string Translate(List<Tok> t, bool inMaster, ISet<string> parameters, string processes = null)
         {
             var o = new StringBuilder();
             var limits = new List<(int depth, string count)>();
@@ -288,8 +292,9 @@ namespace SqlServerStandIn
                 if (dotNext && tok.Is("dbo")) { i = n1; continue; }
                 if (dotNext && tok.Is("master") && tok.Kind == K.Word || dotNext && tok.Kind == K.Ident && tok.Is("master"))
                 {
-                    if (n2 < t.Count && t[n2].IsPunct(".")) n1 = n2;
-                    if (!inMaster) o.Append("master.");
+                    if (n2 < t.Count && t[n2].IsPunct(".")) { n1 = n2; n2 = NextSig(t, n1 + 1); }
+                    bool process = n2 < t.Count && (t[n2].Is("sysprocesses") || t[n2].Is("dm_exec_sessions"));
+                    if (!inMaster && !process) o.Append("master.");
                     i = n1;
                     continue;
                 }
@@ -297,12 +302,14 @@ namespace SqlServerStandIn
                 {
                     string name = t[n2].Name;
                     if (SysViews.TryGetValue(name, out var sub)) o.Append(sub);
+                    else if (t[n2].Is("sysprocesses") || t[n2].Is("dm_exec_sessions")) o.Append(processes);
                     else o.Append(inMaster ? "" : "master.").Append(name);
                     i = n2;
                     continue;
                 }
                 if (dotNext && tok.Is("INFORMATION_SCHEMA") && n2 < t.Count && InformationSchema.TryGetValue(t[n2].Name, out var view))
                 { o.Append(view); i = n2; continue; }
+                if (tok.Kind == K.Word && (tok.Is("sysprocesses") || tok.Is("dm_exec_sessions"))) { o.Append(processes); continue; }
                 if (tok.Kind == K.Word && SysViews.ContainsKey(tok.Text) && tok.Is("sysobjects")) { o.Append(SysViews["sysobjects"]); continue; }
                 if (tok.Kind == K.Word && tok.Is("sysdatabases") && !inMaster && !(i > 0 && t[i - 1].IsPunct("."))) { o.Append("master.sysdatabases"); continue; }
                 if (tok.Is("TOP") && tok.Kind == K.Word && n1 < t.Count)
@@ -360,7 +367,7 @@ namespace SqlServerStandIn
                     {
                         string v = tok.Text.ToUpperInvariant() switch
                         {
-                            "@@IDENTITY" => "last_insert_rowid()", "@@ROWCOUNT" => "changes()", "@@ERROR" => "0", "@@TRANCOUNT" => "0",
+                            "@@IDENTITY" => "last_insert_rowid()", "@@ROWCOUNT" => "changes()", "@@ERROR" => "0", "@@SPID" => "spid()", "@@TRANCOUNT" => "0",
                             "@@VERSION" => "'Microsoft SQL Server stand-in 11.0.2100.60'", "@@SERVERNAME" => "'" + Environment.MachineName + "'",
                             _ => "NULL"
                         };
