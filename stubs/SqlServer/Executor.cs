@@ -113,6 +113,12 @@ namespace SqlServerStandIn
             TransactionId = 0;
             _conn = Catalog.Open(entry.File);
             Database = entry.Name;
+            using (var pragma = _conn.CreateCommand())
+            {
+                // A stand-in keeps no durability promise: no disk flush after each statement.
+                pragma.CommandText = "PRAGMA synchronous = OFF";
+                pragma.ExecuteNonQuery();
+            }
             if (!InMaster)
             {
                 using var cmd = _conn.CreateCommand();
@@ -129,7 +135,6 @@ namespace SqlServerStandIn
             c.CreateFunction("newid", () => Guid.NewGuid().ToString("D").ToUpperInvariant());
             c.CreateFunction("getdate", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
             c.CreateFunction("getutcdate", () => DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
-            c.CreateFunction("isnull", (object a, object b) => a == null || a is DBNull ? b : a);
             c.CreateFunction("len", (object a) => a == null || a is DBNull ? (object)DBNull.Value : (long)Convert.ToString(a, CultureInfo.InvariantCulture).TrimEnd().Length);
             c.CreateFunction("db_name", () => Database);
             c.CreateFunction("db_id", (string n) => _catalog.Find(n ?? Database) == null ? (object)DBNull.Value : DbId(n ?? Database));
@@ -322,7 +327,8 @@ namespace SqlServerStandIn
             }
             if (rows.Count == 0) for (int i = 0; i < types.Length; i++) { try { types[i] = r.GetDataTypeName(i); } catch (Exception) { types[i] = "BLOB"; } }
             var columns = new List<Column>();
-            for (int i = 0; i < types.Length; i++) columns.Add(Describe(r.GetName(i), types[i], rows, i));
+            // An expression without an alias has no column name, as in SQL Server.
+            for (int i = 0; i < types.Length; i++) columns.Add(Describe(r.GetName(i).Contains('(') ? "" : r.GetName(i), types[i], rows, i));
             for (int i = 0; i < columns.Count; i++)
                 if (columns[i].Type == WireType.Guid || columns[i].Type == WireType.DateTimeN)
                     foreach (var row in rows)
@@ -419,6 +425,13 @@ namespace SqlServerStandIn
             string table = sig[i].Text;
             if (i + 2 < sig.Count && sig[i + 1].IsPunct(".")) { table = sig[i + 2].Text; i += 2; }
             i++;
+            using (var exists = _conn.CreateCommand())
+            {
+                exists.CommandText = "SELECT COUNT(*) FROM sqlite_master WHERE type = 'table' AND name = $t COLLATE NOCASE";
+                exists.Parameters.AddWithValue("$t", sig[i - 1].Name);
+                if (Convert.ToInt64(exists.ExecuteScalar()) == 0)
+                    throw new SqlError(4902, "Cannot find the object \"" + sig[i - 1].Name + "\" because it does not exist or you do not have permissions.");
+            }
             if (i < sig.Count && sig[i].Is("WITH")) i += 2;
             if (i >= sig.Count) { _out.Count(0, 0); return; }
             var action = sig[i];

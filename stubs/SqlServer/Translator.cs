@@ -24,7 +24,20 @@ namespace SqlServerStandIn
 
     static class Translator
     {
-        static readonly string[] LineStarts = { "CREATE", "ALTER", "DROP", "USE", "DBCC", "EXEC", "EXECUTE", "BACKUP", "RESTORE", "INSERT", "UPDATE", "DELETE", "IF", "PRINT", "TRUNCATE", "DECLARE", "GRANT" };
+        static readonly string[] LineStarts = { "CREATE", "ALTER", "DROP", "USE", "DBCC", "EXEC", "EXECUTE", "BACKUP", "RESTORE", "INSERT", "UPDATE", "DELETE",
+            "IF", "PRINT", "TRUNCATE", "DECLARE", "GRANT", "SELECT", "SET", "BEGIN", "COMMIT", "ROLLBACK", "KILL" };
+
+        /// <summary>A statement word at the start of a line that still belongs to the statement before it.</summary>
+        static bool Continues(List<Tok> statement, Tok previous, Tok word)
+        {
+            if (previous.Is("ON") || previous.IsPunct(",") || previous.IsPunct("(")) return true;
+            if (word.Is("SELECT"))
+                return previous.Is("UNION") || previous.Is("ALL") || previous.Is("EXCEPT") || previous.Is("INTERSECT") || previous.Is("AS") ||
+                       statement[0].Is("INSERT") && !statement.Any(x => x.Is("VALUES") || x.Is("SELECT"));
+            if (word.Is("SET")) return statement[0].Is("UPDATE") || statement[0].Is("ALTER");
+            return false;
+        }
+
 
         public static List<Tok> Lex(string s)
         {
@@ -133,7 +146,7 @@ namespace SqlServerStandIn
                     {
                         var first = Trim(current);
                         bool open = first.Count == 0 || (first[0].Is("IF") && bodyWords == 0);
-                        if (LineStart(t, i) && !open) Flush();
+                        if (LineStart(t, i) && !open && !Continues(first, first[first.Count - 1], tok)) Flush();
                         else if (first.Count > 0) bodyWords++;
                     }
                 }
@@ -261,7 +274,7 @@ namespace SqlServerStandIn
         static readonly Dictionary<string, string> SysViews = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             ["objects"] = "(SELECT name, rowid AS object_id, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' WHEN 'index' THEN 'IX' ELSE 'TR' END AS type FROM sqlite_master)",
-            ["tables"] = "(SELECT name, rowid AS object_id, 'U' AS type FROM sqlite_master WHERE type = 'table')",
+            ["tables"] = "(SELECT name, rowid AS object_id, 'U' AS type FROM sqlite_master WHERE type = 'table' AND substr(name, 1, 7) <> 'sqlite_')",
             ["views"] = "(SELECT name, rowid AS object_id, 'V' AS type FROM sqlite_master WHERE type = 'view')",
             ["indexes"] = "(SELECT name, rowid AS object_id FROM sqlite_master WHERE type = 'index')",
             ["sysobjects"] = "(SELECT name, rowid AS id, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE 'TR' END AS xtype FROM sqlite_master)",
@@ -269,12 +282,12 @@ namespace SqlServerStandIn
 
         static readonly Dictionary<string, string> InformationSchema = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            ["TABLES"] = "(SELECT name AS TABLE_NAME, 'dbo' AS TABLE_SCHEMA, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table', 'view'))",
+            ["TABLES"] = "(SELECT name AS TABLE_NAME, 'dbo' AS TABLE_SCHEMA, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table', 'view') AND substr(name, 1, 7) <> 'sqlite_')",
             ["COLUMNS"] = "(SELECT m.name AS TABLE_NAME, 'dbo' AS TABLE_SCHEMA, p.name AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION, " +
                 "lower(CASE WHEN instr(p.type, '(') > 0 THEN substr(p.type, 1, instr(p.type, '(') - 1) ELSE p.type END) AS DATA_TYPE, " +
                 "CASE WHEN instr(p.type, '(') = 0 THEN NULL WHEN CAST(substr(p.type, instr(p.type, '(') + 1) AS INTEGER) = 2147483647 THEN -1 " +
                 "ELSE CAST(substr(p.type, instr(p.type, '(') + 1) AS INTEGER) END AS CHARACTER_MAXIMUM_LENGTH, " +
-                "CASE WHEN p.\"notnull\" THEN 'NO' ELSE 'YES' END AS IS_NULLABLE FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table')",
+                "CASE WHEN p.\"notnull\" THEN 'NO' ELSE 'YES' END AS IS_NULLABLE FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND substr(m.name, 1, 7) <> 'sqlite_')",
         };
 
         /// <summary>Translates one statement's tokens to SQLite text; parameter names come out in lower case.</summary>
@@ -341,6 +354,7 @@ namespace SqlServerStandIn
                 if (tok.Kind == K.Word && tok.Is("max") && i > 0 && t[i - 1].IsPunct("(") && n1 < t.Count && t[n1].IsPunct(")")) { o.Append("2147483647"); continue; }
                 if (tok.Kind == K.Word && (tok.Is("SCOPE_IDENTITY") || tok.Is("IDENT_CURRENT")) && n1 < t.Count && t[n1].IsPunct("("))
                 { o.Append("last_insert_rowid()"); i = Matching(t, n1); continue; }
+                if (tok.Kind == K.Word && tok.Is("ISNULL") && n1 < t.Count && t[n1].IsPunct("(")) { o.Append("ifnull"); continue; }
                 if (tok.Kind == K.Word && tok.Is("OBJECT_ID") && n1 < t.Count && t[n1].IsPunct("("))
                 {
                     int end = Matching(t, n1);
