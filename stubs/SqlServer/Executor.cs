@@ -56,9 +56,12 @@ namespace SqlServerStandIn
 
         public void Rows(List<Column> columns, List<object[]> rows)
         {
+            // Written aside first, so a value that does not convert leaves no half result behind.
+            var result = new TokenWriter();
+            result.ColMetaData(columns);
+            foreach (var r in rows) result.Row(columns, r);
             FlushPending();
-            W.ColMetaData(columns);
-            foreach (var r in rows) W.Row(columns, r);
+            W.Append(result);
             _pending = (0x10, 0xC1, rows.Count);
         }
 
@@ -189,8 +192,7 @@ namespace SqlServerStandIn
             }
             catch (SqlError e) { _out.Error(e.Number, e.Message, server); }
             catch (SqliteException e) { var (n, m) = Map(e); _out.Error(n, m, server); }
-            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is IOException || e is UnauthorizedAccessException || e is NotSupportedException || e is ArgumentException || e is OverflowException)
-            { _out.Error(50000, e.Message, server); }
+            catch (Exception e) { _out.Error(50000, e.GetType().Name + ": " + e.Message, server); }
             _out.Finish();
         }
 
@@ -201,7 +203,7 @@ namespace SqlServerStandIn
             try { Procedure(proc, args); }
             catch (SqlError e) { _out.Error(e.Number, e.Message, server); }
             catch (SqliteException e) { var (n, m) = Map(e); _out.Error(n, m, server); }
-            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException) { _out.Error(50000, e.Message, server); }
+            catch (Exception e) { _out.Error(50000, e.GetType().Name + ": " + e.Message, server); }
             _out.Finish();
         }
 

@@ -57,6 +57,7 @@ namespace SqlServerStandIn
             catch (IOException) { }
             catch (SocketException) { }
             catch (ObjectDisposedException) { }
+            catch (Exception e) { Console.Error.WriteLine("Session " + Spid + " ended: " + e); }
             finally { Dispose(); }
         }
 

@@ -84,6 +84,7 @@ namespace SqlServerStandIn
         public void BVarChar(string s) { U8(s.Length); Bytes(Encoding.Unicode.GetBytes(s)); }
         public void UsVarChar(string s) { U16(s.Length); Bytes(Encoding.Unicode.GetBytes(s)); }
         public long Length => _ms.Length;
+        public void Append(TokenWriter other) => other._ms.WriteTo(_ms);
 
         public void EnvChange(byte kind, string newValue, string oldValue)
         {
