@@ -118,8 +118,9 @@ namespace SqlServerStandIn
             Database = entry.Name;
             using (var pragma = _conn.CreateCommand())
             {
-                // A stand-in keeps no durability promise: no disk flush after each statement.
-                pragma.CommandText = "PRAGMA synchronous = OFF";
+                // A stand-in keeps no durability promise: no disk flush after each statement. Foreign
+                // keys (and their ON DELETE CASCADE) hold, as in SQL Server.
+                pragma.CommandText = "PRAGMA synchronous = OFF; PRAGMA foreign_keys = ON";
                 pragma.ExecuteNonQuery();
             }
             if (!InMaster)
