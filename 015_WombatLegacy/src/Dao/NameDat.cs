@@ -95,7 +95,11 @@ namespace WombatLegacy.Dao {
         /// three lines throws an index exception.
         /// </summary>
         private void LoadFromDatFile() {
-            var filePath = Path.Combine(_directoryToLoadFrom, "name.dat");
+            // NameDatBuilder and the 703 loader name the file NAME.DAT; the two spellings are one
+            // file on Windows only.
+            var filePath = Path.Combine(_directoryToLoadFrom, "NAME.DAT");
+            if (!File.Exists(filePath))
+                filePath = Path.Combine(_directoryToLoadFrom, "name.dat");
 
             if (!File.Exists(filePath))
                 throw new FileNotFoundException(Properties.Strings.NameDat_NameDat__does_not_exist);
