@@ -101,11 +101,23 @@ namespace WombatLegacy.BaseBarcode
                     // base's barcodes are limited to that colorant file's category path.
                     var barcodes = barcodeData.Where((barcode) => barcode.BaseID == baseColorant.Name && barcode.Menu1 == selections[0] && barcode.Menu2 == selections[1] && barcode.Menu3 == selections[2] && barcode.Menu4 == selections[3]).ToList();
 
+                    // The reader takes position i as can index i, so each UPC goes at its can's
+                    // number and a can without a row gets n/a: UPCs 111 (quart, 0) and 333 (5 gallon,
+                    // 2) give "BASE=A,111,n/a,333".
+                    var cans = paintDB.GetAllCanSizes();
+                    var upcsByCanIndex = new SortedDictionary<int, string>();
                     foreach (var barcode in barcodes)
                     {
-                        // Throws KeyNotFoundException if a row lacks this set name in its UPC map.
-                        // For example, base "A" with UPCs 111 and 222 gives "BASE=A,111,222".
-                        categoryStr += "," + barcode.UPC[setName];
+                        var can = cans.FirstOrDefault(canSize => canSize.Name == barcode.CanSizeName);
+                        if (can != null)
+                        {
+                            // Throws KeyNotFoundException if a row lacks this set name in its UPC map.
+                            upcsByCanIndex[can.Number] = barcode.UPC[setName];
+                        }
+                    }
+                    for (var canIndex = 0; upcsByCanIndex.Count > 0 && canIndex <= upcsByCanIndex.Keys.Last(); canIndex++)
+                    {
+                        categoryStr += "," + (upcsByCanIndex.ContainsKey(canIndex) ? upcsByCanIndex[canIndex] : "n/a");
                     }
 
                     // Line order follows the order the database returns bases in.
