@@ -116,7 +116,15 @@ namespace SoldaTix
         public string HexColor { get; set; }
         public string Product { get; set; }
         public Color Color { get; set; }
-        public Visibility ColorSwatchVisible { get; set; }
+        // Held as object: a field of the WPF type would stop the class loading where WPF's
+        // PresentationCore is absent (Mono); only callers of the property need it.
+        private object _colorSwatchVisible;
+
+        public Visibility ColorSwatchVisible
+        {
+            get { return _colorSwatchVisible == null ? default(Visibility) : (Visibility)_colorSwatchVisible; }
+            set { _colorSwatchVisible = value; }
+        }
 
         public override string ToString()
         {

@@ -163,7 +163,6 @@ namespace WombatLegacy.Crf
                     if (canSizeIndex < 0)
                     {
                         logger.LogError("Can size index was less than 0.  Ignoring this formula", lineNum, record);
-                        _totalRecordsDiscarded++;
                         continue;
                     }
 
@@ -184,7 +183,6 @@ namespace WombatLegacy.Crf
                     if (string.IsNullOrEmpty(popupMessage))
                     {
                         logger.LogError("Popup MessageId missing.  Ignoring this formula", lineNum, record);
-                        _totalRecordsDiscarded++;
                         continue;
                     }
 
