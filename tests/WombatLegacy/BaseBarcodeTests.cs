@@ -6,6 +6,8 @@ using SoldaTix;
 using SoldaTix.BaseBarcode;
 using SoldaTix.CanSizes;
 using SoldaTix.Paint;
+using SoldaTix.ProductNames;
+using SoldaTix.Utility;
 using WombatLegacy.BaseBarcode;
 using WombatLegacy.Dao;
 using Xunit;
@@ -61,8 +63,8 @@ namespace Tests.WombatLegacy
                 folder.Write("barcode1.dat", "[UPCSet]\r\nName=Pro\r\n[ABC.XC]\r\nPL=Int\r\nBASE=DEEP,211,212\r\n");
                 var database = new Database("Demo 703", folder.Path, "703-1234", "3");
                 var dao = new PaintDatabaseDao703(new BaseBarcodeReaderFactory(),
-                    new PaintDatabaseFactory(new CanSizeIniFactory(), new BaseTblFactory()), new SoldaTix.Utility.FileUtils(),
-                    new SoldaTix.ProductNames.ProductNameFactory(null), new StringCollection());
+                    new PaintDatabaseFactory(new CanSizeIniFactory(), new BaseTblFactory()), new FileUtils(),
+                    new ProductNameFactory(null), new StringCollection());
 
                 Assert.True(dao.HasBarCodes(database));
                 var reader = dao.GetBaseBarcodeReader(database, "Pro");

@@ -136,8 +136,16 @@ namespace SoldaTix.Utility
             return short.Parse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// An empty or missing value is 0: 015 reads CRF amount columns that may be left empty and
+        /// delimiter values an IFS file does not set.
+        /// </summary>
         public static float ToFloat(this string s)
         {
+            if (string.IsNullOrWhiteSpace(s))
+            {
+                return 0;
+            }
             return float.Parse(s.Trim(), NumberStyles.Float, CultureInfo.CurrentCulture);
         }
 
