@@ -4,15 +4,17 @@ namespace SoldaTix.ProductOptions
 {
     public enum ECategoryType
     {
-        TAG,
-        Category0,
-        Category1,
-        Category2,
-        Category3,
-        CanVariable,
-        BaseType,
-        ColorantType,
-        ProductLine,
+        // The first three menu levels by position: 015's 803 reader casts the level index to
+        // this type. The product line is 014's Category3.
+        CanVariable = 0,
+        Category0 = CanVariable,
+        BaseType = 1,
+        Category1 = BaseType,
+        ColorantType = 2,
+        Category2 = ColorantType,
+        ProductLine = 3,
+        Category3 = ProductLine,
+        TAG = 4,
     }
 
     /// <summary>
