@@ -45,9 +45,11 @@ namespace SoldaTix.Formulation
     /// </summary>
     public enum EFormulaColorantCombinationCategory
     {
+        // Best first: ColorCombinationsSorter lists plain results, then "avoid" ones, then "no"
+        // ones, and FullAutoBaseFormulationSelector keeps the lower category.
         Traditional = 0,
-        NoPigment = 1,
-        AvoidUsing = 2,
+        AvoidUsing = 1,
+        NoPigment = 2,
     }
 
     public interface IBaseSelection
