@@ -9,7 +9,6 @@ namespace FORMULATIONLib
     /// </summary>
     [ComImport]
     [Guid("DD3C3A4C-ED52-11D4-8787-00C04F394BAD")]
-    [TypeIdentifier]
     public interface IMR_Formulation
     {
         /// <summary>

@@ -14,7 +14,6 @@ namespace IDD {
     [ComImport()]
     [Guid("2F97B38E-2523-5775-A8B4-042055A5F101")]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events")]
     public interface IDispenser2Events {
         [DispId(1)]
         void OnLogEntry([In] [MarshalAs(UnmanagedType.BStr)] string Text);
@@ -86,67 +85,46 @@ namespace IDD {
         void OnFinishDispenseDone([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
     }
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnLogEntryEventHandler")]
     public delegate void IDispenser2Events_OnLogEntryEventHandler([In] [MarshalAs(UnmanagedType.BStr)] string Text);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnInitDoneEventHandler")]
     public delegate void IDispenser2Events_OnInitDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnResetDoneEventHandler")]
     public delegate void IDispenser2Events_OnResetDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnDispenseProgressEventHandler")]
     public delegate void IDispenser2Events_OnDispenseProgressEventHandler([In] double ProgressPercentage);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnDispenseDoneEventHandler")]
     public delegate void IDispenser2Events_OnDispenseDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnPurgeDoneEventHandler")]
     public delegate void IDispenser2Events_OnPurgeDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnPurgeAllDoneEventHandler")]
     public delegate void IDispenser2Events_OnPurgeAllDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnPurgeSmartDoneEventHandler")]
     public delegate void IDispenser2Events_OnPurgeSmartDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnCleanNozzlesDoneEventHandler")]
     public delegate void IDispenser2Events_OnCleanNozzlesDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnMoveToFillPositionDoneEventHandler")]
     public delegate void IDispenser2Events_OnMoveToFillPositionDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnMoveToCleaningPositionDoneEventHandler")]
     public delegate void IDispenser2Events_OnMoveToCleaningPositionDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnCanisterWarningLevelEventHandler")]
     public delegate void IDispenser2Events_OnCanisterWarningLevelEventHandler([In] [MarshalAs(UnmanagedType.BStr)] string CanisterId, [In] double Level, [In] TAmountUnit Unit);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnCanisterEmptyEventHandler")]
     public delegate void IDispenser2Events_OnCanisterEmptyEventHandler([In] [MarshalAs(UnmanagedType.BStr)] string CanisterId);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnShutdownDoneEventHandler")]
     public delegate void IDispenser2Events_OnShutdownDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnDialogShowEventHandler")]
     public delegate void IDispenser2Events_OnDialogShowEventHandler([In] int DialogId, [In] [MarshalAs(UnmanagedType.BStr)] string Text, [In] TMessageIcon Icon, [In] int Buttons);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnPurgeProgressEventHandler")]
     public delegate void IDispenser2Events_OnPurgeProgressEventHandler([In] [MarshalAs(UnmanagedType.BStr)] string CanisterId, [In] TActionCode ActionCode, [In] double ProgressPercentage);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnFinishRefillDoneEventHandler")]
     public delegate void IDispenser2Events_OnFinishRefillDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnPrepareDispenseProgressEventHandler")]
     public delegate void IDispenser2Events_OnPrepareDispenseProgressEventHandler([In] double ProgressPercentage);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnPrepareDispenseDoneEventHandler")]
     public delegate void IDispenser2Events_OnPrepareDispenseDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnFinishDispenseProgressEventHandler")]
     public delegate void IDispenser2Events_OnFinishDispenseProgressEventHandler([In] double ProgressPercentage);
 
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnFinishDispenseDoneEventHandler")]
     public delegate void IDispenser2Events_OnFinishDispenseDoneEventHandler([In] int ErrorCode, [In] [MarshalAs(UnmanagedType.BStr)] string ErrorText);
 
     /// <summary>
@@ -154,7 +132,6 @@ namespace IDD {
     /// </summary>
     [ComImport()]
     [Guid("ADF3766C-67DD-5673-86E2-B776F55C1775")]
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.ICanister2")]
     public interface ICanister2 {
         string ComponentId { get; }
     }
@@ -169,7 +146,6 @@ namespace IDD {
     /// </summary>
     [ComImport()]
     [Guid("A8B8F57A-1E3B-5ED0-A0CA-E2D61618D996")]
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenseJob2")]
     public interface IDispenseJob2 {
     }
 
@@ -184,7 +160,6 @@ namespace IDD {
     /// </summary>
     [ComImport()]
     [Guid("4C663BFF-8212-55F7-B630-9B4D7139FE13")]
-    [TypeIdentifier("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2")]
     public interface IDispenser2 {
         string Id { get; }
         string DispenserType { get; }

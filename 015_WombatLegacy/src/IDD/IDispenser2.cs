@@ -11,7 +11,6 @@ namespace IDD {
     [System.Runtime.InteropServices.ComImport()]
     [System.Runtime.InteropServices.Guid("2F97B38E-2523-5775-A8B4-042055A5F101")]
     [System.Runtime.InteropServices.ComEventInterface(typeof(IDispenser2Events), typeof(IDispenser2Events))]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_Event")]
     public interface IDispenser2Events_Event
     {
         event IDD.IDispenser2Events_OnLogEntryEventHandler OnLogEntry;
@@ -62,23 +61,20 @@ namespace IDD {
     }
 
     /// <summary>
-    /// The TypeIdentifier scope and name tie this local type to the COM type library for type
-    /// equivalence; changing either breaks the match.
+    /// Declared here, not embedded from an interop assembly (none is in the tree), so that other
+    /// assemblies can use these types.
     /// </summary>
-    [System.Runtime.InteropServices.TypeIdentifierAttribute("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnDialogCloseEventHandler")]
     public delegate void IDispenser2Events_OnDialogCloseEventHandler([System.Runtime.InteropServices.InAttribute()] int DialogId);
 
     /// <summary>
     /// ProgressPercentage arrives as a double and CanisterId is marshalled as a BSTR, matching the
     /// COM signature.
     /// </summary>
-    [System.Runtime.InteropServices.TypeIdentifierAttribute("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.IDispenser2Events_OnFinishRefillProgressEventHandler")]
     public delegate void IDispenser2Events_OnFinishRefillProgressEventHandler([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string CanisterId, [System.Runtime.InteropServices.InAttribute()] IDD.TActionCode ActionCode, [System.Runtime.InteropServices.InAttribute()] double ProgressPercentage);
 
     // Summary:
     //     Type of Action currently executed.
     [GuidAttribute("12C63240-3C65-470A-A855-D0E2E7904EA0")]
-    [TypeIdentifierAttribute("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.TActionCode")]
     public enum TActionCode {
         
         // Summary:
@@ -93,7 +89,6 @@ namespace IDD {
     // Summary:
     //     Unit that an amount is expressed in.
     [GuidAttribute("474FF873-A064-4334-A1D8-32495C64D07F")]
-    [TypeIdentifierAttribute("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.TAmountUnit")]
     public enum TAmountUnit {
         
         // Summary:
@@ -109,7 +104,6 @@ namespace IDD {
     // Summary:
     //     State of the canister.
     [GuidAttribute("0241F19D-563F-4D74-B019-2720C8C5476E")]
-    [TypeIdentifierAttribute("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.TCanState")]
     public enum TCanState {
 
         // Summary:
@@ -128,7 +122,6 @@ namespace IDD {
     // Summary:
     //     Message icon. 
     [GuidAttribute("47A46E3D-EB18-4757-9241-9BB7DE39586D")]
-    [TypeIdentifierAttribute("998b148e-b281-4a1a-a5de-feb3067fc60e", "IDD.TMessageIcon")]
     public enum TMessageIcon {
         
         // Summary:

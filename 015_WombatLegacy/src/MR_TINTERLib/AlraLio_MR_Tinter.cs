@@ -70,10 +70,12 @@ namespace MR_TINTERLib {
 
     /// <summary>
     /// Coclass interface of the tinter component: its default interface plus its events
-    /// (LowColorant, DispenserWarning). The caller hands an instance to TinterComWrapper.
+    /// (LowColorant, DispenserWarning). The caller hands an instance to TinterComWrapper. CoClass
+    /// names the class that new creates; under Mono that is the stand-in in stubs/MR_TINTERLib.
     /// </summary>
     [ComImport()]
     [Guid("DED9A131-DFE0-5089-8B9D-3488A9B5F75C")]
+    [CoClass(typeof(AlraLio_MR_TinterClass))]
     public interface AlraLio_MR_Tinter : IMR_Tinter, _IXRite_MR_TinterEvents_Event {
     }
 }

@@ -9,7 +9,6 @@ namespace MR_TINTERLib {
     /// </summary>
     [ComImport()]
     [Guid("E08FC7BE-BD5E-4220-B6DB-886EF2862C53")]
-    [TypeIdentifier()]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _IXRite_MR_TinterEvents {
         
@@ -31,7 +30,6 @@ namespace MR_TINTERLib {
     /// </summary>
     [ComImport()]
     [Guid("E08FC7BE-BD5E-4220-B6DB-886EF2862C53")]
-    [TypeIdentifier("b504bafa-c0a0-41f6-b5ad-8c0deecb2b72", "MR_TINTERLib._IXRite_MR_TinterEvents_Event")]
     [ComEventInterface(typeof(_IXRite_MR_TinterEvents), typeof(_IXRite_MR_TinterEvents))]
     public interface _IXRite_MR_TinterEvents_Event
     {
@@ -46,12 +44,10 @@ namespace MR_TINTERLib {
     /// <summary>
     /// Takes no arguments, matching LowColorant on the sink interface.
     /// </summary>
-    [TypeIdentifier("b504bafa-c0a0-41f6-b5ad-8c0deecb2b72", "MR_TINTERLib._IXRite_MR_TinterEvents_LowColorantEventHandler")]
     public delegate void _IXRite_MR_TinterEvents_LowColorantEventHandler();
 
     /// <summary>
     /// Signature must mirror DispenserWarning on the sink interface for the event bridge to bind.
     /// </summary>
-    [TypeIdentifier("b504bafa-c0a0-41f6-b5ad-8c0deecb2b72", "MR_TINTERLib._IXRite_MR_TinterEvents_DispenserWarningEventHandler")]
     public delegate void _IXRite_MR_TinterEvents_DispenserWarningEventHandler([MarshalAs(UnmanagedType.BStr)] string bstrWarningID);
 }

@@ -328,7 +328,7 @@ namespace WombatLegacy.Tinters
         {
             set
             {
-                _tinterWrapper.SetTinterNum(value);
+                _tinterWrapper.SetTinterNumber(value);
             }
         }
         public string BaseID
