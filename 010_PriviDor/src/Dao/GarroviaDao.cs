@@ -13,7 +13,6 @@ using SoldaTix.Linking;
 using SoldaTix.Paint;
 using SoldaTix.ProductNames;
 using SoldaTix.Utility;
-using SoldaTix.Utility.Localization;
 using WombatLegacy.Crf;
 using WombatLegacy.Dao;
 using WombatLegacy.Dialogs;
@@ -112,11 +111,11 @@ namespace PriviDor.Dao
                                 for (var j = 0; j < fandeckColor.GetNativeReflectances().Count(); j++)
                                 {
                                     PriviDor.floatArray_setitem(vCol.refls_0_45, j,
-                                                     fandeckColor.GetReflectances16(EGeometry.GEOMETRY_0_45)[j]);
+                                                     (float)fandeckColor.GetReflectances16(EGeometry.GEOMETRY_0_45)[j]);
                                     PriviDor.floatArray_setitem(vCol.refls_alralioIncluded, j,
-                                                     fandeckColor.GetReflectances16(EGeometry.GEOMETRY_ALRALIO_INCLUDED)[j]);
+                                                     (float)fandeckColor.GetReflectances16(EGeometry.GEOMETRY_ALRALIO_INCLUDED)[j]);
                                     PriviDor.floatArray_setitem(vCol.refls_colorgenIncluded, j,
-                                                     fandeckColor.GetReflectances16(EGeometry.GEOMETRY_COLORGEN)[j]);
+                                                     (float)fandeckColor.GetReflectances16(EGeometry.GEOMETRY_COLORGEN)[j]);
                                 }
                                 // vCol is disposed right after being added, which relies on the
                                 // native vector keeping its own copy of the wrapper's data.
@@ -231,10 +230,11 @@ namespace PriviDor.Dao
                             throw new ApplicationException("Formula Books do not support more than 3 menu options");
                         }
                         // A popup message that is missing or not numeric parses to 0, so the
-                        // record stores spare 0.
+                        // record stores spare 0 and message id 0.
                         int popupMessageIndex;
                         int.TryParse(item.FormulaColorItem.PopupMessage, out popupMessageIndex);
                         universalRecord.SetSpare(popupMessageIndex);
+                        universalRecord.SetMessageID(popupMessageIndex);
                         universalRecord.SetCanSize(GetCanSizeIndex(item.FormulaColorItem.CanSize,
                                                                            matchriteDatabaseConverterData.CanNameVolumeList));
                         // A positive mask maps bits 0 to 4 onto can slots 0 to 4. For example,
@@ -465,7 +465,7 @@ namespace PriviDor.Dao
                                                           string preparingToConvertStatus,
                                                           string readingRecordStatus)
         {
-            if (database.Type != EDatabaseType.FANDECK)
+            if (database.Type != EDatabaseType.Fandeck)
             {
                 throw new ApplicationException("IDatabase type [" +
                     database.Type + "] does not support loading of Fandeck");
@@ -1130,7 +1130,7 @@ namespace PriviDor.Dao
                     var ihalf_shot_flag = new short[MaxColorantsInFormula];
                     var iquarter_shot_flag = new short[MaxColorantsInFormula];
                     var pigmentIds = new string[MaxColorantsInFormula];
-                    var colorantsList = new string[colorants.Count];
+                    var colorantsList = new string[MaxColorantsInFormula];
                     for (var j = 0; j < MaxColorantsInFormula; j++)
                     {
                         ishot1[j] = PriviDor.shortArray_getitem(formulaData1.ishot1, j);
@@ -1196,7 +1196,7 @@ namespace PriviDor.Dao
                 var ihalf_shot_flag = new short[MaxColorantsInFormula];
                 var iquarter_shot_flag = new short[MaxColorantsInFormula];
                 var pigmentIds = new string[MaxColorantsInFormula];
-                var colorantsList = new string[colorants.Count];
+                var colorantsList = new string[MaxColorantsInFormula];
                 for (var j = 0; j < MaxColorantsInFormula; j++)
                 {
                     ishot1[j] = PriviDor.shortArray_getitem(formulaData1.ishot1, j);
