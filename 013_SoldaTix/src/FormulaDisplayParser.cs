@@ -131,9 +131,21 @@ namespace SoldaTix
     }
 
     /// <summary>
-    /// Marks a data-access object; it has no members of its own.
+    /// What every data-access object of a database answers: its base barcodes, product names
+    /// and selections, bases, colorants and delimiters.
     /// </summary>
     public interface IDaoCommon
     {
+        BaseBarcode.IBaseBarcodeReader GetBaseBarcodeReader(IDatabase database, string selectedBarCodeSet);
+
+        string GetProductNameForSelections(IDatabase database, System.Collections.Generic.IList<string> selections);
+
+        System.Collections.Generic.IList<string> GetSelectionsForProductName(IDatabase database, string productName);
+
+        System.Collections.Generic.List<Paint.IBase> GetBasesForDatabase(IDatabase database);
+
+        System.Collections.Generic.List<IColorant> GetColorantsForDatabase(IDatabase database);
+
+        IDelimiters GetDelimiters(IDatabase database);
     }
 }

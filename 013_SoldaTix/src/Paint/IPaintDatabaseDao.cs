@@ -7,9 +7,10 @@ using SoldaTix.ProductOptions;
 namespace SoldaTix.Paint
 {
     /// <summary>
-    /// Read access to the product options, can sizes, bases and colorants of a paint database.
+    /// Read access to the product options, can sizes, bases and colorants of a paint database
+    /// (bases, colorants, delimiters, barcodes and product names as every DAO answers them).
     /// </summary>
-    public interface IPaintDatabaseDao
+    public interface IPaintDatabaseDao : IDaoCommon
     {
         List<ICanSize> GetCanSizesFor(IDatabase database);
         List<ICanSize> GetCanSizesFor(IDatabase database, string productLine);
@@ -18,17 +19,11 @@ namespace SoldaTix.Paint
         IProductNames GetProductLinesFor(IDatabase database);
         List<IBase> GetBasesFor(IDatabase database, string productLine, ICanSize canSize);
         List<IBase> GetBasesFor(IDatabase database, IList<string> selections, ICanSize canSize);
-        List<IBase> GetBasesForDatabase(IDatabase database);
         List<IBase> GetBasesForDatabaseAndCanSize(IDatabase database, ICanSize canSize);
         List<IBase> GetBasesForDatabaseAndProductLine(IDatabase database, string productLine);
         List<IBase> GetBasesForColorantFile(IDatabase database, string colorantFile);
         string GetColorantFileFor(IDatabase database, string productName);
         string GetColorantFileFor(IDatabase database, List<string> selections);
-        List<IColorant> GetColorantsForDatabase(IDatabase database);
-        IDelimiters GetDelimiters(IDatabase database);
-        IBaseBarcodeReader GetBaseBarcodeReader(IDatabase database, string selectedBarCodeSet);
-        string GetProductNameForSelections(IDatabase database, IList<string> selections);
-        IList<string> GetSelectionsForProductName(IDatabase database, string productName);
         List<Category> GetOptionCategoriesForDatabase(IDatabase database);
     }
 

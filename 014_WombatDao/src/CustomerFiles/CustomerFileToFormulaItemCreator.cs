@@ -90,7 +90,7 @@ namespace WombatDao.CustomerFiles
             {
                 adapter.FillByColorID(customerFiles.REFLECTANCES, formulaRow.COLORID);
             }
-            var illuminant = (Formulation.EMatchriteIlluminant)formulaRow.ILLUMINANT;
+            var illuminant = (SoldaTix.Formulation.EMatchriteIlluminant)formulaRow.ILLUMINANT;
 
             double[] inc0 = null;
             double[] exc8 = null;
@@ -208,7 +208,7 @@ namespace WombatDao.CustomerFiles
 
 
             var btc = new Base(formulaRow.BASE, formulaRow.BASE, 0);
-            var btcs = new CanSizes.CanSize(formulaRow.CANSIZE, formulaRow.CANSIZE, (float)formulaRow.BASEAMT, 0);
+            var btcs = new SoldaTix.CanSizes.CanSize(formulaRow.CANSIZE, formulaRow.CANSIZE, (float)formulaRow.BASEAMT, 0);
             formulaColorItem.FormulaFormulationInfo = new FormulaFormulationInfo(colorantFile, btc, illuminant, btcs, reflectanceSet);
         }
 
@@ -495,15 +495,15 @@ namespace WombatDao.CustomerFiles
             // both count as Manual. Anything else is Unknown and skips the formulation info.
             if (Enum.TryParse(formulaRow.MODE, true, out formulaType))
             {
-                formulaColorItem.ColorCollectionItem.ColorCollectionDatabaseType = formulaType;
+                ((ColorCollectionItem)formulaColorItem.ColorCollectionItem).ColorCollectionDatabaseType = formulaType;
             }
             else if (formulaRow.MODE.Equals("ColorMatch"))
             {
-                formulaType = formulaColorItem.ColorCollectionItem.ColorCollectionDatabaseType = EDatabaseType.Manual;
+                formulaType = ((ColorCollectionItem)formulaColorItem.ColorCollectionItem).ColorCollectionDatabaseType = EDatabaseType.Manual;
             }
             else if (formulaRow.MODE.Equals("Measure"))
             {
-                formulaType = formulaColorItem.ColorCollectionItem.ColorCollectionDatabaseType = EDatabaseType.Manual;
+                formulaType = ((ColorCollectionItem)formulaColorItem.ColorCollectionItem).ColorCollectionDatabaseType = EDatabaseType.Manual;
             }
             else
             {

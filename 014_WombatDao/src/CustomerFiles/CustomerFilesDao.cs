@@ -618,7 +618,7 @@ namespace WombatDao.CustomerFiles
             IDatabase db = _paintLineFactory.FindDatabaseForID(formulaColorItem.ColorCollectionItem.PaintDatabasePartNumber);
             // db is dereferenced here, so the source formula's paint database must be known to the
             // paint line factory.
-            formulaColorItem.Delimiters.NameDatDirectory = db.Path;
+            ((WombatLegacy.Formulation.Delimiters)formulaColorItem.Delimiters).NameDatDirectory = db.Path;
             CustomerFiles.FORMULARow formulaRow;
             using (var adapter = new FORMULATableAdapter() { Connection = { ConnectionString = ConnectionString } })
             {

@@ -521,7 +521,7 @@ namespace WombatDao.MatchRite
             {
                 foreach (ColorantValue colorant in colorantValues)
                 {
-                    ColorantId(connection, colorant.Name, colorant.Color);
+                    ColorantId(connection, colorant.ColorantId, System.Drawing.ColorTranslator.FromHtml(colorant.ARGB));
                 }
             }
         }
@@ -563,7 +563,7 @@ namespace WombatDao.MatchRite
             }
         }
 
-        private static List<string> OptionsOf(FormulaColorItem item)
+        private static List<string> OptionsOf(IFormulaColorItem item)
         {
             return new List<string> { item.Option1Value, item.Option2Value, item.Option3Value, item.Option4Value }.Where(o => !string.IsNullOrEmpty(o)).ToList();
         }
@@ -578,13 +578,13 @@ namespace WombatDao.MatchRite
             return padded;
         }
 
-        private static string ProductNameOf(FormulaColorItem item, List<string> options)
+        private static string ProductNameOf(IFormulaColorItem item, List<string> options)
         {
             string product = item.ColorCollectionItem == null ? null : item.ColorCollectionItem.Product;
             return string.IsNullOrEmpty(product) ? string.Join(" ", options) : product;
         }
 
-        private static string CalsetNameOf(FormulaColorItem item)
+        private static string CalsetNameOf(IFormulaColorItem item)
         {
             return item.FormulaFormulationInfo == null ? null : item.FormulaFormulationInfo.ColorantFile;
         }

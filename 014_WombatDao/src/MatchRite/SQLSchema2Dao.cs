@@ -103,7 +103,7 @@ namespace WombatDao.MatchRite
         const string FandeckLdfName = "fandeck_log.ldf";
         private readonly Dictionary<IDatabase, bool> _supportsFormulationCache;
 
-        private static readonly ILog Log = LogManager.GetLogger(typeof(FormulaBookDao));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(SQLSchema2Dao));
         public SQLSchema2Dao(EApplicationType applicationType, IInstalledDatabasesDao installedDatabasesDao, ProductNamesSqlFactory productNamesFactory, IFormulaRoundingSettings formulaRoundingSettings, IList<IDatabase> fandeckDatabaseList, IFandeckColorFactory fandeckColorFactory)
         {
             _applicationType = applicationType;
@@ -1424,7 +1424,7 @@ namespace WombatDao.MatchRite
         {
             try
             {
-                const string query = "SELECT COUNT(*) FROM UPCSET INNER JOIN UPCVALUES ON UPCSET.SetId = UPCSET.SetId where";
+                const string query = "SELECT COUNT(*) FROM UPCSET INNER JOIN UPCVALUES ON UPCSET.SetId = UPCVALUES.SetId where";
                 string additional = BuildIsBarcodesAvailableSql(setName);
 
                 using (SqlConnection sqlConnection = database.CreateNewSqlConnection(_applicationType))
@@ -1591,7 +1591,7 @@ namespace WombatDao.MatchRite
             // The whole collection is read to find one colour. A missing colour yields an empty
             // ReflectanceSet rather than null.
             IColorItem colorItem = GetColorItemsForColorCollection(database, colorCollectionItem.ColorCollection).FirstOrDefault(item => item.Name == colorCollectionItem.Name && item.Number == colorCollectionItem.Number);
-            if (colorItem == null) return new ReflectanceSet();
+            if (colorItem == null) return new ReflectanceSet(null, null);
 
             return colorItem.Reflectances;
         }
@@ -2606,9 +2606,9 @@ namespace WombatDao.MatchRite
 
         public void AddFandeckColors(string fandeckPath, IList<SoldaTix.Fandeck.FandeckColor> fandeckColors, IProgressReporter progressReporter, GenericEventWithIntHandler onSaveProgressPercentChanged = null, GenericEventWithStringHandler onBusyTextChanged = null)
         {
-            FormulaSqlAdderVersion2 formulaSqlAdderVersion2 = new FormulaSqlAdderVersion2(SqlConnectionProvider.GetConnectionStringForDatabase(_applicationType, _fandeckDatabase.SqlServerDatabaseName()), onSaveProgressPercentChanged, onBusyTextChanged);
             if(_fandeckDatabase == null)
                 throw new ApplicationException("Must Create a database before it can be populated");
+            FormulaSqlAdderVersion2 formulaSqlAdderVersion2 = new FormulaSqlAdderVersion2(SqlConnectionProvider.GetConnectionStringForDatabase(_applicationType, _fandeckDatabase.SqlServerDatabaseName()), onSaveProgressPercentChanged, onBusyTextChanged);
             formulaSqlAdderVersion2.AddDatabase(_fandeckDatabase);
             formulaSqlAdderVersion2.AddFandeckColors(_fandeckDatabase, fandeckColors);
         }

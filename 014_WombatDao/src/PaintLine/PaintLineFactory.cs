@@ -66,7 +66,7 @@ namespace WombatDao.PaintLine
         public void PopulateDatabase(IDatabase database, IMatchriteDatabaseConverterData data, bool includeColorantData, bool includeFormulasForLookup)
         {
             var adder = new FormulaSqlAdderVersion2(SqlConnectionProvider.GetConnectionStringForDatabase(_applicationType, database.SqlServerDatabaseName()));
-            var productNames = new WombatDao.ProductNames.FormulaBookProductNamesIOFactory(EFormulaBookSchema.Version2, _applicationType).CreateSQLProductNames(database.Path);
+            var productNames = new global::WombatDao.ProductNames.FormulaBookProductNamesIOFactory(EFormulaBookSchema.Version2, _applicationType).CreateSQLProductNames(database.Path);
 
             adder.AddDatabase(database);
             adder.AddDelimitersToDatabase(data.DelimiterSettings);
@@ -83,7 +83,7 @@ namespace WombatDao.PaintLine
             {
                 // The cast throws if the SQL product names object does not also implement
                 // IProductNamesCollector.
-                adder.AddFormulas(data, (WombatDao.ProductNames.IProductNamesCollector)productNames, database);
+                adder.AddFormulas(data, (global::WombatDao.ProductNames.IProductNamesCollector)productNames, database);
             }
 
             if (includeColorantData)

@@ -10,7 +10,6 @@ namespace WombatDao.ProductNames
     using PriviDor;
     using SoldaTix;
     using SoldaTix.CanSizes;
-    using SoldaTix.FormulaBookBuilder;
     using SoldaTix.ProductNames;
     using SoldaTix.ProductOptions;
     using SoldaTix.Utility;
