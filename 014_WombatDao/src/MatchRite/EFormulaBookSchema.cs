@@ -8,5 +8,10 @@ namespace WombatDao.MatchRite
         Garrovia = 0,
         Version1 = 1,
         Version2 = 2,
+
+        // Names the callers use for the current schema: 012 (MATCHRITE_STANDARD) and 011 (MR120,
+        // "already at schema 2").
+        MATCHRITE_STANDARD = Version2,
+        MR120 = Version2,
     }
 }
