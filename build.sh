@@ -4,10 +4,17 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+# Native stand-in for the licence library Xdbmgr (002_Activation copies it beside its users).
+mkdir -p stubs/Xdbmgr/bin
+${CC:-cc} -shared -fPIC -O2 -o stubs/Xdbmgr/bin/libXdbmgr.so stubs/Xdbmgr/Xdbmgr.c
 dotnet build Back.sln -c Release -nologo -v q
 dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v q
 # The label engine stand-in, next to the test assembly where DllImport("labels") finds it.
 gcc -shared -fPIC -O2 -o tests/bin/Release/liblabels.so stubs/Labels/labels.c -ldl
+# Instrument stand-ins used by the 008 tests: native libraries beside the tests, and the
+# instrument service (the tests start it).
+bash stubs/Instruments/build.sh "$PWD/tests/bin/Release"
+dotnet build stubs/InstrumentService/InstrumentService.csproj -c Release -nologo -v q
 
 if [ "${1:-}" = test ]; then
   # The SQL Server stand-in (stubs/SqlServer) serves the tests; it is stopped when this script exits.
