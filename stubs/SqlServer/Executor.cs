@@ -56,9 +56,12 @@ namespace SqlServerStandIn
 
         public void Rows(List<Column> columns, List<object[]> rows)
         {
+            // Written aside first, so a value that does not convert leaves no half result behind.
+            var result = new TokenWriter();
+            result.ColMetaData(columns);
+            foreach (var r in rows) result.Row(columns, r);
             FlushPending();
-            W.ColMetaData(columns);
-            foreach (var r in rows) W.Row(columns, r);
+            W.Append(result);
             _pending = (0x10, 0xC1, rows.Count);
         }
 
@@ -113,6 +116,13 @@ namespace SqlServerStandIn
             TransactionId = 0;
             _conn = Catalog.Open(entry.File);
             Database = entry.Name;
+            using (var pragma = _conn.CreateCommand())
+            {
+                // A stand-in keeps no durability promise: no disk flush after each statement. Foreign
+                // keys (and their ON DELETE CASCADE) hold, as in SQL Server.
+                pragma.CommandText = "PRAGMA synchronous = OFF; PRAGMA foreign_keys = ON";
+                pragma.ExecuteNonQuery();
+            }
             if (!InMaster)
             {
                 using var cmd = _conn.CreateCommand();
@@ -129,7 +139,6 @@ namespace SqlServerStandIn
             c.CreateFunction("newid", () => Guid.NewGuid().ToString("D").ToUpperInvariant());
             c.CreateFunction("getdate", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
             c.CreateFunction("getutcdate", () => DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
-            c.CreateFunction("isnull", (object a, object b) => a == null || a is DBNull ? b : a);
             c.CreateFunction("len", (object a) => a == null || a is DBNull ? (object)DBNull.Value : (long)Convert.ToString(a, CultureInfo.InvariantCulture).TrimEnd().Length);
             c.CreateFunction("db_name", () => Database);
             c.CreateFunction("db_id", (string n) => _catalog.Find(n ?? Database) == null ? (object)DBNull.Value : DbId(n ?? Database));
@@ -184,8 +193,7 @@ namespace SqlServerStandIn
             }
             catch (SqlError e) { _out.Error(e.Number, e.Message, server); }
             catch (SqliteException e) { var (n, m) = Map(e); _out.Error(n, m, server); }
-            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is IOException || e is UnauthorizedAccessException || e is NotSupportedException || e is ArgumentException || e is OverflowException)
-            { _out.Error(50000, e.Message, server); }
+            catch (Exception e) { _out.Error(50000, e.GetType().Name + ": " + e.Message, server); }
             _out.Finish();
         }
 
@@ -196,7 +204,7 @@ namespace SqlServerStandIn
             try { Procedure(proc, args); }
             catch (SqlError e) { _out.Error(e.Number, e.Message, server); }
             catch (SqliteException e) { var (n, m) = Map(e); _out.Error(n, m, server); }
-            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException) { _out.Error(50000, e.Message, server); }
+            catch (Exception e) { _out.Error(50000, e.GetType().Name + ": " + e.Message, server); }
             _out.Finish();
         }
 
@@ -322,7 +330,8 @@ namespace SqlServerStandIn
             }
             if (rows.Count == 0) for (int i = 0; i < types.Length; i++) { try { types[i] = r.GetDataTypeName(i); } catch (Exception) { types[i] = "BLOB"; } }
             var columns = new List<Column>();
-            for (int i = 0; i < types.Length; i++) columns.Add(Describe(r.GetName(i), types[i], rows, i));
+            // An expression without an alias has no column name, as in SQL Server.
+            for (int i = 0; i < types.Length; i++) columns.Add(Describe(r.GetName(i).Contains('(') ? "" : r.GetName(i), types[i], rows, i));
             for (int i = 0; i < columns.Count; i++)
                 if (columns[i].Type == WireType.Guid || columns[i].Type == WireType.DateTimeN)
                     foreach (var row in rows)
@@ -419,6 +428,13 @@ namespace SqlServerStandIn
             string table = sig[i].Text;
             if (i + 2 < sig.Count && sig[i + 1].IsPunct(".")) { table = sig[i + 2].Text; i += 2; }
             i++;
+            using (var exists = _conn.CreateCommand())
+            {
+                exists.CommandText = "SELECT COUNT(*) FROM sqlite_master WHERE type = 'table' AND name = $t COLLATE NOCASE";
+                exists.Parameters.AddWithValue("$t", sig[i - 1].Name);
+                if (Convert.ToInt64(exists.ExecuteScalar()) == 0)
+                    throw new SqlError(4902, "Cannot find the object \"" + sig[i - 1].Name + "\" because it does not exist or you do not have permissions.");
+            }
             if (i < sig.Count && sig[i].Is("WITH")) i += 2;
             if (i >= sig.Count) { _out.Count(0, 0); return; }
             var action = sig[i];
