@@ -91,10 +91,10 @@ namespace WombatDao.MatchRite
 
         public void AddDelimitersToFormulaBook(Guid formulaBookID, FormulaDisplaySettings delimiterSettings)
         {
-            AddDelimiters(formulaBookID, delimiterSettings.MajorTitle, ParseUnit(delimiterSettings.MajorValue), "", delimiterSettings.MajorSuffix,
-                          delimiterSettings.MinorTitle, ParseUnit(delimiterSettings.MinorValue), "", "",
-                          delimiterSettings.SubMinorTitle, ParseUnit(delimiterSettings.SubMinorValue), delimiterSettings.SubMinorPrefix, "",
-                          "", 0, "", "", "");
+            AddDelimiters(formulaBookID, delimiterSettings.MajorTitle, ParseUnit(delimiterSettings.MajorValue), delimiterSettings.MajorPrefix, delimiterSettings.MajorSuffix,
+                              delimiterSettings.MinorTitle, ParseUnit(delimiterSettings.MinorValue), delimiterSettings.MinorPrefix, delimiterSettings.MinorSuffix,
+                              delimiterSettings.SubMinorTitle, ParseUnit(delimiterSettings.SubMinorValue), delimiterSettings.SubMinorPrefix, delimiterSettings.SubMinorSuffix,
+                              delimiterSettings.SubSubMinorTitle, ParseUnit(delimiterSettings.SubSubMinorValue), "", "", "");
         }
 
         public void AddDelimitersToFormulaBook(Guid formulaBookID, IDelimiters delimiters)

@@ -154,10 +154,10 @@ namespace WombatDao.MatchRite
             using (var connection = Open())
             {
                 Execute(connection, "DELETE FROM DELIMITERS");
-                AddDelimiters(connection, delimiterSettings.MajorTitle, ParseUnit(delimiterSettings.MajorValue), "", delimiterSettings.MajorSuffix,
-                              delimiterSettings.MinorTitle, ParseUnit(delimiterSettings.MinorValue), "", "",
-                              delimiterSettings.SubMinorTitle, ParseUnit(delimiterSettings.SubMinorValue), delimiterSettings.SubMinorPrefix, "",
-                              "", 0, "", "", "");
+                AddDelimiters(connection, delimiterSettings.MajorTitle, ParseUnit(delimiterSettings.MajorValue), delimiterSettings.MajorPrefix, delimiterSettings.MajorSuffix,
+                              delimiterSettings.MinorTitle, ParseUnit(delimiterSettings.MinorValue), delimiterSettings.MinorPrefix, delimiterSettings.MinorSuffix,
+                              delimiterSettings.SubMinorTitle, ParseUnit(delimiterSettings.SubMinorValue), delimiterSettings.SubMinorPrefix, delimiterSettings.SubMinorSuffix,
+                              delimiterSettings.SubSubMinorTitle, ParseUnit(delimiterSettings.SubSubMinorValue), "", "", "");
             }
         }
 

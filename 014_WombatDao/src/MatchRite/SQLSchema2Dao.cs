@@ -890,6 +890,8 @@ namespace WombatDao.MatchRite
                                                         Delimiters = delimiters,
                                                         IsColorSquareVisible = isColorSquareVisible
                                                     };
+                        // The volume is worked out from the parts, which scaling starts from.
+                        pigmentQuantity.Amount = pigmentQuantity.CalculateVolumeFromParts();
 
                         IList<IPigmentQuantity> pigmentQuanitiesForFormula;
                         if (pigmentQuanitiesForAllFormulasForColor.ContainsKey(formulaId))
@@ -1182,6 +1184,8 @@ namespace WombatDao.MatchRite
                                                                     Delimiters = delimiters,
                                                                     IsColorSquareVisible = isColorSquareVisible
                                                                 };
+                        // The volume is worked out from the parts, which scaling starts from.
+                        pigmentQuantity.Amount = pigmentQuantity.CalculateVolumeFromParts();
                         pigmentQuanitiesForAllFormulasForColor.Add(pigmentQuantity);
                     }
                 }

@@ -49,7 +49,7 @@ namespace WombatDao.MatchRite
 
         private static bool IsAttached(IDatabase db, EApplicationType applicationType)
         {
-            return DatabaseUtility.IsDatabaseAttached(DatabaseUtility.GetDatabaseNameFromPartNumber(db.Part), SqlConnectionProvider.GetConnectionString(applicationType));
+            return DatabaseUtility.IsDatabaseAttached(SqlConnectionProvider.GetConnectionString(applicationType), DatabaseUtility.GetDatabaseNameFromPartNumber(db.Part));
         }
 
         public bool DoesSqlDatabaseExist(IDatabase db, EApplicationType applicationType)
