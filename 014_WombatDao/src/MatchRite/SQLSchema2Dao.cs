@@ -2702,10 +2702,9 @@ namespace WombatDao.MatchRite
                                     reflectanceValuesForGeometries.Clear();
                                 }
 
-                                // A colour change, seen as nameNumber already set after the flush,
-                                // emits the previous colour and resets its arrays for the next
-                                // one.
-                                if (nameNumber != null)
+                                // A colour change emits the previous colour and resets its arrays
+                                // for the next one; a geometry change within a colour does not.
+                                if (nameNumber != null && nameNumberCurrent != nameNumber)
                                 {
                                      fandeckColors.Add(_fandeckColorFactory.CreateFandeckColor(oldName, oldNumber, 0, nativeGeometry, refls045, reflsSphereColorgen, reflsSphereIncluded));
                                     refls045 = null;
