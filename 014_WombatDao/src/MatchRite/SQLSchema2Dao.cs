@@ -890,6 +890,8 @@ namespace WombatDao.MatchRite
                                                         Delimiters = delimiters,
                                                         IsColorSquareVisible = isColorSquareVisible
                                                     };
+                        // The volume is worked out from the parts, which scaling starts from.
+                        pigmentQuantity.Amount = pigmentQuantity.CalculateVolumeFromParts();
 
                         IList<IPigmentQuantity> pigmentQuanitiesForFormula;
                         if (pigmentQuanitiesForAllFormulasForColor.ContainsKey(formulaId))
@@ -1182,6 +1184,8 @@ namespace WombatDao.MatchRite
                                                                     Delimiters = delimiters,
                                                                     IsColorSquareVisible = isColorSquareVisible
                                                                 };
+                        // The volume is worked out from the parts, which scaling starts from.
+                        pigmentQuantity.Amount = pigmentQuantity.CalculateVolumeFromParts();
                         pigmentQuanitiesForAllFormulasForColor.Add(pigmentQuantity);
                     }
                 }
@@ -2698,10 +2702,9 @@ namespace WombatDao.MatchRite
                                     reflectanceValuesForGeometries.Clear();
                                 }
 
-                                // A colour change, seen as nameNumber already set after the flush,
-                                // emits the previous colour and resets its arrays for the next
-                                // one.
-                                if (nameNumber != null)
+                                // A colour change emits the previous colour and resets its arrays
+                                // for the next one; a geometry change within a colour does not.
+                                if (nameNumber != null && nameNumberCurrent != nameNumber)
                                 {
                                      fandeckColors.Add(_fandeckColorFactory.CreateFandeckColor(oldName, oldNumber, 0, nativeGeometry, refls045, reflsSphereColorgen, reflsSphereIncluded));
                                     refls045 = null;
