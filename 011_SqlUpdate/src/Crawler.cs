@@ -276,11 +276,11 @@ namespace SqlUpdate
             finally
             {
                 // sqlCreate is non-null once conversion was attempted, so the server-side database
-                // is dropped whether conversion succeeded or not. Only the mdf copied into the zip
-                // is kept.
+                // is dropped, from the instance it was created on, whether conversion succeeded or
+                // not. Only the mdf copied into the zip is kept.
                 if (sqlCreate != null)
                 {
-                    sqlCreate.DropCreatedDatabase(EApplicationType.eMRDC);
+                    sqlCreate.DropCreatedDatabase(EApplicationType.eMRPC);
                 }
                 _fileUtils.RemoveReadOnlyOnAllFiles(tempDirectory);
                 // Up to 5 delete attempts, 5 s apart. If all fail, the error is swallowed, and the

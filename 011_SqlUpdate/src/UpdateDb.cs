@@ -8,7 +8,6 @@ using log4net;
 using ColorLibWrapper;
 using ColorLibWrapper.ColorMath16;
 using PriviDor.Dao;
-using WombatDao.MatchRite.Brand;
 using SoldaTix;
 using SoldaTix.DatabaseUtils;
 using SoldaTix.Fandeck;
@@ -16,7 +15,6 @@ using SoldaTix.Utility;
 using SoldaTix.ProductNames;
 using WombatDao;
 using WombatDao.MatchRite;
-using WombatDao.MatchRite.Upgrade;
 using WombatDao.ProductNames;
 using WombatLegacy.Dao;
 

@@ -37,7 +37,7 @@ namespace WombatLegacy {
         /// profile.
         /// </summary>
         public static string GetWombatDataDirectory() {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"AlraLio\ColorDesigner\MTCHRITE");
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "AlraLio", "ColorDesigner", "MTCHRITE");
         }
 
         public static string GetWombatPersistDirectory() {

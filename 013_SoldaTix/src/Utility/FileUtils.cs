@@ -131,8 +131,15 @@ namespace SoldaTix.Utility
             File.Delete(filePath);
         }
 
+        /// <summary>
+        /// A folder that is not there is already deleted.
+        /// </summary>
         public void DeleteDirectory(string directoryName)
         {
+            if (!Directory.Exists(directoryName))
+            {
+                return;
+            }
             Directory.Delete(directoryName, true);
         }
 
@@ -224,6 +231,10 @@ namespace SoldaTix.Utility
 
         public void RemoveReadOnlyOnAllFiles(string tempDirectory)
         {
+            if (!Directory.Exists(tempDirectory))
+            {
+                return;
+            }
             foreach (var file in Directory.GetFiles(tempDirectory, "*", SearchOption.AllDirectories))
             {
                 var attributes = File.GetAttributes(file);
