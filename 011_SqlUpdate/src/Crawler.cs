@@ -85,7 +85,7 @@ namespace SqlUpdate
                 // FindIndex returns -1, which the check below turns into an early return.
                 startIndex = matchingFiles.FindIndex(0, (d) =>
                     {
-                        string file = StringUtils.LastStringAfterSepearator(d, '\\');
+                        string file = StringUtils.LastStringAfterSepearator(d, Path.DirectorySeparatorChar);
                         return StringUtils.EqualsIgnoreCase(file, StartAt);
                     }
                 );
@@ -96,7 +96,7 @@ namespace SqlUpdate
                 // found" and "empty range" both land on the endIndex == 0 check.
                 endIndex = matchingFiles.FindIndex(0, (d) =>
                 {
-                    string file = StringUtils.LastStringAfterSepearator(d, '\\');
+                    string file = StringUtils.LastStringAfterSepearator(d, Path.DirectorySeparatorChar);
                     return StringUtils.EqualsIgnoreCase(file, EndAt);
                 }
                 ) + 1;

@@ -241,8 +241,9 @@ namespace Tests.WombatUpdate
             // The temporary database is dropped from the instance it was made on.
             Assert.False(Attached("CF705-9301"));
 
-            // Done once, the archive is skipped unless /rebuild is given.
-            Assert.Equal(0, Run("/path:" + Path.Combine(_work, "zips"), "/recursive", "/anyall:" + legal));
+            // Done once, the archive is skipped unless /rebuild is given; /startat and /endat name
+            // the range of folders by their own names.
+            Assert.Equal(0, Run("/path:" + Path.Combine(_work, "zips"), "/recursive", "/anyall:" + legal, "/startat:cf705-9301", "/endat:CF705-9301"));
             Assert.Equal(zipPath + ",FAIL,Already proccessed", File.ReadAllLines(Path.Combine(_work, "crawler_log.csv")).Last());
         }
 
