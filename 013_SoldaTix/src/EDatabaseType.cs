@@ -17,7 +17,7 @@ namespace SoldaTix
         FANDECK = Fandeck,
         Manual = 5,
         Waybase = 6,
-        eBase = 7,
+        eBase = FormulaBook,
         UniversalWaterBased = 8,
         UniversalOilBased = 9,
         ColorantDesigner = 10,

@@ -201,9 +201,12 @@ namespace Tests.WombatUpdate
         {
             var book = FormulaBook(_work, "CF705-9201");
             _made.Add("CF705-9201");
+            // A book without its product names gets them made from the book.
+            File.Delete(Path.Combine(book, "ProductNames.xml"));
 
             Assert.Equal(0, Run("/path:" + book));
             Assert.True(File.Exists(Path.Combine(book, "formulabook.mdf")));
+            Assert.True(File.Exists(Path.Combine(book, "ProductNames.xml")));
             Assert.Equal(2, Formulas("CF705-9201"));
 
             // A folder that does not exist is only a warning; one without a formula book fails with 1.
