@@ -10,7 +10,7 @@ namespace SoldaTix
     public interface IPigmentQuantity : ICloneable
     {
         string PigmentName { get; }
-        double Amount { get; }
+        double Amount { get; set; }
         float MajorAmount { get; }
         float MinorAmount { get; }
         float SubMinorAmount { get; }

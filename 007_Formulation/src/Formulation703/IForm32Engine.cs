@@ -1,6 +1,5 @@
 using ColorLibWrapper.ColorSpace;
 using log4net;
-using SoldaTix.Service;
 
 namespace Formulation.Formulation703
 {

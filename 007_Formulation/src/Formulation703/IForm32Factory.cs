@@ -1,4 +1,3 @@
-using SoldaTix.Service;
 using SoldaTix.Utility;
 
 namespace Formulation.Formulation703
