@@ -4,6 +4,9 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+# Native stand-in for the licence library Xdbmgr (002_Activation copies it beside its users).
+mkdir -p stubs/Xdbmgr/bin
+${CC:-cc} -shared -fPIC -O2 -o stubs/Xdbmgr/bin/libXdbmgr.so stubs/Xdbmgr/Xdbmgr.c
 dotnet build Back.sln -c Release -nologo -v q
 # The label engine stand-in, next to the test assembly where DllImport("labels") finds it.
 gcc -shared -fPIC -O2 -o tests/bin/Release/liblabels.so stubs/Labels/labels.c -ldl
