@@ -22,5 +22,6 @@ namespace SoldaTix
         string FormulaString { get; }
         bool IsUsingFormulaRounding { get; set; }
         bool ScaleBy(double scalingFactor);
+        void GetPartsFromVolume(IDelimiters delimiters);
     }
 }
