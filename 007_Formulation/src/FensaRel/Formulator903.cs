@@ -601,8 +601,9 @@ namespace Formulation.FensaRel
             var targetReflLab = new double[31];
             for (var i = 0; i < 31; i++)
             {
-                misReflLab[i] = mistintReflectances[0, i];
-                targetReflLab[i] = targetReflectances[0, i];
+                // The rows hold fractions; ColorLib takes percent, as SetNewDE passes them.
+                misReflLab[i] = mistintReflectances[0, i] * 100;
+                targetReflLab[i] = targetReflectances[0, i] * 100;
             }
 
             var mistintCielab = _colorLib.ReflToCIELab(misReflLab, GMFormulationEngine.ConvertToColorLibIllumObs(illuminantSelection));
