@@ -8,6 +8,7 @@ export MONO_IOMAP=all
 mkdir -p stubs/Xdbmgr/bin
 ${CC:-cc} -shared -fPIC -O2 -o stubs/Xdbmgr/bin/libXdbmgr.so stubs/Xdbmgr/Xdbmgr.c
 dotnet build Back.sln -c Release -nologo -v q
+dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v q
 # The label engine stand-in, next to the test assembly where DllImport("labels") finds it.
 gcc -shared -fPIC -O2 -o tests/bin/Release/liblabels.so stubs/Labels/labels.c -ldl
 # Instrument stand-ins used by the 008 tests: native libraries beside the tests, and the
@@ -16,6 +17,13 @@ bash stubs/Instruments/build.sh "$PWD/tests/bin/Release"
 dotnet build stubs/InstrumentService/InstrumentService.csproj -c Release -nologo -v q
 
 if [ "${1:-}" = test ]; then
+  # The SQL Server stand-in (stubs/SqlServer) serves the tests; it is stopped when this script exits.
+  sqldata=$(mktemp -d)
+  dotnet stubs/SqlServer/bin/Release/SqlServerStandIn.dll "$sqldata" >"$sqldata/server.log" 2>&1 &
+  sqlpid=$!
+  trap 'kill $sqlpid 2>/dev/null; wait $sqlpid 2>/dev/null; rm -rf "$sqldata"' EXIT
+  for _ in $(seq 100); do grep -q ready "$sqldata/server.log" && break; sleep 0.2; done
+  grep -q ready "$sqldata/server.log" || { cat "$sqldata/server.log"; exit 1; }
   runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
   # The printing tests need a printer: CUPS with a PDF printer, started here if it is not running.
   cupspid=
