@@ -87,7 +87,13 @@ namespace Tests.WombatLegacy
             using (var folder = new TempFolder())
             {
                 var config = folder.Write("idd.ini", "B1,2.0,0.5\r\nW1,0.4,0.5\r\n");
+                // The controller drives the device through the wrapper the default factory makes;
+                // the test keeps that wrapper to move to the fill position, which only it offers.
+                var dispenser = IdexControllerWrapper.CreateDispenser2Wrapper();
+                var factory = IdexControllerWrapper.CreateDispenser2Wrapper;
+                IdexControllerWrapper.CreateDispenser2Wrapper = () => dispenser;
                 var controller = new IdexControllerWrapper();
+                IdexControllerWrapper.CreateDispenser2Wrapper = factory;
                 var events = new List<string>();
                 var progress = new List<double>();
                 controller.OnInitDone += (code, text) => events.Add("init " + code);
@@ -114,12 +120,12 @@ namespace Tests.WombatLegacy
                 Assert.Equal(new[] { 50.0, 100.0 }, progress.ToArray());
                 controller.Purge("B1");
                 controller.StartCleanNozzles();
-                IdexControllerWrapper.CreateDispenser2Wrapper().StartMoveToFillPosition("B1");
+                dispenser.StartMoveToFillPosition("B1");
                 job.Add("W1", 0.5);
                 controller.StartDispense();
                 controller.StartShutdown();
 
-                Assert.Equal(new[] { "init 1", "init 0", "low B1", "low W1", "dispense 0", "low B1", "purge 0", "clean 0",
+                Assert.Equal(new[] { "init 1", "init 0", "low B1", "low W1", "dispense 0", "low B1", "purge 0", "clean 0", "fill 0",
                     "empty W1", "dispense 2Not enough colorant in canister W1", "shutdown 0" }, events.ToArray());
                 Assert.False(controller.IsInitialized);
             }
