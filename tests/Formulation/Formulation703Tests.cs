@@ -2,22 +2,26 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ColorLibWrapper;
+using ColorLibWrapper.ColorMath16;
 using Formulation;
 using Formulation.Formulation703;
 using SoldaTix;
 using SoldaTix.CanSizes;
 using SoldaTix.Formulation;
 using SoldaTix.Paint;
-using WombatLegacy.Dao;
-using WombatLegacy.Formulation;
+using SoldaTix.Utility;
+using WombatDao;
+using WombatDao.MatchRite;
+using SoldaTix.Fandeck;
 using Xunit;
 using static Tests.Formulation.PaintSpectra;
 
 namespace Tests.Formulation
 {
     /// <summary>
-    /// Colour matching and correction on a 703 paint database folder, through the part's
-    /// formulator, Form32Engine, Form32Factory, the Form32 stand-in and Form32ResultsParser.
+    /// Colour matching and correction on a 703 paint database folder, through FormulatorFactory,
+    /// Formulator703, Form32Engine, Form32Factory, the Form32 stand-in and Form32ResultsParser.
     /// </summary>
     public class Formulation703Tests : IDisposable
     {
@@ -65,9 +69,20 @@ namespace Tests.Formulation
             File.WriteAllLines(Path.Combine(dbPath, "test.xc"), xc);
 
             _database = new Database("Test 703", dbPath, "CF703001", "1", EDatabaseType.ColorMatchingDB);
-            _formulator = new Formulator703(new Form32Engine(), new Settings { FormulationDirectory = Path.Combine(_root, "Form32") },
-                new PaintDatabaseDao703(null, null), new ColorCombinationsSorter(), new CanSizeIniFactory());
+            var factory = new FormulatorFactory(CreateDaoFactory(), null, new Settings { FormulationDirectory = Path.Combine(_root, "Form32") }, new Form32Engine());
+            _formulator = factory.GetFormulatorForDatabase(_database);
             _gallon = new CanSize("Gallon", "Gallon", 128.0f, 1);
+        }
+
+        private class Rounding : IFormulaRoundingSettings
+        {
+            public bool FormulaRounding { get; set; }
+        }
+
+        /// <summary>The DAO factory as Update.exe makes it.</summary>
+        internal static DaoFactory CreateDaoFactory()
+        {
+            return new DaoFactory(new FandeckColorFactory(new ColorLib(), new ColorMath()), new Rounding(), EApplicationType.Matchrite, EFormulaBookSchema.Version2, new Cancelable());
         }
 
         public void Dispose()

@@ -13,7 +13,7 @@ namespace Tests.Formulation
             {
                 "[General]", "szProductName=Test Paint", "nShotDisplayType=0", "ResinUnits=0", "bFullCombinatorial=0",
                 "OunceName=Ounces", "OUNCE=1", "ShotName=Shots", "SHOT=48", "FractionName=Halves", "FRACTION=2",
-                "SortedResinIDs=2,1", "CAN1=Quart", "CAN1Enabled=1", "CAN2=Gallon", "CAN2Enabled=1"
+                "SortedResinIDs=1,2", "CAN1=Quart", "CAN1Enabled=1", "CAN2=Gallon", "CAN2Enabled=1"
             };
             int id = 1;
             // Per can: prefill, maximum formulation volume, (unused), maximum correction volume, in oz.
