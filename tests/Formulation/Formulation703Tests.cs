@@ -12,6 +12,7 @@ using SoldaTix.Formulation;
 using SoldaTix.Paint;
 using SoldaTix.Utility;
 using WombatDao;
+using WombatLegacy.Formulation;
 using WombatDao.MatchRite;
 using SoldaTix.Fandeck;
 using Xunit;
@@ -27,6 +28,7 @@ namespace Tests.Formulation
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "f703-" + Guid.NewGuid().ToString("N"));
         private readonly IDatabase _database;
+        private readonly FormulatorFactory _factory;
         private readonly IFormulator _formulator;
         private readonly ICanSize _gallon;
 
@@ -69,8 +71,8 @@ namespace Tests.Formulation
             File.WriteAllLines(Path.Combine(dbPath, "test.xc"), xc);
 
             _database = new Database("Test 703", dbPath, "CF703001", "1", EDatabaseType.ColorMatchingDB);
-            var factory = new FormulatorFactory(CreateDaoFactory(), null, new Settings { FormulationDirectory = Path.Combine(_root, "Form32") }, new Form32Engine());
-            _formulator = factory.GetFormulatorForDatabase(_database);
+            _factory = new FormulatorFactory(CreateDaoFactory(), null, new Settings { FormulationDirectory = Path.Combine(_root, "Form32") }, new Form32Engine());
+            _formulator = _factory.GetFormulatorForDatabase(_database);
             _gallon = new CanSize("Gallon", "Gallon", 128.0f, 1);
         }
 
@@ -164,6 +166,19 @@ namespace Tests.Formulation
             var ex = Assert.Throws<FormulationException>(() => Correct(mistint, target));
 
             Assert.StartsWith("Sorry! Your selections are too close", ex.Message);
+        }
+
+        [Fact]
+        public void FactoryChoosesTheEngineByDatabaseTypeBeforePart()
+        {
+            var paintLine = new Database("Line", _root, "CF903703", "1", EDatabaseType.Paint903);
+            var formulaBook = new Database("Book", _root, "CF705001", "1", EDatabaseType.FormulaBook);
+
+            Assert.IsType<Formulator703>(_formulator);
+            Assert.IsType<global::Formulation.FensaRel.Formulator903>(_factory.GetFormulatorForDatabase(paintLine));
+            // Any other database goes to the legacy COM formulation engine (not run here).
+            Assert.IsType<Formulator>(_factory.GetFormulatorForDatabase(formulaBook));
+            Assert.Same(_formulator, _factory.GetFormulatorForDatabase(_database));
         }
 
         [Fact]
