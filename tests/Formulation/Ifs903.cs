@@ -7,7 +7,7 @@ namespace Tests.Formulation
     /// <summary>The IFS colorant file of the 903 test paint line: two bases and four colorants.</summary>
     internal static class Ifs903
     {
-        public static string Text(bool blackOutOfRangeForDeep = false)
+        public static string Text()
         {
             var lines = new List<string>
             {
