@@ -111,6 +111,19 @@ namespace Tests.Formulation
         }
 
         [Fact]
+        public void OutOfStockColorantIsLeftOutOfTheMatch()
+        {
+            File.WriteAllText(Path.Combine(_folder, "FormulaDisplay.xml"),
+                "<FormulaDisplay><AvailablePigments><Pigment ID=\"BLK\"><OutOfStock>true</OutOfStock></Pigment></AvailablePigments></FormulaDisplay>");
+            var grey = Mix(Part(White, 1), Part(Black, 0.003));
+
+            var results = Match(grey, new BaseSelection(_white));
+
+            Assert.NotEmpty(results);
+            Assert.DoesNotContain(results, r => Pigments(r).Contains("BLK"));
+        }
+
+        [Fact]
         public void TraditionalAutoBaseStopsAtTheFirstBaseUnderTheTarget()
         {
             _settings.BaseSelectionMethod = EBaseSelectionMethod.Traditional;
