@@ -124,5 +124,42 @@ namespace Tests.WombatDao
             var updater = new SqlSchemaUpdater(new FormulaBookProductNamesIOFactory(EFormulaBookSchema.MR120, EApplicationType.Matchrite), daoFactory, productNameFactory);
             Assert.True(updater.IsSqlSchemaCurrent(book, EApplicationType.Matchrite));
         }
+
+        [Fact]
+        public void Schema1BookGoesIntoTheMatchRiteDatabaseAndIsDeletedWithItsColors()
+        {
+            IDatabase book = CreateGarroviaBook();
+            var daoFactory = new DaoFactory(new FandeckColorFactory(new ColorLib(), new ColorMath()), new Rounding(), EApplicationType.Matchrite, EFormulaBookSchema.Version1, new Cancelable());
+            var productNameFactory = new ProductNameFactory(new ProductNameGenerator(EFormulaBookSchema.Version1, EApplicationType.Matchrite));
+            var matchRiteDao = new MatchRiteDao();
+
+            new DatabaseSync(new List<IDatabase> { book }.AsReadOnly(), _bookDao, productNameFactory, EFormulaBookSchema.Version1, EApplicationType.Matchrite, daoFactory) { ForceOverwrite = true }
+                .Sync(EApplicationType.Matchrite);
+
+            Assert.True(matchRiteDao.DoesFormulaBookExistWithPartAndVersion(BookPart, "1.0"));
+            Guid bookId = matchRiteDao.FormulaBookRows().Rows.Cast<FormulaBookDataSet.FORMULABOOKRow>().Single(r => r.FormulaBookPart == BookPart).FormulaBookId;
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM COLORS"));
+
+            matchRiteDao.DeleteFormulaBooksWithIds(new[] { bookId });
+            matchRiteDao.DeleteColorsThatDontBelongToAFormula();
+            matchRiteDao.DeleteProductLinesThatDontBelongToAFormula();
+
+            Assert.False(matchRiteDao.DoesFormulaBookExistWithPartAndVersion(BookPart, "1.0"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM FORMULAS"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM COLORS"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM PRODUCTLINES"));
+        }
+
+        private static int Count(string sql)
+        {
+            using (var connection = new System.Data.SqlClient.SqlConnection(SqlConnectionProvider.GetConnectionStringForMatchriteDatabase()))
+            {
+                connection.Open();
+                using (var command = new System.Data.SqlClient.SqlCommand(sql, connection))
+                {
+                    return Convert.ToInt32(command.ExecuteScalar());
+                }
+            }
+        }
     }
 }
