@@ -7,7 +7,7 @@ namespace SoldaTix
     /// One colorant of a formula: its volume (Amount, fluid ounces) and the same volume split into
     /// the database's major to sub-sub-minor units.
     /// </summary>
-    public interface IPigmentQuantity : ICloneable
+    public interface IPigmentQuantity : IPigment, ICloneable
     {
         string PigmentName { get; }
         double Amount { get; set; }

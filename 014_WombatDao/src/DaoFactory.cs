@@ -18,11 +18,11 @@ namespace WombatDao
     /// </summary>
     public class DaoFactory : IDaoFactory
     {
+        // The callers hand in a cancelable; none of the DAOs built here takes one.
         private readonly IFandeckColorFactory _fandeckColorFactory;
         private readonly IFormulaRoundingSettings _formulaRoundingSettings;
         private readonly EApplicationType _applicationType;
         private readonly EFormulaBookSchema _formulaBookSchema;
-        private readonly ICancelable _cancelable;
         private readonly StringCollection _selectedBarCodes;
 
         public DaoFactory(IFandeckColorFactory fandeckColorFactory, IFormulaRoundingSettings formulaRoundingSettings,
@@ -33,18 +33,12 @@ namespace WombatDao
             _formulaRoundingSettings = formulaRoundingSettings;
             _applicationType = applicationType;
             _formulaBookSchema = formulaBookSchema;
-            _cancelable = cancelable;
             _selectedBarCodes = selectedBarCodes;
         }
 
         public EApplicationType ApplicationType
         {
             get { return _applicationType; }
-        }
-
-        public ICancelable Cancelable
-        {
-            get { return _cancelable; }
         }
 
         public EFormulaBookSchema GetFormulaBookSchema()

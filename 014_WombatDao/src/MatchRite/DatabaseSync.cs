@@ -26,6 +26,7 @@ namespace WombatDao.MatchRite
     /// </summary>
     public class DatabaseSync
     {
+        // The DAOs the sync reads through are handed in; the factory argument is not needed.
         private static readonly ILog Log = LogManager.GetLogger(typeof(DatabaseSync));
 
         private readonly ReadOnlyCollection<IDatabase> _databases;
@@ -34,7 +35,6 @@ namespace WombatDao.MatchRite
         private readonly ProductNameFactory _productNameFactory;
         private readonly EFormulaBookSchema _formulaBookSchema;
         private readonly EApplicationType _applicationType;
-        private readonly IDaoFactory _daoFactory;
         private readonly MatchriteDatabaseWriterFactory _writerFactory = new MatchriteDatabaseWriterFactory();
 
         public DatabaseSync(ReadOnlyCollection<IDatabase> databases, IFormulaBookDaoGarrovia formulaBookDao, ProductNameFactory productNameFactory,
@@ -45,7 +45,6 @@ namespace WombatDao.MatchRite
             _productNameFactory = productNameFactory;
             _formulaBookSchema = formulaBookSchema;
             _applicationType = applicationType;
-            _daoFactory = daoFactory;
         }
 
         public DatabaseSync(IMatchriteDatabaseConverterData converterData, IFormulaBookDaoGarrovia formulaBookDao, ProductNameFactory productNameFactory,

@@ -1,8 +1,8 @@
 namespace SoldaTix
 {
     /// <summary>
-    /// A pigment of a recipe (only WombatDao's customer files use it); the items handed in are
-    /// pigment quantities.
+    /// A pigment of a recipe by name; the customer files copy a formula with a list of them,
+    /// which are pigment quantities.
     /// </summary>
     public interface IPigment
     {
