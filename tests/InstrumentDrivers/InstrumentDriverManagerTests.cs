@@ -180,9 +180,10 @@ namespace Tests.InstrumentDrivers
             Assert.Equal(EInstrumentActivationType.User, manager.GetCalibrationActivationType());
             manager.PollForCalibration(ECalibrationType.White);
             Assert.Equal("success White", reports.NextCalibration());
+            // Each calibration thread disconnects after reporting: wait for it before going on.
+            for (int i = 0; i < 100 && manager.IsConnected(); i++) Thread.Sleep(50);
             manager.PollForCalibration(ECalibrationType.Black);
             Assert.Equal("success Black", reports.NextCalibration());
-            // The calibration thread disconnects after reporting.
             for (int i = 0; i < 100 && manager.IsConnected(); i++) Thread.Sleep(50);
 
             manager.CreatePortableDeviceConnection(InstrumentType.Ci6x);
