@@ -69,7 +69,7 @@ namespace Tests.WombatDao
         {
             if (File.Exists(Path.Combine(folder, "NAME.DAT")) && !File.Exists(Path.Combine(folder, "name.dat")))
             {
-                File.Copy(Path.Combine(folder, "NAME.DAT"), Path.Combine(folder, "name.dat"));
+                File.Move(Path.Combine(folder, "NAME.DAT"), Path.Combine(folder, "name.dat"));
             }
         }
 
