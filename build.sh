@@ -18,6 +18,9 @@ dotnet build stubs/InstrumentService/InstrumentService.csproj -c Release -nologo
 
 if [ "${1:-}" = test ]; then
   # The SQL Server stand-in (stubs/SqlServer) serves the tests; it is stopped when this script exits.
+  # Its SQL Browser port (UDP 1434) is one per machine, so test runs on one machine take turns.
+  exec 9>/tmp/backend-sqlserver-standin.lock
+  command -v flock >/dev/null && flock 9
   sqldata=$(mktemp -d)
   dotnet stubs/SqlServer/bin/Release/SqlServerStandIn.dll "$sqldata" >"$sqldata/server.log" 2>&1 &
   sqlpid=$!
