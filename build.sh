@@ -24,9 +24,9 @@ if [ "${1:-}" = test ]; then
   sqldata=$(mktemp -d)
   dotnet stubs/SqlServer/bin/Release/SqlServerStandIn.dll "$sqldata" >"$sqldata/server.log" 2>&1 &
   sqlpid=$!
-  trap 'kill $sqlpid 2>/dev/null; wait $sqlpid 2>/dev/null; rm -rf "$sqldata"' EXIT
-  for _ in $(seq 100); do grep -q ready "$sqldata/server.log" && break; sleep 0.2; done
-  grep -q ready "$sqldata/server.log" || { cat "$sqldata/server.log"; exit 1; }
+  trap 'kill $sqlpid 2>/dev/null || true; wait $sqlpid 2>/dev/null || true; rm -rf "$sqldata"' EXIT
+  for _ in $(seq 100); do grep -q 'stand-in ready' "$sqldata/server.log" && break; sleep 0.2; done
+  grep -q 'stand-in ready' "$sqldata/server.log" || { cat "$sqldata/server.log"; exit 1; }
   runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
   # The printing tests need a printer: CUPS with a PDF printer, started here if it is not running.
   cupspid=
