@@ -25,7 +25,12 @@ namespace SqlServerStandIn
             var instances = new[] { "MATCHRITE", "MRDC" }.Select(n => new Instance(n, Path.Combine(dataDir, n))).ToList();
             foreach (var i in instances) i.Start();
             var browser = new Browser(instances);
-            browser.Start();
+            try { browser.Start(); }
+            catch (SocketException e)
+            {
+                Console.Error.WriteLine("UDP port 1434 (SQL Browser) is taken, by another SQL Server or stand-in: " + e.Message);
+                return 2;
+            }
             Console.WriteLine("SQL Server stand-in ready: " + string.Join(", ", instances.Select(i => "localhost\\" + i.Name + " on port " + i.Port)) + "; data in " + dataDir);
             var stop = new ManualResetEventSlim();
             using var term = PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; stop.Set(); });
