@@ -211,7 +211,6 @@ namespace SqlServerStandIn
         static (int, string) Map(SqliteException e)
         {
             string m = e.Message;
-            int at = m.IndexOf("SQLite Error", StringComparison.Ordinal);
             int colon = m.IndexOf(": '", StringComparison.Ordinal);
             string detail = colon >= 0 ? m.Substring(colon + 3).TrimEnd('.', '\'') : m;
             if (detail.StartsWith("no such table: ")) return (208, "Invalid object name '" + detail.Substring(15).Replace("master.", "") + "'.");

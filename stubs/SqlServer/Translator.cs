@@ -323,7 +323,7 @@ namespace SqlServerStandIn
                 if (dotNext && tok.Is("INFORMATION_SCHEMA") && n2 < t.Count && InformationSchema.TryGetValue(t[n2].Name, out var view))
                 { o.Append(view); i = n2; continue; }
                 if (tok.Kind == K.Word && (tok.Is("sysprocesses") || tok.Is("dm_exec_sessions"))) { o.Append(processes); continue; }
-                if (tok.Kind == K.Word && SysViews.ContainsKey(tok.Text) && tok.Is("sysobjects")) { o.Append(SysViews["sysobjects"]); continue; }
+                if (tok.Kind == K.Word && tok.Is("sysobjects")) { o.Append(SysViews["sysobjects"]); continue; }
                 if (tok.Kind == K.Word && tok.Is("sysdatabases") && !inMaster && !(i > 0 && t[i - 1].IsPunct("."))) { o.Append("master.sysdatabases"); continue; }
                 if (tok.Is("TOP") && tok.Kind == K.Word && n1 < t.Count)
                 {
