@@ -88,8 +88,8 @@ namespace Tests.WombatDao
             PaintLineTests.MatchFileNameCase(dir);
             File.AppendAllText(Path.Combine(dir, "name.dat"), "major title=Ounces\nmajor unit=1\nminor title=32nds\nminor unit=32\nsub-minor title=Half\nsub-minor unit=2\n");
             File.WriteAllText(Path.Combine(dir, "ProductNames.xml"),
-                "<ProductNames><ProductName Name=\"Interior Flat\"><Option ID=\"1\">Interior</Option><Option ID=\"2\">Flat</Option></ProductName>" +
-                "<ProductName Name=\"Exterior\"><Option ID=\"1\">Exterior</Option></ProductName></ProductNames>");
+                "<ProductNames><ProductName Name=\"Interior Flat\"><Option ID=\"1\">Interior</Option><Option ID=\"2\">Flat</Option><Option ID=\"3\" /><Option ID=\"4\" /></ProductName>" +
+                "<ProductName Name=\"Exterior\"><Option ID=\"1\">Exterior</Option><Option ID=\"2\" /><Option ID=\"3\" /><Option ID=\"4\" /></ProductName></ProductNames>");
             return _installed.GetFormulaBookDatabaseForPartNumber(BookPart);
         }
 
@@ -123,6 +123,13 @@ namespace Tests.WombatDao
 
             var updater = new SqlSchemaUpdater(new FormulaBookProductNamesIOFactory(EFormulaBookSchema.MR120, EApplicationType.Matchrite), daoFactory, productNameFactory);
             Assert.True(updater.IsSqlSchemaCurrent(book, EApplicationType.Matchrite));
+
+            // Converting again keeps the old file, which can be put back.
+            Assert.True(updater.UpdateSqlDatabase(book, EApplicationType.Matchrite));
+            Assert.True(File.Exists(Path.Combine(book.Path, "formulabook.mdf.bak")));
+            updater.RestoreBackedUpSQLDatabase(book, EApplicationType.Matchrite);
+            Assert.True(updater.IsSqlSchemaCurrent(book, EApplicationType.Matchrite));
+            Assert.Equal(new[] { "Exterior", "Interior Flat" }, dao.GetProductLinesForFormulaBook(book).GetAllProductNames());
         }
 
         [Fact]
