@@ -9,6 +9,9 @@ using Xunit;
 
 namespace Tests.WombatDao
 {
+    // The DataSet, not the namespace CustomerFiles of part 005 (which the tests also reference).
+    using CustomerFiles = global::WombatDao.CustomerFiles.CustomerFiles;
+
     /// <summary>
     /// The CUSTOMER database on the stand-in, its tables made from the CustomerFiles DataSet (the
     /// customer database's own creation belongs to the customer files part).
@@ -121,6 +124,9 @@ namespace Tests.WombatDao
             Assert.Equal("Lee", row.LASTNAME);
             Assert.Equal("Gallon", row.CANSIZE);
             Assert.Equal("01231", row.BARCODE);
+            row.FORMULACODE = "JOB-78";
+            dao.UpdateFormulas(row);
+            Assert.Equal("JOB-78", dao.GetFormulaCode(formula.FORMULAID));
 
             dao.DeleteFormula(formula.FORMULAID);
             Assert.DoesNotContain(dao.GetAllFormulasWithFormulaCode("JOB"), r => r.FormulaId == formula.FORMULAID);
