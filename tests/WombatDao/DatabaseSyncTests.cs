@@ -107,6 +107,8 @@ namespace Tests.WombatDao
             Assert.True(File.Exists(Path.Combine(book.Path, "formulabook.mdf")));
             var dao = new SQLSchema2Dao(EApplicationType.Matchrite, _installed, new ProductNamesSqlFactory(), new Rounding(), new List<IDatabase>(), fandeckColorFactory);
             Assert.Equal(_bookDao.GetCanSizesForFormulaBook(book).Select(c => c.Name), dao.GetCanSizesForFormulaBook(book).Select(c => c.Name));
+            // Without the Garrovia DAO, the factory's schema 2 formula-book DAO answers from SQL.
+            Assert.Equal(new[] { "Exterior", "Interior Flat" }, daoFactory.CreateWombatDao(false).GetListofProductsFor(book));
             Assert.Equal(new[] { "Exterior", "Interior Flat" }, dao.GetProductLinesForFormulaBook(book).GetAllProductNames());
             Assert.Equal(new[] { "Interior", "Flat" }, dao.GetSelectionsForProductName(book, "Interior Flat"));
             Assert.Equal(new[] { "Deep", "Pastel" }, dao.GetBasesForDatabase(book).Select(b => b.DisplayName).OrderBy(n => n));
