@@ -146,6 +146,9 @@ namespace Tests.WombatDao
                 .Sync(EApplicationType.Matchrite);
 
             Assert.True(matchRiteDao.DoesFormulaBookExistWithPartAndVersion(BookPart, "1.0"));
+            // Converting the book again replaces the earlier copy and the colours only it used.
+            new DatabaseSync(new List<IDatabase> { book }.AsReadOnly(), _bookDao, productNameFactory, EFormulaBookSchema.Version1, EApplicationType.Matchrite, daoFactory) { ForceOverwrite = true }
+                .Sync(EApplicationType.Matchrite);
             Guid bookId = matchRiteDao.FormulaBookRows().Rows.Cast<FormulaBookDataSet.FORMULABOOKRow>().Single(r => r.FormulaBookPart == BookPart).FormulaBookId;
             Assert.Equal(2, Count("SELECT COUNT(*) FROM COLORS"));
 

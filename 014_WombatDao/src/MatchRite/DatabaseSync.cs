@@ -36,6 +36,7 @@ namespace WombatDao.MatchRite
         private readonly EFormulaBookSchema _formulaBookSchema;
         private readonly EApplicationType _applicationType;
         private readonly MatchriteDatabaseWriterFactory _writerFactory = new MatchriteDatabaseWriterFactory();
+        private readonly MatchRiteDao _matchRiteDao = new MatchRiteDao();
 
         public DatabaseSync(ReadOnlyCollection<IDatabase> databases, IFormulaBookDaoGarrovia formulaBookDao, ProductNameFactory productNameFactory,
                             EFormulaBookSchema formulaBookSchema, EApplicationType applicationType, IDaoFactory daoFactory)
@@ -74,15 +75,18 @@ namespace WombatDao.MatchRite
             }
             foreach (IDatabase database in _databases)
             {
-                if (!ForceOverwrite && File.Exists(Path.Combine(database.Path, FormulaBookFiles.FormulaBookMdfName)))
+                bool isVersion1 = _formulaBookSchema == EFormulaBookSchema.Version1;
+                bool exists = isVersion1 ? _matchRiteDao.DoesFormulaBookExistWithPartAndVersion(database.Part, database.Version)
+                                         : File.Exists(Path.Combine(database.Path, FormulaBookFiles.FormulaBookMdfName));
+                if (!ForceOverwrite && exists)
                 {
                     Log.Info("SQL database exists for " + database.Part + "; not converted again");
                     continue;
                 }
                 Log.Info("Converting formula book " + database.Part + " to SQL");
-                if (_formulaBookSchema == EFormulaBookSchema.Version1)
+                if (isVersion1)
                 {
-                    SyncVersion1(database, applicationType);
+                    SyncVersion1(database);
                 }
                 else
                 {
@@ -129,14 +133,27 @@ namespace WombatDao.MatchRite
             }
         }
 
-        private void SyncVersion1(IDatabase database, EApplicationType applicationType)
+        /// <summary>
+        /// An earlier copy of the book (same part and version) goes first, with the colours and
+        /// product lines only it used.
+        /// </summary>
+        private void SyncVersion1(IDatabase database)
         {
+            var earlierCopies = _matchRiteDao.FormulaBookRows().Rows.Cast<FormulaBookDataSet.FORMULABOOKRow>()
+                                             .Where(row => row.FormulaBookPart == database.Part && row.FormulaBookVersion == database.Version)
+                                             .Select(row => row.FormulaBookId).ToList();
+            if (earlierCopies.Count > 0)
+            {
+                _matchRiteDao.DeleteFormulaBooksWithIds(earlierCopies);
+                _matchRiteDao.DeleteColorsThatDontBelongToAFormula();
+                _matchRiteDao.DeleteProductLinesThatDontBelongToAFormula();
+            }
+
             IDictionary<IColorItem, IList<Formula>> formulas;
             int totalFormulas;
             IList<IColorItem> colorItems = _formulaBookDao.GetColorsItemsFormulasForFormulaBook(database, out formulas, out totalFormulas);
             IProductNames productNames = _productNameFactory.LoadProductNames(database);
             var adder = (FormulaSqlAdder)_writerFactory.CreateVersion1DatabaseWriter(SqlConnectionProvider.GetConnectionStringForMatchriteDatabase());
-            adder.DeleteFormulaBook(database);
             Guid formulaBookId = adder.AddFormulaBook(database);
             adder.AddCanSizes(formulaBookId, _formulaBookDao.GetCanSizesForFormulaBook(database));
             adder.AddDelimitersToFormulaBook(formulaBookId, _formulaBookDao.GetDelimiters(database));

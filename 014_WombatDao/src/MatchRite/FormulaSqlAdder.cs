@@ -55,14 +55,6 @@ namespace WombatDao.MatchRite
         }
 
         /// <summary>
-        /// Removes an earlier copy of the book (same part and version) with its formulas.
-        /// </summary>
-        public void DeleteFormulaBook(IDatabase database)
-        {
-            Execute("DELETE FROM FORMULABOOK WHERE FormulaBookPart = @part AND FormulaBookVersion = @version", "@part", database.Part, "@version", database.Version);
-        }
-
-        /// <summary>
         /// The can sizes of the book's folder (its can size ini).
         /// </summary>
         public void AddCansizesForDatabase(IDatabase databaseToAdd, Guid formulaBookID)
