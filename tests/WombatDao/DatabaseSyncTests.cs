@@ -88,8 +88,8 @@ namespace Tests.WombatDao
             PaintLineTests.MatchFileNameCase(dir);
             File.AppendAllText(Path.Combine(dir, "name.dat"), "major title=Ounces\nmajor unit=1\nminor title=32nds\nminor unit=32\nsub-minor title=Half\nsub-minor unit=2\n");
             File.WriteAllText(Path.Combine(dir, "ProductNames.xml"),
-                "<ProductNames><ProductName Name=\"Interior Flat\"><Option ID=\"1\">Interior</Option><Option ID=\"2\">Flat</Option></ProductName>" +
-                "<ProductName Name=\"Exterior\"><Option ID=\"1\">Exterior</Option></ProductName></ProductNames>");
+                "<ProductNames><ProductName Name=\"Interior Flat\"><Option ID=\"1\">Interior</Option><Option ID=\"2\">Flat</Option><Option ID=\"3\" /><Option ID=\"4\" /></ProductName>" +
+                "<ProductName Name=\"Exterior\"><Option ID=\"1\">Exterior</Option><Option ID=\"2\" /><Option ID=\"3\" /><Option ID=\"4\" /></ProductName></ProductNames>");
             return _installed.GetFormulaBookDatabaseForPartNumber(BookPart);
         }
 
@@ -107,6 +107,8 @@ namespace Tests.WombatDao
             Assert.True(File.Exists(Path.Combine(book.Path, "formulabook.mdf")));
             var dao = new SQLSchema2Dao(EApplicationType.Matchrite, _installed, new ProductNamesSqlFactory(), new Rounding(), new List<IDatabase>(), fandeckColorFactory);
             Assert.Equal(_bookDao.GetCanSizesForFormulaBook(book).Select(c => c.Name), dao.GetCanSizesForFormulaBook(book).Select(c => c.Name));
+            // Without the Garrovia DAO, the factory's schema 2 formula-book DAO answers from SQL.
+            Assert.Equal(new[] { "Exterior", "Interior Flat" }, daoFactory.CreateWombatDao(false).GetListofProductsFor(book));
             Assert.Equal(new[] { "Exterior", "Interior Flat" }, dao.GetProductLinesForFormulaBook(book).GetAllProductNames());
             Assert.Equal(new[] { "Interior", "Flat" }, dao.GetSelectionsForProductName(book, "Interior Flat"));
             Assert.Equal(new[] { "Deep", "Pastel" }, dao.GetBasesForDatabase(book).Select(b => b.DisplayName).OrderBy(n => n));
@@ -123,6 +125,13 @@ namespace Tests.WombatDao
 
             var updater = new SqlSchemaUpdater(new FormulaBookProductNamesIOFactory(EFormulaBookSchema.MR120, EApplicationType.Matchrite), daoFactory, productNameFactory);
             Assert.True(updater.IsSqlSchemaCurrent(book, EApplicationType.Matchrite));
+
+            // Converting again keeps the old file, which can be put back.
+            Assert.True(updater.UpdateSqlDatabase(book, EApplicationType.Matchrite));
+            Assert.True(File.Exists(Path.Combine(book.Path, "formulabook.mdf.bak")));
+            updater.RestoreBackedUpSQLDatabase(book, EApplicationType.Matchrite);
+            Assert.True(updater.IsSqlSchemaCurrent(book, EApplicationType.Matchrite));
+            Assert.Equal(new[] { "Exterior", "Interior Flat" }, dao.GetProductLinesForFormulaBook(book).GetAllProductNames());
         }
 
         [Fact]
@@ -137,6 +146,9 @@ namespace Tests.WombatDao
                 .Sync(EApplicationType.Matchrite);
 
             Assert.True(matchRiteDao.DoesFormulaBookExistWithPartAndVersion(BookPart, "1.0"));
+            // Converting the book again replaces the earlier copy and the colours only it used.
+            new DatabaseSync(new List<IDatabase> { book }.AsReadOnly(), _bookDao, productNameFactory, EFormulaBookSchema.Version1, EApplicationType.Matchrite, daoFactory) { ForceOverwrite = true }
+                .Sync(EApplicationType.Matchrite);
             Guid bookId = matchRiteDao.FormulaBookRows().Rows.Cast<FormulaBookDataSet.FORMULABOOKRow>().Single(r => r.FormulaBookPart == BookPart).FormulaBookId;
             Assert.Equal(2, Count("SELECT COUNT(*) FROM COLORS"));
 
