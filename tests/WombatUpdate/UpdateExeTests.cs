@@ -248,6 +248,9 @@ namespace Tests.WombatUpdate
             // the range of folders by their own names.
             Assert.Equal(0, Run("/path:" + Path.Combine(_work, "zips"), "/recursive", "/anyall:" + legal, "/startat:cf705-9301", "/endat:CF705-9301"));
             Assert.Equal(zipPath + ",FAIL,Already proccessed", File.ReadAllLines(Path.Combine(_work, "crawler_log.csv")).Last());
+
+            // An Any.All folder that is not there ends the program with -1.
+            Assert.Equal(255, Run("/path:" + Path.Combine(_work, "zips"), "/recursive", "/anyall:" + Path.Combine(_work, "missing")));
         }
 
         [Fact]
