@@ -2,6 +2,7 @@ using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
 using System.Data.SqlClient;
 using log4net;
+using CustomerFiles.Properties;
 
 namespace CustomerFiles
 {
@@ -10,7 +11,7 @@ namespace CustomerFiles
     /// <summary>
     /// Catalog is Master, so the session is not itself a connection to the database being repaired.
     /// </summary>
-    const string ConnectionString = @"Data Source=localhost\MATCHRITE;Initial Catalog=Master;Persist Security Info=True;User ID=sa;Password=PASSWORD_PLACEHOLDER";
+    static readonly string ConnectionString = @"Data Source=localhost\MATCHRITE;Initial Catalog=Master;Persist Security Info=True;User ID=sa;Password=" + Settings.Default.SaPassword;
     private const string CustomerFilesDatabaseName = "CUSTOMER";
     private const string SingleUserModeSQL = "Alter database Customer set single_user with no_wait";
     private const string MultiUserModeSQL = "Alter database Customer set MULTI_USER  with no_wait";

@@ -397,7 +397,7 @@ namespace CustomerFiles
                 foreach (XmlNode wln in reflectanceType.SelectNodes("R"))
                 {
                     WombatDao.CustomerFiles.CustomerFiles.REFLECTANCESRow reflectanceGravura = _customerFiles.REFLECTANCES.NewREFLECTANCESRow();
-                    reflectanceGravura.Value = StringUtils.ToDouble(wln.Value);
+                    reflectanceGravura.Value = StringUtils.ToDouble(wln.InnerText);
                     reflectanceGravura.Wavelength = wln.Name;
                     
                     reflectanceGravura.ColorID = color.COLORID;

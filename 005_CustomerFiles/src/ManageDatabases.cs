@@ -63,7 +63,7 @@ namespace CustomerFiles
         /// </summary>
         public bool TestConnection()
         {
-            var serverConnection = new ServerConnection(ConnectionString, "sa", "YOUR_SA_PASSWORD");
+            var serverConnection = new ServerConnection(ConnectionString, "sa", Settings.Default.SaPassword);
             var isDatabasePresent = false;
             try
             {
@@ -116,7 +116,7 @@ namespace CustomerFiles
             Log.Info("Starting restore of database: " + partNumber);
             try
             {
-                var serverConnection = new ServerConnection(ConnectionString, "sa", "YOUR_SA_PASSWORD");
+                var serverConnection = new ServerConnection(ConnectionString, "sa", Settings.Default.SaPassword);
                 var server = new Server(serverConnection);
                 var backupPath = Path.Combine(WombatConfig.GetInstallDirectory(), "MTCHRITE-SQL-Backups");
                 backupPath = Path.Combine(backupPath, partNumber);
@@ -217,7 +217,7 @@ namespace CustomerFiles
         private void RestoreSQLServerBackup(string databaseFileName, PercentCompleteEventHandler percentCompleteEventHandler,
             Action<bool> restoreCompleteAction)
         {
-            var serverConnection = new ServerConnection(ConnectionString, "sa", "YOUR_SA_PASSWORD");
+            var serverConnection = new ServerConnection(ConnectionString, "sa", Settings.Default.SaPassword);
             var server = new Server(serverConnection);
             // Extract from zip archive (will overwrite any existing file of the same path/name)
             var wasExtracted = _fileUtils.ExtractToTempBackupFile(ref databaseFileName);
@@ -312,7 +312,7 @@ namespace CustomerFiles
         // so it's missing some tables and columns.
         public void UpdateDatabaseFromColorDesignerToWombat()
         {
-            var serverConnection = new ServerConnection(ConnectionString, "sa", "YOUR_SA_PASSWORD");
+            var serverConnection = new ServerConnection(ConnectionString, "sa", Settings.Default.SaPassword);
             var server = new Server(serverConnection);
 
             // The lookup tries both spellings of the name before giving up.
@@ -386,7 +386,7 @@ namespace CustomerFiles
         public void UpdateCustomerDatabase()
         {
             Log.Info("Entered UpdateCustomerDatabase()");
-            var serverConnection = new ServerConnection(ConnectionString, "sa", "YOUR_SA_PASSWORD");
+            var serverConnection = new ServerConnection(ConnectionString, "sa", Settings.Default.SaPassword);
             var server = new Server(serverConnection);
             // Unlike the other lookups, a missing database is not checked here, so Tables throws a
             // NullReferenceException.
@@ -467,7 +467,7 @@ namespace CustomerFiles
         /// </summary>
         private Database ConnectCustomerFiles()
         {
-            var serverConnection = new ServerConnection(ConnectionString, "sa", "YOUR_SA_PASSWORD");
+            var serverConnection = new ServerConnection(ConnectionString, "sa", Settings.Default.SaPassword);
             var server = new Server(serverConnection);
             var customerDatabase = server.Databases["Customer"] ?? server.Databases[CustomerDatabaseName];
             if (customerDatabase == null || customerDatabase.Tables == null)
@@ -492,7 +492,7 @@ namespace CustomerFiles
                     backupDatabase = new Backup();
                 }
 
-                var serverConnection = new ServerConnection(ConnectionString, "sa", "YOUR_SA_PASSWORD");
+                var serverConnection = new ServerConnection(ConnectionString, "sa", Settings.Default.SaPassword);
                 var server = new Server(serverConnection);
                 backupDatabase.Database = CustomerDatabaseName;
                 backupDatabase.Action = BackupActionType.Database;
@@ -537,7 +537,7 @@ namespace CustomerFiles
                     backupDatabase = new Backup();
                 }
 
-                var serverConnection = new ServerConnection(ConnectionString, "sa", "YOUR_SA_PASSWORD");
+                var serverConnection = new ServerConnection(ConnectionString, "sa", Settings.Default.SaPassword);
                 var server = new Server(serverConnection);
                 backupDatabase.Database = CustomerDatabaseName;
                 backupDatabase.Action = BackupActionType.Database;
@@ -658,7 +658,7 @@ namespace CustomerFiles
                 // grows with the number found.
                 var sqlConnection =
                     new SqlConnection("Data Source=" + serverName +
-                                      @"\matchrite;Initial Catalog=CUSTOMER;User ID=sa;Password=YOUR_SA_PASSWORD; Connection Timeout=60");
+                                      @"\matchrite;Initial Catalog=CUSTOMER;User ID=sa;Password=" + Settings.Default.SaPassword + "; Connection Timeout=60");
                 try
                 {
                     sqlConnection.Open();
