@@ -9,6 +9,9 @@ using Xunit;
 
 namespace Tests.WombatDao
 {
+    // The DataSet, not the namespace CustomerFiles of part 005 (which the tests also reference).
+    using CustomerFiles = global::WombatDao.CustomerFiles.CustomerFiles;
+
     /// <summary>
     /// The CUSTOMER database on the stand-in, its tables made from the CustomerFiles DataSet (the
     /// customer database's own creation belongs to the customer files part).
