@@ -11,6 +11,8 @@ dotnet build Back.sln -c Release -nologo -v q
 dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v q
 # The label engine stand-in, next to the test assembly where DllImport("labels") finds it.
 gcc -shared -fPIC -O2 -o tests/bin/Release/liblabels.so stubs/Labels/labels.c -ldl
+# The legacy customer-file reader stand-in (005), next to the tests for DllImport("MRCustomerFiles.dll").
+gcc -shared -fPIC -O2 -o tests/bin/Release/libMRCustomerFiles.so stubs/MRCustomerFiles/MRCustomerFiles.c
 # Instrument stand-ins used by the 008 tests: native libraries beside the tests, and the
 # instrument service (the tests start it).
 bash stubs/Instruments/build.sh "$PWD/tests/bin/Release"

@@ -500,7 +500,7 @@ namespace CustomerFiles
 
                 // The name is built from unpadded date and time fields. For example, month 3, day
                 // 5, hour 9, minute 7 and second 2 give "...35_972.cdb".
-                dbFilePath = _fileUtils.MyDocumentsFolder + "\\CustomerDB-" + DateTime.Now.Year + DateTime.Now.Month +
+                dbFilePath = _fileUtils.MyDocumentsFolder + Path.DirectorySeparatorChar + "CustomerDB-" + DateTime.Now.Year + DateTime.Now.Month +
                              DateTime.Now.Day + "_" + DateTime.Now.Hour + DateTime.Now.Minute + DateTime.Now.Second + ".cdb";
                 backupDatabase.Devices.AddDevice(dbFilePath, DeviceType.File);
                 backupDatabase.BackupSetName = "Customer Database Backup";
@@ -543,7 +543,7 @@ namespace CustomerFiles
                 backupDatabase.Action = BackupActionType.Database;
                 backupDatabase.Incremental = false;
 
-                var dbFilePath = _fileUtils.MyDocumentsFolder + "\\CustomerDB-" + DateTime.Now.Year + DateTime.Now.Month +
+                var dbFilePath = _fileUtils.MyDocumentsFolder + Path.DirectorySeparatorChar + "CustomerDB-" + DateTime.Now.Year + DateTime.Now.Month +
                              DateTime.Now.Day + "_" + DateTime.Now.Hour + DateTime.Now.Minute + DateTime.Now.Second + ".cdb";
                 backupDatabase.Devices.AddDevice(dbFilePath, DeviceType.File);
                 backupDatabase.BackupSetName = "Customer Database Backup";

@@ -20,7 +20,7 @@ namespace Microsoft.SqlServer.Management.Common
 
         public ServerConnection(string serverInstance, string userName, string password)
         {
-            var builder = new SqlConnectionStringBuilder { DataSource = serverInstance, UserID = userName, Password = password, InitialCatalog = "master" };
+            var builder = new SqlConnectionStringBuilder { DataSource = serverInstance, UserID = userName, Password = password, InitialCatalog = "master", PersistSecurityInfo = true };
             _connection = new SqlConnection(builder.ConnectionString);
         }
 

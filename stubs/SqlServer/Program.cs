@@ -187,7 +187,7 @@ namespace SqlServerStandIn
             {
                 using var c = Open(MasterFile);
                 using var cmd = c.CreateCommand();
-                cmd.CommandText = "SELECT name, filename, logfile FROM sysdatabases WHERE name = $n";
+                cmd.CommandText = "SELECT name, filename, logfile FROM sysdatabases WHERE name = $n COLLATE NOCASE";
                 cmd.Parameters.AddWithValue("$n", name);
                 using var r = cmd.ExecuteReader();
                 if (!r.Read()) return null;

@@ -278,9 +278,9 @@ namespace SoldaTix.Utility
         }
 
         /// <summary>
-        /// When the file is a zip archive, extracts its first entry into the temporary folder,
-        /// points filePath at the extracted file and returns true; otherwise returns false and
-        /// leaves filePath alone.
+        /// When the file is a zip archive, extracts its first entry into a new temporary folder
+        /// (the caller deletes the file and that folder), points filePath at the extracted file and
+        /// returns true; otherwise returns false and leaves filePath alone.
         /// </summary>
         public bool ExtractToTempBackupFile(ref string filePath)
         {
@@ -295,7 +295,7 @@ namespace SoldaTix.Utility
                 {
                     return false;
                 }
-                var target = Path.Combine(Path.GetTempPath(), entry.Name);
+                var target = Path.Combine(CreateTempDirectory(), entry.Name);
                 entry.ExtractToFile(target, true);
                 filePath = target;
                 return true;
