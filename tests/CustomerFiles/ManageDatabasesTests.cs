@@ -145,6 +145,20 @@ namespace Tests.CustomerFiles
         }
 
         [Fact]
+        public void ListedServersAreLocalhostAndThoseWhoseMatchriteInstanceHoldsTheCustomerDatabase()
+        {
+            var withCustomer = _manage.ListAvailableSQLServers();
+            // The probes' pooled sessions would keep the database in use.
+            SqlConnection.ClearAllPools();
+            Execute(MasterConnection, "DROP DATABASE [CUSTOMER]");
+            var withoutCustomer = _manage.ListAvailableSQLServers();
+
+            // The stand-in's browser names this machine for both of its instances, so it is probed twice.
+            Assert.Equal(new[] { "localhost", Environment.MachineName, Environment.MachineName }, withCustomer);
+            Assert.Equal(new[] { "localhost" }, withoutCustomer);
+        }
+
+        [Fact]
         public void UpgradeBringsAColorDesignerDatabaseToVersion2AndCanRunAgain()
         {
             var colorId = Guid.NewGuid();
