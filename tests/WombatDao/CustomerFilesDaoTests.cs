@@ -124,6 +124,9 @@ namespace Tests.WombatDao
             Assert.Equal("Lee", row.LASTNAME);
             Assert.Equal("Gallon", row.CANSIZE);
             Assert.Equal("01231", row.BARCODE);
+            row.FORMULACODE = "JOB-78";
+            dao.UpdateFormulas(row);
+            Assert.Equal("JOB-78", dao.GetFormulaCode(formula.FORMULAID));
 
             dao.DeleteFormula(formula.FORMULAID);
             Assert.DoesNotContain(dao.GetAllFormulasWithFormulaCode("JOB"), r => r.FormulaId == formula.FORMULAID);

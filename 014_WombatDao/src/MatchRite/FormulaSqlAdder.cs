@@ -55,14 +55,6 @@ namespace WombatDao.MatchRite
         }
 
         /// <summary>
-        /// Removes an earlier copy of the book (same part and version) with its formulas.
-        /// </summary>
-        public void DeleteFormulaBook(IDatabase database)
-        {
-            Execute("DELETE FROM FORMULABOOK WHERE FormulaBookPart = @part AND FormulaBookVersion = @version", "@part", database.Part, "@version", database.Version);
-        }
-
-        /// <summary>
         /// The can sizes of the book's folder (its can size ini).
         /// </summary>
         public void AddCansizesForDatabase(IDatabase databaseToAdd, Guid formulaBookID)
@@ -91,10 +83,10 @@ namespace WombatDao.MatchRite
 
         public void AddDelimitersToFormulaBook(Guid formulaBookID, FormulaDisplaySettings delimiterSettings)
         {
-            AddDelimiters(formulaBookID, delimiterSettings.MajorTitle, ParseUnit(delimiterSettings.MajorValue), "", delimiterSettings.MajorSuffix,
-                          delimiterSettings.MinorTitle, ParseUnit(delimiterSettings.MinorValue), "", "",
-                          delimiterSettings.SubMinorTitle, ParseUnit(delimiterSettings.SubMinorValue), delimiterSettings.SubMinorPrefix, "",
-                          "", 0, "", "", "");
+            AddDelimiters(formulaBookID, delimiterSettings.MajorTitle, ParseUnit(delimiterSettings.MajorValue), delimiterSettings.MajorPrefix, delimiterSettings.MajorSuffix,
+                              delimiterSettings.MinorTitle, ParseUnit(delimiterSettings.MinorValue), delimiterSettings.MinorPrefix, delimiterSettings.MinorSuffix,
+                              delimiterSettings.SubMinorTitle, ParseUnit(delimiterSettings.SubMinorValue), delimiterSettings.SubMinorPrefix, delimiterSettings.SubMinorSuffix,
+                              delimiterSettings.SubSubMinorTitle, ParseUnit(delimiterSettings.SubSubMinorValue), "", "", "");
         }
 
         public void AddDelimitersToFormulaBook(Guid formulaBookID, IDelimiters delimiters)
