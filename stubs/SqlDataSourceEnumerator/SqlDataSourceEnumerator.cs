@@ -2,8 +2,8 @@
 // unimplemented (NotImplementedException). Not Microsoft's code: it asks the SQL Browser services for
 // their instances (SQL Server Resolution Protocol: a CLNT_BCAST_EX request to UDP port 1434, answered
 // by SVR_RESP replies) and returns them in the framework's table shape (ServerName, InstanceName,
-// IsClustered, Version). The request goes to the local network's broadcast address and to this
-// machine, whose own browser answers a broadcast on a real network. 005_CustomerFiles compiles this
+// IsClustered, Version). The request goes to this machine's browser only: a stand-in sends nothing
+// beyond the loopback address. 005_CustomerFiles compiles this
 // file in its own namespace, where ManageDatabases' unqualified name finds it before the framework's.
 using System;
 using System.Collections.Generic;
@@ -34,12 +34,8 @@ namespace CustomerFiles
             var seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             using (var udp = new UdpClient(0))
             {
-                udp.EnableBroadcast = true;
-                foreach (var target in new[] { IPAddress.Broadcast, IPAddress.Loopback })
-                {
-                    try { udp.Send(new byte[] { 0x02 }, 1, new IPEndPoint(target, BrowserPort)); }
-                    catch (SocketException) { }
-                }
+                try { udp.Send(new byte[] { 0x02 }, 1, new IPEndPoint(IPAddress.Loopback, BrowserPort)); }
+                catch (SocketException) { }
                 var deadline = DateTime.UtcNow + ReplyWait;
                 for (var left = ReplyWait; left > TimeSpan.Zero; left = deadline - DateTime.UtcNow)
                 {

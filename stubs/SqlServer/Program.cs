@@ -112,8 +112,9 @@ namespace SqlServerStandIn
                 new Thread(() => Serve(s)) { IsBackground = true }.Start();
         }
 
+        // The server is named "localhost": the instances listen on the loopback address only.
         string Describe(Instance i) =>
-            "ServerName;" + Environment.MachineName + ";InstanceName;" + i.Name + ";IsClustered;No;Version;11.0.2100.60;tcp;" + i.Port + ";;";
+            "ServerName;localhost;InstanceName;" + i.Name + ";IsClustered;No;Version;11.0.2100.60;tcp;" + i.Port + ";;";
 
         void Serve(UdpClient socket)
         {

@@ -153,8 +153,8 @@ namespace Tests.CustomerFiles
             Execute(MasterConnection, "DROP DATABASE [CUSTOMER]");
             var withoutCustomer = _manage.ListAvailableSQLServers();
 
-            // The stand-in's browser names this machine for both of its instances, so it is probed twice.
-            Assert.Equal(new[] { "localhost", Environment.MachineName, Environment.MachineName }, withCustomer);
+            // The stand-in's browser names localhost for both of its instances, so it is probed twice more.
+            Assert.Equal(new[] { "localhost", "localhost", "localhost" }, withCustomer);
             Assert.Equal(new[] { "localhost" }, withoutCustomer);
         }
 
