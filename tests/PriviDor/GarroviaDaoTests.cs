@@ -105,7 +105,7 @@ namespace Tests.PriviDor
                 CanSizeBitMask = canMask,
                 FormulaColorItem = new FormulaColorItem
                 {
-                    ColorCollectionItem = new Colour { Name = name, Number = number },
+                    ColorCollectionItem = new ColorCollectionItem { Name = name, Number = number },
                     Option1Value = option1, Option2Value = option2, CanSize = can, BaseDisplayName = baseName,
                     PopupMessage = message, PigmentQuantityList = pigments.ToList()
                 }
@@ -257,18 +257,6 @@ namespace Tests.PriviDor
         private static float[] Refls(float value)
         {
             return Enumerable.Repeat(value, 16).ToArray();
-        }
-
-        // SoldaTix.ColorCollectionItem holds a WPF Visibility, which Mono cannot load.
-        private class Colour : IColorCollectionItem
-        {
-            public string Name { get; set; }
-            public string Number { get; set; }
-            public string ColorCollection { get; set; }
-            public string PaintDatabasePartNumber { get; set; }
-            public IReflectanceSet ReflectanceSet { get; set; }
-            public EDatabaseType ColorCollectionDatabaseType { get; set; }
-            public string Product { get; set; }
         }
 
         private class Reporter : IProgressReporter
