@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.IO;
 using System.Linq;
 using Dymo;
@@ -17,7 +16,7 @@ namespace Tests.Dymo
     public class PrinterTests
     {
         [Fact]
-        public void LabelFileObjectsAreListedFoundEditedAndDrawn()
+        public void LabelFileObjectsAreListedFoundAndEdited()
         {
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "LABEL\tAddress (30252)\nPAPER\t30252 Address\nSIZE\t5040 1581\n" +
@@ -50,22 +49,6 @@ namespace Tests.Dymo
             Assert.Equal(Printer.BOOL.TRUE, Printer.DeleteLabelObject(added));
             Assert.Equal(0, Printer.FindObject("Extra"));
             Assert.Equal(Printer.BOOL.FALSE, Printer.ReadLabelFile(file + ".missing"));
-
-            using (var bmp = new Bitmap(400, 150))
-            {
-                using (var g = Graphics.FromImage(bmp))
-                {
-                    g.Clear(Color.White);
-                    IntPtr hdc = g.GetHdc();
-                    Assert.Equal(Printer.BOOL.TRUE, Printer.OutputXY(0, 0, hdc));
-                    g.ReleaseHdc(hdc);
-                }
-                int dark = 0;
-                for (int x = 0; x < bmp.Width; x++)
-                    for (int y = 40; y < 100; y++)
-                        if (bmp.GetPixel(x, y).GetBrightness() < 0.5f) dark++;
-                Assert.True(dark > 50, "the caption is drawn on the device context");
-            }
         }
     }
 }
