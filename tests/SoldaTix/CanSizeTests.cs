@@ -2,6 +2,7 @@ using System.IO;
 using global::SoldaTix;
 using global::SoldaTix.CanSizes;
 using Xunit;
+using Tests.WombatLegacy;
 
 namespace Tests.SoldaTix
 {
@@ -10,7 +11,7 @@ namespace Tests.SoldaTix
         [Fact]
         public void CanSizesComeFromTheDatabaseIni()
         {
-            using (var dir = new TempDir())
+            using (var dir = new TempFolder())
             {
                 var ini = dir.Write("Cansizes.ini", "; sizes\n[CanSizes]\nCount=3\nDefault=1\n[Can1]\nName=Quart\nShortName=QT\nVolume=32\n[Can2]\nName=Gallon\nShortName=GL\nVolume=128.5\n[Can3]\nShortName=none\n");
                 var db = new Database("Paint", dir.Path, "CF703", "1", EDatabaseType.ColorMatchingDB);

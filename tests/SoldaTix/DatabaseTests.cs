@@ -1,6 +1,7 @@
 using System;
 using global::SoldaTix;
 using Xunit;
+using Tests.WombatLegacy;
 
 namespace Tests.SoldaTix
 {
@@ -9,7 +10,7 @@ namespace Tests.SoldaTix
         [Fact]
         public void An803PartGivesDatabase803ReadingItsFiles()
         {
-            using (var dir = new TempDir())
+            using (var dir = new TempFolder())
             {
                 dir.Write("FormulaDisplay.xml", "<FormulaDisplay><ColorantSetName> Set A </ColorantSetName></FormulaDisplay>");
                 dir.Write("options.xml", "<Options><PaintDatabase><VelocisName>Velo</VelocisName><ShotSize>0.25</ShotSize><SortCriteria>DE</SortCriteria></PaintDatabase></Options>");
@@ -29,7 +30,7 @@ namespace Tests.SoldaTix
         [Fact]
         public void OtherPartsGivePlainDatabaseAndAn803PartNeedsAPaintDatabaseType()
         {
-            using (var dir = new TempDir())
+            using (var dir = new TempFolder())
             {
                 var db = DatabaseFactory.CreateDatabase("Book", dir.Path, "cf705", "1", EDatabaseType.FormulaBook);
 

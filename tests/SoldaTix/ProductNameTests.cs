@@ -3,6 +3,7 @@ using System.IO;
 using global::SoldaTix;
 using global::SoldaTix.ProductNames;
 using Xunit;
+using Tests.WombatLegacy;
 
 namespace Tests.SoldaTix
 {
@@ -32,7 +33,7 @@ namespace Tests.SoldaTix
         [Fact]
         public void MissingFileIsGeneratedThenLoaded()
         {
-            using (var dir = new TempDir())
+            using (var dir = new TempFolder())
             {
                 var generator = new FileWritingGenerator();
                 var db = new Database("Book", dir.Path, "CF705", "1", EDatabaseType.FormulaBook);
@@ -52,7 +53,7 @@ namespace Tests.SoldaTix
         [Fact]
         public void DuplicateSelectionPathOrNameThrows()
         {
-            using (var dir = new TempDir())
+            using (var dir = new TempFolder())
             {
                 var db = new Database("Book", dir.Path, "CF705", "1", EDatabaseType.FormulaBook);
                 dir.Write("ProductNames.xml", "<ProductNames><ProductName Name=\"A\"><Option ID=\"1\">X</Option></ProductName><ProductName Name=\"A\"><Option ID=\"1\">Y</Option></ProductName></ProductNames>");

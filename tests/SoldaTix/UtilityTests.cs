@@ -5,6 +5,7 @@ using global::SoldaTix;
 using global::SoldaTix.Linking;
 using global::SoldaTix.Paint;
 using Xunit;
+using Tests.WombatLegacy;
 
 namespace Tests.SoldaTix
 {
@@ -26,7 +27,7 @@ namespace Tests.SoldaTix
         [Fact]
         public void XmlFilesRoundTripAndDtdsAreRefused()
         {
-            using (var dir = new TempDir())
+            using (var dir = new TempFolder())
             {
                 var file = Path.Combine(dir.Path, "index.xml");
                 var index = new ColorDesignerIndex { Fandecks = new Fandecks { FandeckList = new System.Collections.Generic.List<Fandeck> { new Fandeck { PartNumber = "F706" } } } };
