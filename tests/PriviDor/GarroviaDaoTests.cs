@@ -8,8 +8,8 @@ using SoldaTix;
 using SoldaTix.Fandeck;
 using SoldaTix.Linking;
 using SoldaTix.Utility;
-using WombatLegacy.Crf;
 using WombatLegacy.Formulation;
+using Tests.WombatLegacy;
 using Xunit;
 
 namespace Tests.PriviDor
@@ -83,7 +83,7 @@ namespace Tests.PriviDor
             var delimiters = new Delimiters(new DelimiterUnit("Ounces", 1, "", "Y"), new DelimiterUnit("32nds", 32, "", ""),
                                             new DelimiterUnit("Half", 2, "", ""), null, dir, "", BookPart, "1.0");
 
-            _bookDao.CreateFormulaBook("Test Book", data, delimiters, new Logger(), true, true);
+            _bookDao.CreateFormulaBook("Test Book", data, delimiters, new ListLogger(), true, true);
 
             // NameDatBuilder writes NAME.DAT, NameDat reads name.dat: one file on Windows, two here
             // (Mono 6.8 has no MONO_IOMAP). The book's amounts are read with the units of its
@@ -185,7 +185,7 @@ namespace Tests.PriviDor
                 new PigmentQuantity { PigmentName = "KX", Amount = 0.001 }));
             var delimiters = new Delimiters(new DelimiterUnit("Ounces", 1, "", "Y"), new DelimiterUnit("32nds", 32, "", ""),
                                             new DelimiterUnit("Half", 2, "", ""), null, dir, "", "705-300", "1.0");
-            var logger = new Logger();
+            var logger = new ListLogger();
 
             _bookDao.CreateFormulaBook("Volumes", data, delimiters, logger, true, false);
             File.WriteAllText(Path.Combine(dir, "NAME.DAT"), "705-300\n1.0\nVolumes\nmajor unit=1\nminor unit=32\nsub-minor unit=2\n");
@@ -195,7 +195,7 @@ namespace Tests.PriviDor
             Assert.Equal(new[] { "Green" }, _bookDao.GetColorsItemsForFormulaBook(book).Select(c => c.Name).ToArray());
             var kx = _bookDao.GetFormulasForFormulaBookColorAndNumber(book, "Green", "G1", false).Single().PigmentQuantities.Single();
             Assert.Equal(new[] { 1f, 4f, 0f }, new[] { kx.MajorAmount, kx.MinorAmount, kx.SubMinorAmount });
-            Assert.Equal(2, logger.Warnings);
+            Assert.Equal(2, logger.Warnings.Count);
 
             // A fourth menu option cannot be stored.
             data.MatchriteDatabaseColors[0].FormulaColorItem.Option4Value = "Extra";
@@ -271,16 +271,6 @@ namespace Tests.PriviDor
             {
                 return new FandeckColor(name, number, index, nativeGeometry, refls045, reflsSphereIncluded, reflsColorgen);
             }
-        }
-
-        private class Logger : IConversionLogger
-        {
-            public void LogInfo(string msg) { }
-            public void LogError(string msg, int lineNumber, string lineText) { }
-            public int Warnings;
-            public void LogWarning(string msg, int lineNumber, string lineText) { Warnings++; }
-            public void LogWarning(string msg) { Warnings++; }
-            public void LogError(string msg) { }
         }
     }
 }
