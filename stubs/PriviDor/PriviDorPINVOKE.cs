@@ -1,7 +1,7 @@
 // STAND-IN for the native formula-book and fandeck engine behind the SWIG bindings (PriviDorPINVOKE).
 // The native library cannot be had; these managed entry points keep the engine's objects in a
 // handle table and its formula books and fandecks in plain XML files inside each database folder
-// (see FormulaBookStore.cs and FandeckStore.cs). Compiled into the PriviDor assembly.
+// (FormulaBookStore and FandeckStore, both in FormulaBookStore.cs). Compiled into the PriviDor assembly.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
