@@ -22,10 +22,12 @@
  * Fonts read "Name, size, Style". In text, \n stands for a line break, \t for a tab and \\ for \.
  * Lines starting with # are skipped.
  *
- * OutputXY draws nothing (a renderer is not rebuilt); it succeeds for any drawing context. PrintLabel
- * hands the label's text to CUPS as plain text with
+ * OutputXY draws the label through the drawing context it is handed: under Mono an HDC from
+ * Graphics.GetHdc is libgdiplus' GpGraphics, so the flat GDI+ API draws on it (x, y in twips). PrintLabel
+ * writes the label's text and frames as PostScript and hands it to CUPS with
  * "lp -d <printer> -n <copies> -o media=<paper name>"; 0 copies prints nothing.
  */
+#include <dlfcn.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -340,15 +342,205 @@ int BringObjectToFront(int id)
     return OK;
 }
 
-/* No drawing: a renderer is not rebuilt. The call succeeds for any drawing context it is handed. */
-int OutputXY(int x, int y, void *hdc)
+/* "Name, size, Style" -> parts; size in points. */
+static void parse_font(const char *spec, char *family, size_t n, float *size, int *bold, int *italic)
 {
-    (void)x;
-    (void)y;
-    return hdc ? OK : FAIL;
+    char buf[64];
+    copy_name(buf, spec, sizeof buf);
+    char *comma = strchr(buf, ',');
+    *size = 10;
+    *bold = *italic = 0;
+    if (comma) {
+        *comma = 0;
+        float s = (float)atof(comma + 1);
+        if (s > 0) *size = s;
+        char *style = strchr(comma + 1, ',');
+        if (style) {
+            *bold = strstr(style, "Bold") != NULL;
+            *italic = strstr(style, "Italic") != NULL;
+        }
+    }
+    copy_name(family, buf, n);
 }
 
-/* ---- direct printing: the label's text through CUPS ---- */
+/* ---- drawing through libgdiplus (the HDC Mono hands out is a GpGraphics) ---- */
+typedef struct { float X, Y, Width, Height; } RECTF_;
+static struct {
+    int loaded;
+    int (*ReleaseDC)(void *, void *);
+    int (*GetDC)(void *, void **);
+    int (*SaveGraphics)(void *, unsigned *);
+    int (*RestoreGraphics)(void *, unsigned);
+    int (*GetDpiX)(void *, float *);
+    int (*GetDpiY)(void *, float *);
+    int (*GetPageUnit)(void *, int *);
+    int (*GetPageScale)(void *, float *);
+    int (*CreateFontFamilyFromName)(const unsigned short *, void *, void **);
+    int (*GetGenericFontFamilySansSerif)(void **);
+    int (*CreateFont)(void *, float, int, int, void **);
+    int (*CreateSolidFill)(unsigned, void **);
+    int (*CreatePen1)(unsigned, float, int, void **);
+    int (*CreateStringFormat)(int, int, void **);
+    int (*SetStringFormatAlign)(void *, int);
+    int (*SetStringFormatLineAlign)(void *, int);
+    int (*DrawString)(void *, const unsigned short *, int, void *, const RECTF_ *, void *, void *);
+    int (*DrawRectangleI)(void *, void *, int, int, int, int);
+    int (*FillRectangleI)(void *, void *, int, int, int, int);
+    int (*DrawLineI)(void *, void *, int, int, int, int);
+    int (*LoadImageFromFile)(const unsigned short *, void **);
+    int (*DrawImageRectI)(void *, void *, int, int, int, int);
+    int (*DisposeImage)(void *);
+    int (*DeleteFont)(void *);
+    int (*DeleteFontFamily)(void *);
+    int (*DeleteBrush)(void *);
+    int (*DeletePen)(void *);
+    int (*DeleteStringFormat)(void *);
+} gp;
+
+static int load_gdiplus(void)
+{
+    if (gp.loaded) return gp.loaded > 0;
+    void *h = dlopen("libgdiplus.so.0", RTLD_LAZY);
+    gp.loaded = -1;
+    if (!h) return 0;
+#define GP(name) if (!(*(void **)&gp.name = dlsym(h, "Gdip" #name))) return 0
+    GP(ReleaseDC); GP(GetDC); GP(SaveGraphics); GP(RestoreGraphics); GP(GetDpiX); GP(GetDpiY); GP(GetPageUnit); GP(GetPageScale);
+    GP(CreateFontFamilyFromName); GP(GetGenericFontFamilySansSerif); GP(CreateFont);
+    GP(CreateSolidFill); GP(CreatePen1); GP(CreateStringFormat); GP(SetStringFormatAlign);
+    GP(SetStringFormatLineAlign); GP(DrawString); GP(DrawRectangleI); GP(FillRectangleI);
+    GP(DrawLineI); GP(LoadImageFromFile); GP(DrawImageRectI); GP(DisposeImage); GP(DeleteFont);
+    GP(DeleteFontFamily); GP(DeleteBrush); GP(DeletePen); GP(DeleteStringFormat);
+#undef GP
+    gp.loaded = 1;
+    return 1;
+}
+
+static unsigned short *widen(const char *s)
+{
+    size_t n = strlen(s);
+    unsigned short *w = malloc((n + 1) * sizeof *w);
+    for (size_t i = 0; i <= n; i++) w[i] = (unsigned char)s[i];
+    return w;
+}
+
+static unsigned argb(unsigned colorref) /* 0x00BBGGRR -> 0xFFRRGGBB */
+{
+    return 0xFF000000u | ((colorref & 0xFF) << 16) | (colorref & 0xFF00) | ((colorref >> 16) & 0xFF);
+}
+
+static float dpiX, dpiY;   /* the caller's page units per inch */
+#define PX(t) ((t) * dpiX / 1440)
+#define PY(t) ((t) * dpiY / 1440)
+
+static void draw_text(void *g, const OBJECT *o, int x, int y)
+{
+    char family[64];
+    float size;
+    int bold, italic;
+    void *fam = NULL, *font = NULL, *brush = NULL, *fmt = NULL;
+    parse_font(o->text.Font1, family, sizeof family, &size, &bold, &italic);
+    unsigned short *wfamily = widen(family), *wtext = widen(o->text.Text);
+    if (gp.CreateFontFamilyFromName(wfamily, NULL, &fam) != 0)
+        gp.GetGenericFontFamilySansSerif(&fam);
+    gp.CreateFont(fam, size, (bold ? 1 : 0) | (italic ? 2 : 0), 3 /* UnitPoint */, &font);
+    gp.CreateSolidFill(argb(o->text.TextColor), &brush);
+    gp.CreateStringFormat(0x4000 /* no clipping */, 0, &fmt);
+    unsigned justify = o->text.Justify & 0xF;
+    gp.SetStringFormatAlign(fmt, justify == 1 || justify == 3 ? 1 : justify == 2 ? 2 : 0);
+    gp.SetStringFormatLineAlign(fmt, o->text.VertJustify == 0 ? 0 : o->text.VertJustify == 2 ? 2 : 1);
+    RECTF_ r = { PX(x + o->rect.left), PY(y + o->rect.top), PX(o->rect.right), PY(o->rect.bottom) };
+    gp.DrawString(g, wtext, -1, font, &r, fmt, brush);
+    gp.DeleteStringFormat(fmt);
+    gp.DeleteBrush(brush);
+    gp.DeleteFont(font);
+    gp.DeleteFontFamily(fam);
+    free(wfamily);
+    free(wtext);
+}
+
+int OutputXY(int x, int y, void *hdc)
+{
+    if (!hdc || !load_gdiplus()) return FAIL;
+    /* libgdiplus refuses to draw while the DC is handed out: release it for the drawing and
+       take it again for the caller, who releases it in turn */
+    if (gp.ReleaseDC(hdc, hdc) != 0) return FAIL;
+    unsigned state;
+    gp.SaveGraphics(hdc, &state);
+    /* draw in the caller's page units (libgdiplus draws no text on a print surface switched to
+       pixels). Display units are 1/100 inch on a printer and pixels elsewhere. */
+    static const float PER_INCH[] = { 0, 0, 0, 72, 1, 300, 25.4f };
+    int unit = 1;
+    float scale = 1;
+    dpiX = dpiY = 96;
+    gp.GetDpiX(hdc, &dpiX);
+    gp.GetDpiY(hdc, &dpiY);
+    gp.GetPageUnit(hdc, &unit);
+    gp.GetPageScale(hdc, &scale);
+    if (unit == 1 && dpiX >= 150)
+        dpiX = dpiY = 100;
+    else if (unit >= 3 && unit <= 6)
+        dpiX = dpiY = PER_INCH[unit];
+    if (scale > 0) {
+        dpiX /= scale;
+        dpiY /= scale;
+    }
+    for (int i = 0; i < label.count; i++) {
+        const OBJECT *o = &label.objects[i];
+        int l = (int)PX(x + o->rect.left), t = (int)PY(y + o->rect.top), w = (int)PX(o->rect.right), h = (int)PY(o->rect.bottom);
+        void *pen = NULL, *brush = NULL, *image = NULL;
+        switch (o->type) {
+        case T_TEXT:
+            draw_text(hdc, o, x, y);
+            break;
+        case T_RECTANGLE:
+            if (o->rectangle.Filled) {
+                gp.CreateSolidFill(argb(o->rectangle.FillColor), &brush);
+                gp.FillRectangleI(hdc, brush, l, t, w, h);
+                gp.DeleteBrush(brush);
+            }
+            if (o->rectangle.Border) {
+                gp.CreatePen1(argb(o->rectangle.BorderColor), PX(15.0f * o->rectangle.Border), 0 /* UnitWorld */, &pen);
+                gp.DrawRectangleI(hdc, pen, l, t, w, h);
+                gp.DeletePen(pen);
+            }
+            break;
+        case T_LINE:
+            gp.CreatePen1(argb(o->line.Color), PX(15.0f * (o->line.Thickness ? o->line.Thickness : 1)), 0 /* UnitWorld */, &pen);
+            gp.DrawLineI(hdc, pen, l, t, l + w, t + h);
+            gp.DeletePen(pen);
+            break;
+        case T_GRAPHIC:
+            if (o->graphic.Source == 1 && o->graphic.hPicture) {
+                /* an HBITMAP from Mono's Bitmap.GetHbitmap is a libgdiplus bitmap */
+                gp.DrawImageRectI(hdc, o->graphic.hPicture, l, t, w, h);
+            } else if (o->graphic.FileName[0]) {
+                unsigned short *wfile = widen(o->graphic.FileName);
+                if (gp.LoadImageFromFile(wfile, &image) == 0) {
+                    gp.DrawImageRectI(hdc, image, l, t, w, h);
+                    gp.DisposeImage(image);
+                }
+                free(wfile);
+            }
+            break;
+        }
+    }
+    gp.RestoreGraphics(hdc, state);
+    void *again;
+    gp.GetDC(hdc, &again);
+    return OK;
+}
+
+/* ---- direct printing: PostScript through CUPS ---- */
+static void ps_string(FILE *f, const char *s, size_t n)
+{
+    fputc('(', f);
+    for (size_t i = 0; i < n; i++) {
+        if (s[i] == '(' || s[i] == ')' || s[i] == '\\') fputc('\\', f);
+        fputc(s[i], f);
+    }
+    fputc(')', f);
+}
+
 /* Quotes a value for the shell, in single quotes. */
 static void shell_quote(char *dst, size_t n, const char *src)
 {
@@ -376,9 +568,31 @@ int PrintLabel(const char *device, const char *port, int quantity, int showDialo
     snprintf(command, sizeof command, "lp -s -d %s -n %d -o media=%s -t %s -", printer, quantity, paper, title);
     FILE *f = popen(command, "w");
     if (!f) return FAIL;
-    /* the text objects as plain text, one object a line group; CUPS lays it out */
-    for (int i = 0; i < label.count; i++)
-        if (label.objects[i].type == T_TEXT)
-            fprintf(f, "%s\n", label.objects[i].text.Text);
+    /* the label sits at the top left of the page the printer feeds */
+    fputs("%!PS-Adobe-3.0\n%%Pages: 1\n%%EndComments\n%%Page: 1 1\nclippath pathbbox /top exch def pop pop pop\n", f);
+    for (int i = 0; i < label.count; i++) {
+        const OBJECT *o = &label.objects[i];
+        double left = o->rect.left / 20.0, down = o->rect.top / 20.0;
+        if (o->type == T_TEXT) {
+            char family[64];
+            float size;
+            int bold, italic;
+            parse_font(o->text.Font1, family, sizeof family, &size, &bold, &italic);
+            fprintf(f, "/Helvetica%s findfont %g scalefont setfont\n", bold ? "-Bold" : "", size);
+            const char *line = o->text.Text;
+            for (int row = 1;; row++) {
+                size_t n = strcspn(line, "\n");
+                fprintf(f, "%g top %g sub moveto ", left, down + row * size * 1.2);
+                ps_string(f, line, n);
+                fputs(" show\n", f);
+                line += n;
+                if (*line != '\n') break;
+                line++;
+            }
+        } else if (o->type == T_RECTANGLE || o->type == T_LINE) {
+            fprintf(f, "%g top %g sub %g %g rectstroke\n", left, down + o->rect.bottom / 20.0, o->rect.right / 20.0, o->rect.bottom / 20.0);
+        }
+    }
+    fputs("showpage\n%%EOF\n", f);
     return pclose(f) == 0 ? OK : FAIL;
 }

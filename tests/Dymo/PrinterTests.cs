@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using Dymo;
@@ -16,7 +17,7 @@ namespace Tests.Dymo
     public class PrinterTests
     {
         [Fact]
-        public void LabelFileObjectsAreListedFoundAndEdited()
+        public void LabelFileObjectsAreListedFoundEditedAndDrawn()
         {
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "LABEL\tAddress (30252)\nPAPER\t30252 Address\nSIZE\t5040 1581\n" +
@@ -49,6 +50,22 @@ namespace Tests.Dymo
             Assert.Equal(Printer.BOOL.TRUE, Printer.DeleteLabelObject(added));
             Assert.Equal(0, Printer.FindObject("Extra"));
             Assert.Equal(Printer.BOOL.FALSE, Printer.ReadLabelFile(file + ".missing"));
+
+            using (var bmp = new Bitmap(400, 150))
+            {
+                using (var g = Graphics.FromImage(bmp))
+                {
+                    g.Clear(Color.White);
+                    IntPtr hdc = g.GetHdc();
+                    Assert.Equal(Printer.BOOL.TRUE, Printer.OutputXY(0, 0, hdc));
+                    g.ReleaseHdc(hdc);
+                }
+                int dark = 0;
+                for (int x = 0; x < bmp.Width; x++)
+                    for (int y = 40; y < 100; y++)
+                        if (bmp.GetPixel(x, y).GetBrightness() < 0.5f) dark++;
+                Assert.True(dark > 50, "the caption is drawn on the device context");
+            }
         }
     }
 }
