@@ -12,6 +12,7 @@ using SoldaTix;
 using SoldaTix.Fandeck;
 using SoldaTix.Linking;
 using SoldaTix.Utility;
+using Tests.WombatLegacy;
 using WombatDao;
 using WombatDao.MatchRite;
 using WombatDao.PaintLine;
@@ -124,7 +125,7 @@ namespace Tests.WombatUpdate
                                             new DelimiterUnit("Half", 2, "", ""), null, dir, "", part, "1.0");
             var installed = new InstalledDatabasesDao(folder);
             new FormulaBookDaoGarrovia(new GarroviaDao(new Linker(), installed), null, installed)
-                .CreateFormulaBook("Book " + part, data, delimiters, new Logger(), true, true);
+                .CreateFormulaBook("Book " + part, data, delimiters, new ListLogger(), true, true);
             Install(folder, part);
             File.AppendAllText(Path.Combine(dir, "name.dat"), "major unit=1\nminor unit=32\nsub-minor unit=2\n");
             File.WriteAllText(Path.Combine(dir, "ProductNames.xml"),
@@ -139,7 +140,7 @@ namespace Tests.WombatUpdate
             {
                 FormulaColorItem = new FormulaColorItem
                 {
-                    ColorCollectionItem = new Colour { Name = name, Number = number },
+                    ColorCollectionItem = new ColorCollectionItem { Name = name, Number = number },
                     Option1Value = option, CanSize = "Quart", BaseDisplayName = "Deep", PopupMessage = "0",
                     PigmentQuantityList = pigments.ToList()
                 }
@@ -314,27 +315,6 @@ namespace Tests.WombatUpdate
             // Databases not named after a part number stay.
             Assert.True(Attached("UpdateKeep"));
             Sql("DROP DATABASE [UpdateKeep]");
-        }
-
-        // SoldaTix.ColorCollectionItem holds a WPF Visibility, which Mono cannot load.
-        private class Colour : IColorCollectionItem
-        {
-            public string Name { get; set; }
-            public string Number { get; set; }
-            public string ColorCollection { get; set; }
-            public string PaintDatabasePartNumber { get; set; }
-            public IReflectanceSet ReflectanceSet { get; set; }
-            public EDatabaseType ColorCollectionDatabaseType { get; set; }
-            public string Product { get; set; }
-        }
-
-        private class Logger : IConversionLogger
-        {
-            public void LogInfo(string msg) { }
-            public void LogError(string msg, int lineNumber, string lineText) { }
-            public void LogWarning(string msg, int lineNumber, string lineText) { }
-            public void LogWarning(string msg) { }
-            public void LogError(string msg) { }
         }
     }
 }
