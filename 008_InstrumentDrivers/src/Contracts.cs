@@ -258,14 +258,6 @@ namespace InstrumentDrivers
     }
 }
 
-namespace InstrumentDrivers.Instrument.Diagnostic
-{
-}
-
-namespace InstrumentDrivers.VS205.XDS4
-{
-}
-
 namespace InstrumentDrivers.Measurement
 {
     public interface ISpectralValue

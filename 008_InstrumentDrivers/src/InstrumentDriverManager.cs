@@ -6,7 +6,6 @@ using InstrumentDrivers.Ci4x00;
 using InstrumentDrivers.Ci5x;
 using InstrumentDrivers.Ci6x;
 using InstrumentDrivers.EyeOne;
-using InstrumentDrivers.Instrument.Diagnostic;
 using InstrumentDrivers.MR552;
 using InstrumentDrivers.Virtual;
 using InstrumentDrivers.VS205;

@@ -9,7 +9,6 @@ using ColorLibWrapper.ColorSpace;
 using log4net;
 
 using InstrumentDrivers.Measurement;
-using InstrumentDrivers.VS205.XDS4;
 using SoldaTix.Utility;
 using InstrumentDrivers.InstrumentDriverService;
 

@@ -12,7 +12,6 @@ using SoldaTix;
 using SoldaTix.CanSizes;
 using SoldaTix.DatabaseUtils;
 using SoldaTix.ProductNames;
-using WombatDao.MatchRite.Brand;
 using WombatDao.PaintLine;
 using WombatDao.Properties;
 

@@ -144,7 +144,7 @@ namespace WombatDao.MatchRite
             {
                 Execute(connection, "DELETE FROM MATCHRITEDATABASE");
                 Execute(connection, "INSERT INTO MATCHRITEDATABASE (DatabaseId, DatabaseName, DatabasePartNumber, DatabaseVersion, SchemaVersion) VALUES (1, @DatabaseName, @DatabasePartNumber, @DatabaseVersion, @SchemaVersion)",
-                        "@DatabaseName", database.Name, "@DatabasePartNumber", database.Part, "@DatabaseVersion", database.Version, "@SchemaVersion", Upgrade.SqlSchemaVersion.Current);
+                        "@DatabaseName", database.Name, "@DatabasePartNumber", database.Part, "@DatabaseVersion", database.Version, "@SchemaVersion", SqlSchemaVersion.Current);
             }
             return 1;
         }

@@ -10,8 +10,6 @@ using SoldaTix.DatabaseUtils;
 using SoldaTix.Fandeck;
 using SoldaTix.ProductNames;
 using SoldaTix.Utility;
-using WombatDao.MatchRite.Brand;
-using WombatDao.MatchRite.Upgrade;
 using WombatDao.ProductNames;
 using WombatDao.Properties;
 

@@ -1,17 +1,15 @@
-// 011 UpdateDb imports WombatDao.MatchRite.Brand and WombatDao.MatchRite.Upgrade: Brand holds the
-// names of a formula book's SQL database files, Upgrade the schema version SqlSchemaUpdater checks.
-namespace WombatDao.MatchRite.Brand
+namespace WombatDao.MatchRite
 {
+    /// <summary>
+    /// The names of a formula book's SQL database files in its folder.
+    /// </summary>
     public static class FormulaBookFiles
     {
         public const string FormulaBookDatabaseName = "formulabook";
         public const string FormulaBookMdfName = "formulabook.mdf";
         public const string FormulaBookLdfName = "formulabook_log.ldf";
     }
-}
 
-namespace WombatDao.MatchRite.Upgrade
-{
     public static class SqlSchemaVersion
     {
         /// <summary>
