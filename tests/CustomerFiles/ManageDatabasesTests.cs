@@ -11,6 +11,7 @@ using Ionic.Zip;
 using Microsoft.Win32;
 using PriviDor.Dao;
 using SoldaTix.Utility;
+using Tests.WombatDao;
 using WombatDao.CustomerFiles;
 using Xunit;
 
@@ -26,7 +27,7 @@ namespace Tests.CustomerFiles
     [Collection("SqlServer")]
     public class ManageDatabasesTests : IDisposable
     {
-        private const string MasterConnection = "Data Source=localhost\\MATCHRITE;Initial Catalog=Master;User ID=sa;Password=x;Pooling=false";
+        private const string MasterConnection = SqlServerFixture.MasterConnection;
         private const string CustomerConnection = "Data Source=localhost\\MATCHRITE;Initial Catalog=CUSTOMER;User ID=sa;Password=x;Pooling=false";
         private static readonly string[] UpgradeTables = { "FORMULAWithCustomerID", "CanSizeView", "CustomerFormulaView", "AVAILABLECANSIZES", "ALLCOLORANTS", "REFLECTANCES" };
         private static readonly string[] UpgradeColumns = { "DATABASEPARTNUMBER", "DATABASEVERSIONNUMBER", "COLORANTFILE", "BASE803ID", "CALSETID", "WHILECOLORANTID", "TOPOFFCOLORANTID", "OVERFILLPERCENT", "PREFILLPERCENT" };
@@ -39,17 +40,17 @@ namespace Tests.CustomerFiles
         {
             _folder = Path.Combine(Path.GetTempPath(), "customerfiles-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_folder);
-            Execute(MasterConnection, "IF DB_ID('CUSTOMER') IS NOT NULL DROP DATABASE [CUSTOMER]");
-            Execute(MasterConnection, string.Format("CREATE DATABASE [CUSTOMER] ON PRIMARY (NAME = N'CUSTOMER', FILENAME = N'{0}')", Path.Combine(_folder, "customer.mdf")));
+            SqlServerFixture.Execute(MasterConnection, "IF DB_ID('CUSTOMER') IS NOT NULL DROP DATABASE [CUSTOMER]");
+            SqlServerFixture.Execute(MasterConnection, string.Format("CREATE DATABASE [CUSTOMER] ON PRIMARY (NAME = N'CUSTOMER', FILENAME = N'{0}')", Path.Combine(_folder, "customer.mdf")));
             var sql = new StringBuilder();
             foreach (DataTable table in new CustomerFilesData().Tables.Cast<DataTable>().Where(t => !UpgradeTables.Contains(t.TableName)))
             {
                 var columns = table.Columns.Cast<DataColumn>().Where(c => !UpgradeColumns.Contains(c.ColumnName));
-                sql.AppendFormat("CREATE TABLE {0} ({1});\n", table.TableName, string.Join(", ", columns.Select(c => c.ColumnName + " " + SqlType(c))));
+                sql.AppendFormat("CREATE TABLE {0} ({1});\n", table.TableName, string.Join(", ", columns.Select(c => c.ColumnName + " " + CustomerDatabaseFixture.SqlType(c))));
             }
             sql.Append("CREATE TABLE CONFIG (NAME nvarchar(50), VALUE nvarchar(255));\n");
             sql.Append("CREATE TABLE REFL16 (COLORID uniqueidentifier, TYPE smallint, " + string.Join(", ", Enumerable.Range(0, 16).Select(i => "R" + (400 + 20 * i) + " float")) + ");\n");
-            Execute(CustomerConnection, sql.ToString());
+            SqlServerFixture.Execute(CustomerConnection, sql.ToString());
 
             _manage = new ManageDatabases(new FileUtils())
             {
@@ -62,31 +63,11 @@ namespace Tests.CustomerFiles
             foreach (var file in _myDocumentsFiles) FileUtils.DeleteFileIfExists(file);
             try
             {
-                Execute(MasterConnection, "IF DB_ID('CUSTOMER') IS NOT NULL DROP DATABASE [CUSTOMER]");
+                SqlServerFixture.Execute(MasterConnection, "IF DB_ID('CUSTOMER') IS NOT NULL DROP DATABASE [CUSTOMER]");
                 Directory.Delete(_folder, true);
             }
             catch (Exception)
             {
-            }
-        }
-
-        private static string SqlType(DataColumn column)
-        {
-            Type t = column.DataType;
-            return t == typeof(Guid) ? "uniqueidentifier" : t == typeof(string) ? "nvarchar(" + (column.MaxLength > 0 ? column.MaxLength : 255) + ")"
-                 : t == typeof(int) ? "int" : t == typeof(short) ? "smallint" : t == typeof(double) ? "float" : t == typeof(decimal) ? "decimal(18, 6)"
-                 : t == typeof(bool) ? "bit" : "datetime";
-        }
-
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new SqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new SqlCommand(sql, connection))
-                {
-                    command.ExecuteNonQuery();
-                }
             }
         }
 
@@ -139,7 +120,7 @@ namespace Tests.CustomerFiles
         public void TestConnectionIsTrueOnlyWhileTheCustomerDatabaseExists()
         {
             Assert.True(_manage.TestConnection());
-            Execute(MasterConnection, "DROP DATABASE [CUSTOMER]");
+            SqlServerFixture.Execute(MasterConnection, "DROP DATABASE [CUSTOMER]");
             Assert.False(_manage.TestConnection());
             Assert.False(new ManageDatabases("nosuchserver.invalid", new FileUtils()).TestConnection());
         }
@@ -150,7 +131,7 @@ namespace Tests.CustomerFiles
             var withCustomer = _manage.ListAvailableSQLServers();
             // The probes' pooled sessions would keep the database in use.
             SqlConnection.ClearAllPools();
-            Execute(MasterConnection, "DROP DATABASE [CUSTOMER]");
+            SqlServerFixture.Execute(MasterConnection, "DROP DATABASE [CUSTOMER]");
             var withoutCustomer = _manage.ListAvailableSQLServers();
 
             // The stand-in's browser names localhost for both of its instances, so it is probed twice more.
@@ -162,8 +143,8 @@ namespace Tests.CustomerFiles
         public void UpgradeBringsAColorDesignerDatabaseToVersion2AndCanRunAgain()
         {
             var colorId = Guid.NewGuid();
-            Execute(CustomerConnection, string.Format("INSERT INTO COLOR (COLORID, CUSTOMERID, R, G, B) VALUES ('{0}', '{1}', -1, 20, -1)", colorId, Guid.NewGuid()));
-            Execute(CustomerConnection, string.Format("INSERT INTO REFL16 (COLORID, TYPE, {0}) VALUES ('{1}', 2, {2})",
+            SqlServerFixture.Execute(CustomerConnection, string.Format("INSERT INTO COLOR (COLORID, CUSTOMERID, R, G, B) VALUES ('{0}', '{1}', -1, 20, -1)", colorId, Guid.NewGuid()));
+            SqlServerFixture.Execute(CustomerConnection, string.Format("INSERT INTO REFL16 (COLORID, TYPE, {0}) VALUES ('{1}', 2, {2})",
                 string.Join(", ", Enumerable.Range(0, 16).Select(i => "R" + (400 + 20 * i))), colorId, string.Join(", ", Enumerable.Range(0, 16).Select(i => (i / 100.0).ToString(System.Globalization.CultureInfo.InvariantCulture)))));
 
             Upgrade();
@@ -214,7 +195,7 @@ namespace Tests.CustomerFiles
                 archive.AddEntry("CustomerDB.cdb", File.ReadAllBytes(backup));
                 archive.Save(zip);
             }
-            Execute(CustomerConnection, "DELETE FROM CUSTOMER");
+            SqlServerFixture.Execute(CustomerConnection, "DELETE FROM CUSTOMER");
 
             bool completed;
             Assert.Null(Restore(zip, out completed));
@@ -253,7 +234,7 @@ namespace Tests.CustomerFiles
         [Fact]
         public void RepairWithoutACustomerDatabaseThrows()
         {
-            Execute(MasterConnection, "DROP DATABASE [CUSTOMER]");
+            SqlServerFixture.Execute(MasterConnection, "DROP DATABASE [CUSTOMER]");
             Assert.ThrowsAny<Exception>(() => _manage.RepairDatabase());
         }
 
@@ -273,7 +254,7 @@ namespace Tests.CustomerFiles
                     command.ExecuteNonQuery();
                 }
             }
-            Execute(CustomerConnection, "DELETE FROM CUSTOMER");
+            SqlServerFixture.Execute(CustomerConnection, "DELETE FROM CUSTOMER");
             long before = new FileInfo(Path.Combine(_folder, "customer.mdf")).Length;
 
             _manage.CompressDatabase();
@@ -287,11 +268,11 @@ namespace Tests.CustomerFiles
             string install = Path.Combine(_folder, "install");
             string backupFolder = Path.Combine(install, "MTCHRITE-SQL-Backups", "703-5");
             Directory.CreateDirectory(backupFolder);
-            Execute(MasterConnection, "IF DB_ID('P703SOURCE') IS NOT NULL DROP DATABASE [P703SOURCE]");
-            Execute(MasterConnection, string.Format("CREATE DATABASE [P703SOURCE] ON PRIMARY (NAME = N'P703SOURCE', FILENAME = N'{0}')", Path.Combine(_folder, "source.mdf")));
-            Execute(MasterConnection.Replace("Master", "P703SOURCE"), "CREATE TABLE FORMULABOOK (FormulaBookName nvarchar(255)); INSERT INTO FORMULABOOK VALUES ('Book 703')");
-            Execute(MasterConnection, string.Format("BACKUP DATABASE [P703SOURCE] TO DISK = N'{0}'", Path.Combine(backupFolder, "formulabook.mdf.bak")));
-            Execute(MasterConnection, "DROP DATABASE [P703SOURCE]; IF DB_ID('7035') IS NOT NULL DROP DATABASE [7035]");
+            SqlServerFixture.Execute(MasterConnection, "IF DB_ID('P703SOURCE') IS NOT NULL DROP DATABASE [P703SOURCE]");
+            SqlServerFixture.Execute(MasterConnection, string.Format("CREATE DATABASE [P703SOURCE] ON PRIMARY (NAME = N'P703SOURCE', FILENAME = N'{0}')", Path.Combine(_folder, "source.mdf")));
+            SqlServerFixture.Execute(MasterConnection.Replace("Master", "P703SOURCE"), "CREATE TABLE FORMULABOOK (FormulaBookName nvarchar(255)); INSERT INTO FORMULABOOK VALUES ('Book 703')");
+            SqlServerFixture.Execute(MasterConnection, string.Format("BACKUP DATABASE [P703SOURCE] TO DISK = N'{0}'", Path.Combine(backupFolder, "formulabook.mdf.bak")));
+            SqlServerFixture.Execute(MasterConnection, "DROP DATABASE [P703SOURCE]; IF DB_ID('7035') IS NOT NULL DROP DATABASE [7035]");
             try
             {
                 using (var key = Registry.LocalMachine.CreateSubKey("Software\\AlraLio\\MatchRite ColorDesigner"))
@@ -311,7 +292,7 @@ namespace Tests.CustomerFiles
             }
             finally
             {
-                Execute(MasterConnection, "IF DB_ID('7035') IS NOT NULL DROP DATABASE [7035]");
+                SqlServerFixture.Execute(MasterConnection, "IF DB_ID('7035') IS NOT NULL DROP DATABASE [7035]");
             }
         }
 

@@ -76,15 +76,10 @@ namespace Tests.Formulation
             _gallon = new CanSize("Gallon", "Gallon", 128.0f, 1);
         }
 
-        private class Rounding : IFormulaRoundingSettings
-        {
-            public bool FormulaRounding { get; set; }
-        }
-
         /// <summary>The DAO factory as Update.exe makes it.</summary>
         internal static DaoFactory CreateDaoFactory()
         {
-            return new DaoFactory(new FandeckColorFactory(new ColorLib(), new ColorMath()), new Rounding(), EApplicationType.Matchrite, EFormulaBookSchema.Version2, new Cancelable());
+            return new DaoFactory(new FandeckColorFactory(new ColorLib(), new ColorMath()), new Tests.WombatDao.Rounding(), EApplicationType.Matchrite, EFormulaBookSchema.Version2, new Cancelable());
         }
 
         public void Dispose()

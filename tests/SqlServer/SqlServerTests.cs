@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.IO;
 using SoldaTix;
 using SoldaTix.DatabaseUtils;
+using Tests.WombatDao;
 using WombatDao;
 using WombatLegacy.BaseBarcode;
 using Xunit;
@@ -38,7 +39,7 @@ namespace Tests.SqlServer
                 part ?? "CFH903-" + Guid.NewGuid().ToString("N").Substring(0, 8), "1", EDatabaseType.PaintLine);
             Directory.CreateDirectory(database.Path);
             string connectionString = SqlConnectionProvider.GetConnectionString(applicationType);
-            Execute(connectionString, "CREATE DATABASE [" + database.SqlServerDatabaseName() + "] ON PRIMARY (NAME = N'paintline', FILENAME = N'" +
+            SqlServerFixture.Execute(connectionString, "CREATE DATABASE [" + database.SqlServerDatabaseName() + "] ON PRIMARY (NAME = N'paintline', FILENAME = N'" +
                 Path.Combine(database.Path, "paintline.mdf") + "') LOG ON (NAME = N'paintline_log', FILENAME = N'" + Path.Combine(database.Path, "paintline_log.ldf") + "')");
             _cleanup.Add(() => DatabaseUtility.RemoveDatabase(database.SqlServerDatabaseName(), connectionString));
             using (var connection = database.CreateNewSqlConnection(applicationType))
@@ -47,15 +48,6 @@ namespace Tests.SqlServer
                 foreach (var statement in sql) new SqlCommand(statement, connection).ExecuteNonQuery();
             }
             return database;
-        }
-
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new SqlConnection(connectionString))
-            {
-                connection.Open();
-                new SqlCommand(sql, connection).ExecuteNonQuery();
-            }
         }
 
         private static object Scalar(IDatabase database, string sql)

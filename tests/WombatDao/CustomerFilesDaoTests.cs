@@ -35,7 +35,7 @@ namespace Tests.WombatDao
 
         public string Folder { get; private set; }
 
-        private static string SqlType(DataColumn column)
+        internal static string SqlType(DataColumn column)
         {
             Type t = column.DataType;
             return t == typeof(Guid) ? "uniqueidentifier" : t == typeof(string) ? "nvarchar(" + (column.MaxLength > 0 ? column.MaxLength : 255) + ")"

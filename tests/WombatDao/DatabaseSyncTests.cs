@@ -14,7 +14,6 @@ using SoldaTix.Utility;
 using WombatDao;
 using WombatDao.MatchRite;
 using WombatDao.ProductNames;
-using WombatLegacy.Crf;
 using WombatLegacy.Formulation;
 using Xunit;
 
@@ -47,15 +46,6 @@ namespace Tests.WombatDao
             }
         }
 
-        private class Logger : IConversionLogger
-        {
-            public void LogInfo(string msg) { }
-            public void LogError(string msg, int lineNumber, string lineText) { }
-            public void LogWarning(string msg, int lineNumber, string lineText) { }
-            public void LogWarning(string msg) { }
-            public void LogError(string msg) { }
-        }
-
         private static MatchriteDatabaseConverterDataItem Item(string name, string number, string option1, string option2, string can, string baseName, int canMask, params IPigmentQuantity[] pigments)
         {
             return new MatchriteDatabaseConverterDataItem
@@ -84,7 +74,7 @@ namespace Tests.WombatDao
             data.MatchriteDatabaseColors.Add(Item("Blue", "B2", "Interior", "Flat", "Quart", "Deep", 0, new PigmentQuantity { PigmentName = "L", MinorAmount = 8 }));
             var delimiters = new Delimiters(new DelimiterUnit("Ounces", 1, "", "Y"), new DelimiterUnit("32nds", 32, "", ""),
                                             new DelimiterUnit("Half", 2, "", ""), null, dir, "", BookPart, "1.0");
-            _bookDao.CreateFormulaBook("Sync Book", data, delimiters, new Logger(), true, true);
+            _bookDao.CreateFormulaBook("Sync Book", data, delimiters, new Tests.WombatLegacy.ListLogger(), true, true);
             PaintLineTests.MatchFileNameCase(dir);
             File.AppendAllText(Path.Combine(dir, "name.dat"), "major title=Ounces\nmajor unit=1\nminor title=32nds\nminor unit=32\nsub-minor title=Half\nsub-minor unit=2\n");
             File.WriteAllText(Path.Combine(dir, "ProductNames.xml"),
