@@ -517,7 +517,7 @@ namespace WombatDao.CustomerFiles
             }
         }
 
-        private static void AddColorants(IFormulaColorItem formulaColorItem, CustomerFiles customerFiles,
+        internal static void AddColorants(IFormulaColorItem formulaColorItem, CustomerFiles customerFiles,
                                          Guid formulaID)
         {
             foreach (IPigmentQuantity iPigQuantity in formulaColorItem.PigmentQuantityList)

@@ -159,20 +159,7 @@ namespace Wombat.Dao.CustomerFiles
             formula.STOREID = "";
             _customerFiles.FORMULA.AddFORMULARow(formula);
 
-            foreach (IPigmentQuantity pigment in _formulaColorItem.PigmentQuantityList)
-            {
-                var colorant = _customerFiles.COLORANT.NewCOLORANTRow();
-                colorant.FORMULAID = formula.FORMULAID;
-                colorant.PIGMENTID = pigment.PigmentName;
-                colorant.MAJOR = (short)pigment.MajorAmount;
-                colorant.MINOR = (short)pigment.MinorAmount;
-                colorant.SUBMINOR = (short)pigment.SubMinorAmount;
-                colorant.SUBSUBMINOR = (short)pigment.SubSubMinorAmount;
-                colorant.R = pigment.RGB.R;
-                colorant.G = pigment.RGB.G;
-                colorant.B = pigment.RGB.B;
-                _customerFiles.COLORANT.AddCOLORANTRow(colorant);
-            }
+            CustomerFilesDao.AddColorants(_formulaColorItem, _customerFiles, formula.FORMULAID);
 
             Save(new COLORTableAdapter());
             Save(new REFLECTANCESTableAdapter());
