@@ -36,14 +36,23 @@ namespace WombatDao.MatchRite
 
         private static object Execute(SqlConnection connection, string sql, params object[] args)
         {
-            using (var command = new SqlCommand(sql, connection))
+            using (var command = Command(connection, sql, args))
             {
-                for (int i = 0; i < args.Length; i += 2)
-                {
-                    command.Parameters.AddWithValue((string)args[i], args[i + 1] ?? DBNull.Value);
-                }
                 return sql.StartsWith("SELECT") ? command.ExecuteScalar() : command.ExecuteNonQuery();
             }
+        }
+
+        /// <summary>
+        /// A command with its parameters given as name and value pairs (null sent as DBNull).
+        /// </summary>
+        internal static SqlCommand Command(SqlConnection connection, string sql, object[] args)
+        {
+            var command = new SqlCommand(sql, connection);
+            for (int i = 0; i < args.Length; i += 2)
+            {
+                command.Parameters.AddWithValue((string)args[i], args[i + 1] ?? DBNull.Value);
+            }
+            return command;
         }
 
         public Guid AddFormulaBook(IDatabase database)
@@ -83,20 +92,39 @@ namespace WombatDao.MatchRite
 
         public void AddDelimitersToFormulaBook(Guid formulaBookID, FormulaDisplaySettings delimiterSettings)
         {
-            AddDelimiters(formulaBookID, delimiterSettings.MajorTitle, ParseUnit(delimiterSettings.MajorValue), delimiterSettings.MajorPrefix, delimiterSettings.MajorSuffix,
-                              delimiterSettings.MinorTitle, ParseUnit(delimiterSettings.MinorValue), delimiterSettings.MinorPrefix, delimiterSettings.MinorSuffix,
-                              delimiterSettings.SubMinorTitle, ParseUnit(delimiterSettings.SubMinorValue), delimiterSettings.SubMinorPrefix, delimiterSettings.SubMinorSuffix,
-                              delimiterSettings.SubSubMinorTitle, ParseUnit(delimiterSettings.SubSubMinorValue), "", "", "");
+            AddDelimiters(formulaBookID, DelimiterValues(delimiterSettings));
         }
 
         public void AddDelimitersToFormulaBook(Guid formulaBookID, IDelimiters delimiters)
         {
-            AddDelimiters(formulaBookID,
-                          delimiters.MajorTitle, delimiters.MajorUnit, delimiters.MajorPrefix, delimiters.MajorSuffix,
-                          delimiters.MinorTitle, delimiters.MinorUnit, delimiters.MinorPrefix, delimiters.MinorSuffix,
-                          delimiters.SubMinorTitle, delimiters.SubMinorUnit, delimiters.SubMinorPrefix, delimiters.SubMinorSuffix,
-                          delimiters.SubSubMinorTitle, delimiters.SubSubMinorUnit, delimiters.SubSubMinorPrefix, delimiters.SubSubMinorSuffix,
-                          delimiters.TerminationString);
+            AddDelimiters(formulaBookID, DelimiterValues(delimiters));
+        }
+
+        /// <summary>
+        /// Title, unit, prefix and suffix of the major to sub-sub-minor units, then the termination
+        /// string, as the DELIMITERS table of both schemas holds them.
+        /// </summary>
+        internal static object[] DelimiterValues(FormulaDisplaySettings delimiterSettings)
+        {
+            return new object[]
+            {
+                delimiterSettings.MajorTitle, ParseUnit(delimiterSettings.MajorValue), delimiterSettings.MajorPrefix, delimiterSettings.MajorSuffix,
+                delimiterSettings.MinorTitle, ParseUnit(delimiterSettings.MinorValue), delimiterSettings.MinorPrefix, delimiterSettings.MinorSuffix,
+                delimiterSettings.SubMinorTitle, ParseUnit(delimiterSettings.SubMinorValue), delimiterSettings.SubMinorPrefix, delimiterSettings.SubMinorSuffix,
+                delimiterSettings.SubSubMinorTitle, ParseUnit(delimiterSettings.SubSubMinorValue), "", "", ""
+            };
+        }
+
+        internal static object[] DelimiterValues(IDelimiters delimiters)
+        {
+            return new object[]
+            {
+                delimiters.MajorTitle, delimiters.MajorUnit, delimiters.MajorPrefix, delimiters.MajorSuffix,
+                delimiters.MinorTitle, delimiters.MinorUnit, delimiters.MinorPrefix, delimiters.MinorSuffix,
+                delimiters.SubMinorTitle, delimiters.SubMinorUnit, delimiters.SubMinorPrefix, delimiters.SubMinorSuffix,
+                delimiters.SubSubMinorTitle, delimiters.SubSubMinorUnit, delimiters.SubSubMinorPrefix, delimiters.SubSubMinorSuffix,
+                delimiters.TerminationString
+            };
         }
 
         private static double ParseUnit(string value)
@@ -105,11 +133,13 @@ namespace WombatDao.MatchRite
             return double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out unit) ? unit : 0;
         }
 
-        private void AddDelimiters(Guid formulaBookId, params object[] values)
+        /// <summary>
+        /// Adds the DELIMITERS columns of DelimiterValues to columns, and their parameters to args:
+        /// the major unit as a float, the other units as decimals, texts with "" for null.
+        /// </summary>
+        internal static void AddDelimiterColumns(object[] values, List<string> columns, List<object> args)
         {
             string[] levels = { "Major", "Minor", "SubMinor", "SubSubMinor" };
-            var columns = new List<string> { "FormulaBookId" };
-            var args = new List<object> { "@FormulaBookId", formulaBookId };
             for (int i = 0; i < 16; i++)
             {
                 string column = levels[i / 4] + new[] { "Title", "Unit", "Prefix", "Suffix" }[i % 4];
@@ -120,6 +150,13 @@ namespace WombatDao.MatchRite
             columns.Add("TerminationString");
             args.Add("@TerminationString");
             args.Add(values[16] ?? "");
+        }
+
+        private void AddDelimiters(Guid formulaBookId, object[] values)
+        {
+            var columns = new List<string> { "FormulaBookId" };
+            var args = new List<object> { "@FormulaBookId", formulaBookId };
+            AddDelimiterColumns(values, columns, args);
             Execute("INSERT INTO DELIMITERS (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", columns.Select(c => "@" + c)) + ")", args.ToArray());
         }
 

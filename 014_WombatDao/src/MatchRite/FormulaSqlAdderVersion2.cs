@@ -62,24 +62,16 @@ namespace WombatDao.MatchRite
 
         private static int Execute(SqlConnection connection, string sql, params object[] args)
         {
-            using (var command = new SqlCommand(sql, connection))
+            using (var command = FormulaSqlAdder.Command(connection, sql, args))
             {
-                for (int i = 0; i < args.Length; i += 2)
-                {
-                    command.Parameters.AddWithValue((string)args[i], args[i + 1] ?? DBNull.Value);
-                }
                 return command.ExecuteNonQuery();
             }
         }
 
         private static object Scalar(SqlConnection connection, string sql, params object[] args)
         {
-            using (var command = new SqlCommand(sql, connection))
+            using (var command = FormulaSqlAdder.Command(connection, sql, args))
             {
-                for (int i = 0; i < args.Length; i += 2)
-                {
-                    command.Parameters.AddWithValue((string)args[i], args[i + 1] ?? DBNull.Value);
-                }
                 return command.ExecuteScalar();
             }
         }
@@ -151,44 +143,7 @@ namespace WombatDao.MatchRite
 
         public void AddDelimitersToDatabase(FormulaDisplaySettings delimiterSettings)
         {
-            using (var connection = Open())
-            {
-                Execute(connection, "DELETE FROM DELIMITERS");
-                AddDelimiters(connection, delimiterSettings.MajorTitle, ParseUnit(delimiterSettings.MajorValue), delimiterSettings.MajorPrefix, delimiterSettings.MajorSuffix,
-                              delimiterSettings.MinorTitle, ParseUnit(delimiterSettings.MinorValue), delimiterSettings.MinorPrefix, delimiterSettings.MinorSuffix,
-                              delimiterSettings.SubMinorTitle, ParseUnit(delimiterSettings.SubMinorValue), delimiterSettings.SubMinorPrefix, delimiterSettings.SubMinorSuffix,
-                              delimiterSettings.SubSubMinorTitle, ParseUnit(delimiterSettings.SubSubMinorValue), "", "", "");
-            }
-        }
-
-        private static double ParseUnit(string value)
-        {
-            double unit;
-            return double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out unit) ? unit : 0;
-        }
-
-        private static void AddDelimiters(SqlConnection connection, params object[] values)
-        {
-            string[] levels = { "Major", "Minor", "SubMinor", "SubSubMinor" };
-            var columns = new List<string>();
-            var args = new List<object>();
-            for (int i = 0; i < levels.Length; i++)
-            {
-                string[] names = { levels[i] + "Title", levels[i] + "Unit", levels[i] + "Prefix", levels[i] + "Suffix" };
-                for (int j = 0; j < 4; j++)
-                {
-                    columns.Add(names[j]);
-                    args.Add("@" + names[j]);
-                    object value = values[i * 4 + j];
-                    args.Add(j == 1 ? (object)Convert.ToDecimal(value) : (value ?? ""));
-                }
-            }
-            args[3] = Convert.ToDouble(args[3]);
-            columns.Add("TerminationString");
-            args.Add("@TerminationString");
-            args.Add(values[16] ?? "");
-            Execute(connection, "INSERT INTO DELIMITERS (DelimiterId, " + string.Join(", ", columns) + ") VALUES (1, " +
-                                string.Join(", ", columns.Select(c => "@" + c)) + ")", args.ToArray());
+            AddDelimiters(FormulaSqlAdder.DelimiterValues(delimiterSettings));
         }
 
         /// <summary>
@@ -197,15 +152,19 @@ namespace WombatDao.MatchRite
         /// </summary>
         public void AddDelimitersToDatabase(IDelimiters delimiters)
         {
+            AddDelimiters(FormulaSqlAdder.DelimiterValues(delimiters));
+        }
+
+        private void AddDelimiters(object[] values)
+        {
+            var columns = new List<string>();
+            var args = new List<object>();
+            FormulaSqlAdder.AddDelimiterColumns(values, columns, args);
             using (var connection = Open())
             {
                 Execute(connection, "DELETE FROM DELIMITERS");
-                AddDelimiters(connection,
-                              delimiters.MajorTitle, delimiters.MajorUnit, delimiters.MajorPrefix, delimiters.MajorSuffix,
-                              delimiters.MinorTitle, delimiters.MinorUnit, delimiters.MinorPrefix, delimiters.MinorSuffix,
-                              delimiters.SubMinorTitle, delimiters.SubMinorUnit, delimiters.SubMinorPrefix, delimiters.SubMinorSuffix,
-                              delimiters.SubSubMinorTitle, delimiters.SubSubMinorUnit, delimiters.SubSubMinorPrefix, delimiters.SubSubMinorSuffix,
-                              delimiters.TerminationString);
+                Execute(connection, "INSERT INTO DELIMITERS (DelimiterId, " + string.Join(", ", columns) + ") VALUES (1, " +
+                                    string.Join(", ", columns.Select(c => "@" + c)) + ")", args.ToArray());
             }
         }
 
