@@ -73,14 +73,7 @@ namespace Tests.CustomerFiles
 
         private static object Scalar(string sql, string connectionString = CustomerConnection)
         {
-            using (var connection = new SqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new SqlCommand(sql, connection))
-                {
-                    return command.ExecuteScalar();
-                }
-            }
+            return SqlServerFixture.Scalar(connectionString, sql);
         }
 
         private static int Count(string sql, string connectionString = CustomerConnection)

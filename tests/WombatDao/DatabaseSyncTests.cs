@@ -154,14 +154,7 @@ namespace Tests.WombatDao
 
         private static int Count(string sql)
         {
-            using (var connection = new System.Data.SqlClient.SqlConnection(SqlConnectionProvider.GetConnectionStringForMatchriteDatabase()))
-            {
-                connection.Open();
-                using (var command = new System.Data.SqlClient.SqlCommand(sql, connection))
-                {
-                    return Convert.ToInt32(command.ExecuteScalar());
-                }
-            }
+            return Convert.ToInt32(SqlServerFixture.Scalar(SqlConnectionProvider.GetConnectionStringForMatchriteDatabase(), sql));
         }
     }
 }

@@ -43,6 +43,18 @@ namespace Tests.WombatDao
             }
         }
 
+        public static object Scalar(string connectionString, string sql)
+        {
+            using (var connection = new SqlConnection(connectionString))
+            {
+                connection.Open();
+                using (var command = new SqlCommand(sql, connection))
+                {
+                    return command.ExecuteScalar();
+                }
+            }
+        }
+
         public void Dispose()
         {
             try
