@@ -445,13 +445,24 @@ namespace WombatDao.CustomerFiles
 
 namespace WombatDao.CustomerFiles.CustomerFilesTableAdapters
 {
-    public partial class CUSTOMERTableAdapter : SqlTableAdapter<CustomerFiles.CUSTOMERDataTable>
+    /// <summary>
+    /// A TableAdapter of the customer database (Settings.ConnectionString unless a connection is set).
+    /// </summary>
+    public abstract class CustomerFilesTableAdapter<TTable> : SqlTableAdapter<TTable> where TTable : DataTable, new()
     {
-        public CUSTOMERTableAdapter() : base("CUSTOMER", "CUSTOMERID")
+        protected CustomerFilesTableAdapter(string tableName, string keyColumns, string selectCommand = null)
+            : base(tableName, keyColumns, selectCommand)
         {
         }
 
         protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
+    }
+
+    public partial class CUSTOMERTableAdapter : CustomerFilesTableAdapter<CustomerFiles.CUSTOMERDataTable>
+    {
+        public CUSTOMERTableAdapter() : base("CUSTOMER", "CUSTOMERID")
+        {
+        }
 
         public virtual CustomerFiles.CUSTOMERDataTable GetDataByFormulaID(Guid formulaId)
         {
@@ -459,13 +470,11 @@ namespace WombatDao.CustomerFiles.CustomerFilesTableAdapters
         }
     }
 
-    public partial class COLORTableAdapter : SqlTableAdapter<CustomerFiles.COLORDataTable>
+    public partial class COLORTableAdapter : CustomerFilesTableAdapter<CustomerFiles.COLORDataTable>
     {
         public COLORTableAdapter() : base("COLOR", "COLORID")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
 
         public virtual int FillByColorID(CustomerFiles.COLORDataTable dataTable, Guid colorId)
         {
@@ -473,13 +482,11 @@ namespace WombatDao.CustomerFiles.CustomerFilesTableAdapters
         }
     }
 
-    public partial class FORMULATableAdapter : SqlTableAdapter<CustomerFiles.FORMULADataTable>
+    public partial class FORMULATableAdapter : CustomerFilesTableAdapter<CustomerFiles.FORMULADataTable>
     {
         public FORMULATableAdapter() : base("FORMULA", "FORMULAID")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
 
         public virtual int FillByDate(CustomerFiles.FORMULADataTable dataTable, DateTime date)
         {
@@ -497,40 +504,32 @@ namespace WombatDao.CustomerFiles.CustomerFilesTableAdapters
         }
     }
 
-    public partial class FORMULAWithCustomerIDTableAdapter : SqlTableAdapter<CustomerFiles.FORMULAWithCustomerIDDataTable>
+    public partial class FORMULAWithCustomerIDTableAdapter : CustomerFilesTableAdapter<CustomerFiles.FORMULAWithCustomerIDDataTable>
     {
         public FORMULAWithCustomerIDTableAdapter() : base("FORMULA", "FORMULAID", "SELECT FORMULA.FORMULAID, COLOR.CUSTOMERID, FORMULA.COLORID, FORMULA.FORMULACODE, FORMULA.COLORNAME, FORMULA.COLORNUMBER, FORMULA.DATETIME, FORMULA.DATABASEPARTNUMBER, FORMULA.DATABASEVERSIONNUMBER FROM FORMULA INNER JOIN COLOR ON FORMULA.COLORID = COLOR.COLORID")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
     }
 
-    public partial class PRODUCTINFOTableAdapter : SqlTableAdapter<CustomerFiles.PRODUCTINFODataTable>
+    public partial class PRODUCTINFOTableAdapter : CustomerFilesTableAdapter<CustomerFiles.PRODUCTINFODataTable>
     {
         public PRODUCTINFOTableAdapter() : base("PRODUCTINFO", "PRODUCTID")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
     }
 
-    public partial class CANSIZETableAdapter : SqlTableAdapter<CustomerFiles.CANSIZEDataTable>
+    public partial class CANSIZETableAdapter : CustomerFilesTableAdapter<CustomerFiles.CANSIZEDataTable>
     {
         public CANSIZETableAdapter() : base("CANSIZE", "PRODUCTID,CANSIZE")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
     }
 
-    public partial class AVAILABLECANSIZESTableAdapter : SqlTableAdapter<CustomerFiles.AVAILABLECANSIZESDataTable>
+    public partial class AVAILABLECANSIZESTableAdapter : CustomerFilesTableAdapter<CustomerFiles.AVAILABLECANSIZESDataTable>
     {
         public AVAILABLECANSIZESTableAdapter() : base("AVAILABLECANSIZES", "PRODUCTID,CANSIZE")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
 
         public virtual CustomerFiles.AVAILABLECANSIZESDataTable GetDataByProductID(Guid productId)
         {
@@ -548,13 +547,11 @@ namespace WombatDao.CustomerFiles.CustomerFilesTableAdapters
         }
     }
 
-    public partial class CanSizeViewTableAdapter : SqlTableAdapter<CustomerFiles.CanSizeViewDataTable>
+    public partial class CanSizeViewTableAdapter : CustomerFilesTableAdapter<CustomerFiles.CanSizeViewDataTable>
     {
         public CanSizeViewTableAdapter() : base("CANSIZE", "PRODUCTID,CANSIZE", "SELECT FORMULA.FORMULAID, CANSIZE.CANSIZE, CANSIZE.BASEAMT, CANSIZE.CANSIZE AS CanSizeCanSize, CANSIZE.BASEAMT AS CanSizeBaseAmt, CANSIZE.BARCODE FROM FORMULA INNER JOIN CANSIZE ON CANSIZE.PRODUCTID = FORMULA.PRODUCTID")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
 
         public virtual CustomerFiles.CanSizeViewDataTable GetDataByFormulaId(Guid formulaId)
         {
@@ -562,22 +559,18 @@ namespace WombatDao.CustomerFiles.CustomerFilesTableAdapters
         }
     }
 
-    public partial class UNITSTableAdapter : SqlTableAdapter<CustomerFiles.UNITSDataTable>
+    public partial class UNITSTableAdapter : CustomerFilesTableAdapter<CustomerFiles.UNITSDataTable>
     {
         public UNITSTableAdapter() : base("UNITS", "UNITID")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
     }
 
-    public partial class COLORANTTableAdapter : SqlTableAdapter<CustomerFiles.COLORANTDataTable>
+    public partial class COLORANTTableAdapter : CustomerFilesTableAdapter<CustomerFiles.COLORANTDataTable>
     {
         public COLORANTTableAdapter() : base("COLORANT", "FORMULAID,PIGMENTID")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
 
         public virtual int DeleteQueryFormulaID(Guid formulaId)
         {
@@ -590,13 +583,11 @@ namespace WombatDao.CustomerFiles.CustomerFilesTableAdapters
         }
     }
 
-    public partial class ALLCOLORANTSTableAdapter : SqlTableAdapter<CustomerFiles.ALLCOLORANTSDataTable>
+    public partial class ALLCOLORANTSTableAdapter : CustomerFilesTableAdapter<CustomerFiles.ALLCOLORANTSDataTable>
     {
         public ALLCOLORANTSTableAdapter() : base("ALLCOLORANTS", "ColorantID")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
 
         public virtual CustomerFiles.ALLCOLORANTSDataTable GetDataByFormulaID(Guid formulaId)
         {
@@ -604,13 +595,11 @@ namespace WombatDao.CustomerFiles.CustomerFilesTableAdapters
         }
     }
 
-    public partial class REFLECTANCESTableAdapter : SqlTableAdapter<CustomerFiles.REFLECTANCESDataTable>
+    public partial class REFLECTANCESTableAdapter : CustomerFilesTableAdapter<CustomerFiles.REFLECTANCESDataTable>
     {
         public REFLECTANCESTableAdapter() : base("REFLECTANCES", "ColorID,Type,Wavelength")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
 
         public virtual int FillByColorID(CustomerFiles.REFLECTANCESDataTable dataTable, Guid colorId)
         {
@@ -618,13 +607,11 @@ namespace WombatDao.CustomerFiles.CustomerFilesTableAdapters
         }
     }
 
-    public partial class CustomerFormulaViewTableAdapter : SqlTableAdapter<CustomerFiles.CustomerFormulaViewDataTable>
+    public partial class CustomerFormulaViewTableAdapter : CustomerFilesTableAdapter<CustomerFiles.CustomerFormulaViewDataTable>
     {
         public CustomerFormulaViewTableAdapter() : base("FORMULA", "FORMULAID", "SELECT FORMULA.FORMULAID, COLOR.CUSTOMERID, FORMULA.COLORID, PRODUCTINFO.UNITID, FORMULA.ILLUMINANT, CUSTOMER.LASTNAME, CUSTOMER.FIRSTNAME, FORMULA.COLORDESC, FORMULA.COLORNAME, FORMULA.COLORNUMBER, FORMULA.COLORSRC, PRODUCTINFO.SUPPLIER, PRODUCTINFO.BASE, CANSIZE.ALTBASE, PRODUCTINFO.PRODLINE, PRODUCTINFO.SHEEN, PRODUCTINFO.USETYPE, CANSIZE.CANSIZE, FORMULA.DEFAULTCAN, FORMULA.MODE, FORMULA.FORMULACODE, CANSIZE.BARCODE, FORMULA.COLORANTFILE, FORMULA.DATABASEPARTNUMBER, FORMULA.DATABASEVERSIONNUMBER, FORMULA.BASEAMT, COLOR.R, COLOR.G, COLOR.B, FORMULA.AUTOFORMULACODE, PRODUCTINFO.BASE803ID, PRODUCTINFO.CALSETID, PRODUCTINFO.WHILECOLORANTID, PRODUCTINFO.TOPOFFCOLORANTID, PRODUCTINFO.OVERFILLPERCENT, PRODUCTINFO.PREFILLPERCENT FROM FORMULA INNER JOIN COLOR ON FORMULA.COLORID = COLOR.COLORID INNER JOIN PRODUCTINFO ON FORMULA.PRODUCTID = PRODUCTINFO.PRODUCTID LEFT OUTER JOIN CUSTOMER ON COLOR.CUSTOMERID = CUSTOMER.CUSTOMERID LEFT OUTER JOIN CANSIZE ON CANSIZE.PRODUCTID = FORMULA.PRODUCTID AND CANSIZE.CANSIZE = FORMULA.DEFAULTCAN")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.ConnectionString; } }
 
         public virtual int FillByCustomerId(CustomerFiles.CustomerFormulaViewDataTable dataTable, Guid customerId)
         {

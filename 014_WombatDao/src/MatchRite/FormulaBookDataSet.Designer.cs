@@ -38,13 +38,11 @@ namespace WombatDao.MatchRite
 
 namespace WombatDao.MatchRite.FormulaBookDataSetTableAdapters
 {
-    public partial class FORMULABOOKTableAdapter : SqlTableAdapter<FormulaBookDataSet.FORMULABOOKDataTable>
+    public partial class FORMULABOOKTableAdapter : MatchRiteTableAdapter<FormulaBookDataSet.FORMULABOOKDataTable>
     {
         public FORMULABOOKTableAdapter() : base("FORMULABOOK", "FormulaBookId")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.MatchRiteConnectionString1; } }
     }
 
 }

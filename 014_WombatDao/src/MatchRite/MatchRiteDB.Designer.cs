@@ -100,15 +100,30 @@ namespace WombatDao.MatchRite
     }
 }
 
-namespace WombatDao.MatchRite.MatchRiteDBTableAdapters
+namespace WombatDao.MatchRite
 {
-    public partial class COLORANTCOSTSTableAdapter : SqlTableAdapter<MatchRiteDB.COLORANTCOSTSDataTable>
+    /// <summary>
+    /// A TableAdapter of the MatchRite database (Settings.MatchRiteConnectionString1 unless a
+    /// connection is set), for the MatchRiteDB and FormulaBookDataSet tables.
+    /// </summary>
+    public abstract class MatchRiteTableAdapter<TTable> : SqlTableAdapter<TTable> where TTable : DataTable, new()
     {
-        public COLORANTCOSTSTableAdapter() : base("COLORANTCOSTS", "ColorantID,ColorantSetName,DatabasePartNumber,DatabaseVersionNumber")
+        protected MatchRiteTableAdapter(string tableName, string keyColumns, string selectCommand = null)
+            : base(tableName, keyColumns, selectCommand)
         {
         }
 
         protected override string DefaultConnectionString { get { return Properties.Settings.Default.MatchRiteConnectionString1; } }
+    }
+}
+
+namespace WombatDao.MatchRite.MatchRiteDBTableAdapters
+{
+    public partial class COLORANTCOSTSTableAdapter : MatchRiteTableAdapter<MatchRiteDB.COLORANTCOSTSDataTable>
+    {
+        public COLORANTCOSTSTableAdapter() : base("COLORANTCOSTS", "ColorantID,ColorantSetName,DatabasePartNumber,DatabaseVersionNumber")
+        {
+        }
 
         public virtual MatchRiteDB.COLORANTCOSTSDataTable GetDataByColorantSetName(string colorantSetName)
         {
@@ -142,13 +157,11 @@ namespace WombatDao.MatchRite.MatchRiteDBTableAdapters
         }
     }
 
-    public partial class COLORANTSETSETTINGSTableAdapter : SqlTableAdapter<MatchRiteDB.COLORANTSETSETTINGSDataTable>
+    public partial class COLORANTSETSETTINGSTableAdapter : MatchRiteTableAdapter<MatchRiteDB.COLORANTSETSETTINGSDataTable>
     {
         public COLORANTSETSETTINGSTableAdapter() : base("COLORANTSETSETTINGS", "ColorantSetName")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.MatchRiteConnectionString1; } }
 
         public virtual MatchRiteDB.COLORANTSETSETTINGSDataTable GetDataByColorantSetName(string colorantSetName)
         {
@@ -168,13 +181,11 @@ namespace WombatDao.MatchRite.MatchRiteDBTableAdapters
         }
     }
 
-    public partial class PRICEBANDSTableAdapter : SqlTableAdapter<MatchRiteDB.PRICEBANDSDataTable>
+    public partial class PRICEBANDSTableAdapter : MatchRiteTableAdapter<MatchRiteDB.PRICEBANDSDataTable>
     {
         public PRICEBANDSTableAdapter() : base("PRICEBANDS", "BandNum")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.MatchRiteConnectionString1; } }
 
         public virtual int UpdateQuery(string bandId, double maximumPrice, int bandNum)
         {
@@ -182,13 +193,11 @@ namespace WombatDao.MatchRite.MatchRiteDBTableAdapters
         }
     }
 
-    public partial class COLORHARMONYSETTINGSTableAdapter : SqlTableAdapter<MatchRiteDB.COLORHARMONYSETTINGSDataTable>
+    public partial class COLORHARMONYSETTINGSTableAdapter : MatchRiteTableAdapter<MatchRiteDB.COLORHARMONYSETTINGSDataTable>
     {
         public COLORHARMONYSETTINGSTableAdapter() : base("COLORHARMONYSETTINGS", "ColorHarmonyName")
         {
         }
-
-        protected override string DefaultConnectionString { get { return Properties.Settings.Default.MatchRiteConnectionString1; } }
 
         public virtual MatchRiteDB.COLORHARMONYSETTINGSDataTable GetDisabledHarmonies()
         {
