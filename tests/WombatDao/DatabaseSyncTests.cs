@@ -36,14 +36,7 @@ namespace Tests.WombatDao
 
         public void Dispose()
         {
-            try
-            {
-                DatabaseUtility.RemoveDatabase(DatabaseUtility.GetDatabaseNameFromPartNumber(BookPart), SqlConnectionProvider.GetConnectionString(EApplicationType.Matchrite));
-                Directory.Delete(_data, true);
-            }
-            catch (Exception)
-            {
-            }
+            SqlServerFixture.RemovePartNumberDatabase(BookPart, _data);
         }
 
         private static MatchriteDatabaseConverterDataItem Item(string name, string number, string option1, string option2, string can, string baseName, int canMask, params IPigmentQuantity[] pigments)

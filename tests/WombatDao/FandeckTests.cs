@@ -23,14 +23,7 @@ namespace Tests.WombatDao
 
         public void Dispose()
         {
-            try
-            {
-                DatabaseUtility.RemoveDatabase(DatabaseUtility.GetDatabaseNameFromPartNumber(Part), SqlConnectionProvider.GetConnectionString(EApplicationType.Matchrite));
-                Directory.Delete(_folder, true);
-            }
-            catch (Exception)
-            {
-            }
+            SqlServerFixture.RemovePartNumberDatabase(Part, _folder);
         }
 
         [Fact]

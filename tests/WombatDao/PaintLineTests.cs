@@ -51,14 +51,7 @@ namespace Tests.WombatDao
 
         public void Dispose()
         {
-            try
-            {
-                DatabaseUtility.RemoveDatabase(DatabaseUtility.GetDatabaseNameFromPartNumber(Part), SqlConnectionProvider.GetConnectionString(EApplicationType.Matchrite));
-                Directory.Delete(_dataDirectory, true);
-            }
-            catch (Exception)
-            {
-            }
+            SqlServerFixture.RemovePartNumberDatabase(Part, _dataDirectory);
         }
 
         /// <summary>

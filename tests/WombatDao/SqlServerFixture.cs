@@ -2,6 +2,8 @@ using System;
 using System.Data.SqlClient;
 using System.IO;
 using System.Resources;
+using SoldaTix;
+using SoldaTix.DatabaseUtils;
 using WombatDao;
 using Xunit;
 
@@ -52,6 +54,19 @@ namespace Tests.WombatDao
                 {
                     return command.ExecuteScalar();
                 }
+            }
+        }
+
+        /// <summary>A test's part-number database on the MATCHRITE instance and its folder, removed.</summary>
+        public static void RemovePartNumberDatabase(string part, string folder)
+        {
+            try
+            {
+                DatabaseUtility.RemoveDatabase(DatabaseUtility.GetDatabaseNameFromPartNumber(part), SqlConnectionProvider.GetConnectionString(EApplicationType.Matchrite));
+                Directory.Delete(folder, true);
+            }
+            catch (Exception)
+            {
             }
         }
 
