@@ -2,6 +2,8 @@ using System;
 using System.Data.SqlClient;
 using System.IO;
 using System.Resources;
+using SoldaTix;
+using SoldaTix.DatabaseUtils;
 using WombatDao;
 using Xunit;
 
@@ -40,6 +42,31 @@ namespace Tests.WombatDao
                 {
                     command.ExecuteNonQuery();
                 }
+            }
+        }
+
+        public static object Scalar(string connectionString, string sql)
+        {
+            using (var connection = new SqlConnection(connectionString))
+            {
+                connection.Open();
+                using (var command = new SqlCommand(sql, connection))
+                {
+                    return command.ExecuteScalar();
+                }
+            }
+        }
+
+        /// <summary>A test's part-number database on the MATCHRITE instance and its folder, removed.</summary>
+        public static void RemovePartNumberDatabase(string part, string folder)
+        {
+            try
+            {
+                DatabaseUtility.RemoveDatabase(DatabaseUtility.GetDatabaseNameFromPartNumber(part), SqlConnectionProvider.GetConnectionString(EApplicationType.Matchrite));
+                Directory.Delete(folder, true);
+            }
+            catch (Exception)
+            {
             }
         }
 
