@@ -8,7 +8,7 @@ namespace SoldaTix.MessageDialogs
     public partial class MessageBoxWithButtons
     {
         /// <summary>
-        /// Loads the XAML layout; buttons, icon canvases and message text are filled by callers.
+        /// Loads the XAML layout; buttons, icon canvases and message text bind to the view model that callers set as DataContext.
         /// </summary>
         public MessageBoxWithButtons()
         {
