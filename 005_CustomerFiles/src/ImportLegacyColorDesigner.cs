@@ -394,11 +394,12 @@ namespace CustomerFiles
 
             foreach (XmlNode reflectanceType in reflectanceTypes)
             {
+                int i = 0;
                 foreach (XmlNode wln in reflectanceType.SelectNodes("R"))
                 {
                     WombatDao.CustomerFiles.CustomerFiles.REFLECTANCESRow reflectanceGravura = _customerFiles.REFLECTANCES.NewREFLECTANCESRow();
                     reflectanceGravura.Value = StringUtils.ToDouble(wln.InnerText);
-                    reflectanceGravura.Wavelength = wln.Name;
+                    reflectanceGravura.Wavelength = "R" + (400 + i++ * 20);
                     
                     reflectanceGravura.ColorID = color.COLORID;
                     node = reflectanceType.Attributes["Competitive"];

@@ -457,7 +457,39 @@ namespace SqlServerStandIn
                 return;
             }
             if (action.Is("DROP") && i + 1 < sig.Count && sig[i + 1].Is("COLUMN")) { Sql(t, p, 0); return; }
-            // ALTER COLUMN, DROP CONSTRAINT, CHECK/NOCHECK CONSTRAINT: SQLite's column types and constraints stay as created.
+            if (action.Is("ALTER") && i + 3 < sig.Count && sig[i + 1].Is("COLUMN")) { AlterColumn(sig[i - 1].Name, sig[i + 2].Name, TypeAt(t, t.IndexOf(sig[i + 3]))); return; }
+            // DROP CONSTRAINT, CHECK/NOCHECK CONSTRAINT, and ALTER COLUMN's NULL/NOT NULL: SQLite's constraints stay as created.
+            _out.Count(0, 0);
+        }
+
+        /// <summary>The tokens of the type that starts at t[at], with its (length) if it has one.</summary>
+        static List<Tok> TypeAt(List<Tok> t, int at)
+        {
+            int open = Translator.NextSig(t, at + 1);
+            return t.GetRange(at, open < t.Count && t[open].IsPunct("(") ? Translator.Matching(t, open) + 1 - at : 1);
+        }
+
+        /// <summary>ALTER COLUMN: the column's declared type in the table's stored CREATE TABLE becomes the new one (the
+        /// way SQLite documents for schema changes that leave the stored rows as they are); the rows keep their values.</summary>
+        void AlterColumn(string table, string column, List<Tok> type)
+        {
+            using var c = _conn.CreateCommand();
+            c.CommandText = "SELECT sql FROM main.sqlite_master WHERE type = 'table' AND name = $t COLLATE NOCASE; PRAGMA main.schema_version";
+            c.Parameters.AddWithValue("$t", table);
+            string sql;
+            long version;
+            using (var r = c.ExecuteReader()) { r.Read(); sql = r.GetString(0); r.NextResult(); r.Read(); version = r.GetInt64(0); }
+            var t = Translator.Lex(sql);
+            int open = t.FindIndex(x => x.IsPunct("("));
+            var item = Translator.SplitItems(t.GetRange(open + 1, Translator.Matching(t, open) - open - 1))
+                .FirstOrDefault(x => x.Count > 0 && string.Equals(x[0].Name, column, StringComparison.OrdinalIgnoreCase));
+            if (item == null) throw new SqlError(4924, "ALTER TABLE ALTER COLUMN failed because column '" + column + "' does not exist in table '" + table + "'.");
+            var old = TypeAt(t, t.IndexOf(item[Translator.NextSig(item, 1)]));
+            int at = t.IndexOf(old[0]);
+            c.Parameters.AddWithValue("$sql", Translator.Emit(t.Take(at)) + Translator.Translate(type, InMaster, new HashSet<string>()) + Translator.Emit(t.Skip(at + old.Count)));
+            c.CommandText = "PRAGMA writable_schema = ON; UPDATE main.sqlite_master SET sql = $sql WHERE type = 'table' AND name = $t COLLATE NOCASE; " +
+                "PRAGMA main.schema_version = " + (version + 1) + "; PRAGMA writable_schema = OFF";
+            c.ExecuteNonQuery();
             _out.Count(0, 0);
         }
 

@@ -22,7 +22,8 @@ namespace Tests.CustomerFiles
     /// <summary>
     /// Customer database upkeep through ManageDatabases, handed the program's own CustomerFilesDao,
     /// on the SQL Server stand-in (localhost\MATCHRITE). Each test starts from a ColorDesigner-era
-    /// CUSTOMER database: the DataSet's tables without what the Wombat and 2.0 upgrades add, plus REFL16.
+    /// CUSTOMER database: the DataSet's tables without what the Wombat and 2.0 upgrades add, plus REFL16,
+    /// with the shorter PIGMENTID and PRODLINE that the upgrades lengthen.
     /// </summary>
     [Collection("SqlServer")]
     public class ManageDatabasesTests : IDisposable
@@ -31,6 +32,7 @@ namespace Tests.CustomerFiles
         private const string CustomerConnection = "Data Source=localhost\\MATCHRITE;Initial Catalog=CUSTOMER;User ID=sa;Password=x;Pooling=false";
         private static readonly string[] UpgradeTables = { "FORMULAWithCustomerID", "CanSizeView", "CustomerFormulaView", "AVAILABLECANSIZES", "ALLCOLORANTS", "REFLECTANCES" };
         private static readonly string[] UpgradeColumns = { "DATABASEPARTNUMBER", "DATABASEVERSIONNUMBER", "COLORANTFILE", "BASE803ID", "CALSETID", "WHILECOLORANTID", "TOPOFFCOLORANTID", "OVERFILLPERCENT", "PREFILLPERCENT" };
+        private static readonly Dictionary<string, string> ColorDesignerTypes = new Dictionary<string, string> { { "PIGMENTID", "nvarchar(20)" }, { "PRODLINE", "nvarchar(40)" } };
 
         private readonly string _folder;
         private readonly ManageDatabases _manage;
@@ -46,7 +48,7 @@ namespace Tests.CustomerFiles
             foreach (DataTable table in new CustomerFilesData().Tables.Cast<DataTable>().Where(t => !UpgradeTables.Contains(t.TableName)))
             {
                 var columns = table.Columns.Cast<DataColumn>().Where(c => !UpgradeColumns.Contains(c.ColumnName));
-                sql.AppendFormat("CREATE TABLE {0} ({1});\n", table.TableName, string.Join(", ", columns.Select(c => c.ColumnName + " " + CustomerDatabaseFixture.SqlType(c))));
+                sql.AppendFormat("CREATE TABLE {0} ({1});\n", table.TableName, string.Join(", ", columns.Select(c => c.ColumnName + " " + (ColorDesignerTypes.TryGetValue(c.ColumnName, out var type) ? type : CustomerDatabaseFixture.SqlType(c)))));
             }
             sql.Append("CREATE TABLE CONFIG (NAME nvarchar(50), VALUE nvarchar(255));\n");
             sql.Append("CREATE TABLE REFL16 (COLORID uniqueidentifier, TYPE smallint, " + string.Join(", ", Enumerable.Range(0, 16).Select(i => "R" + (400 + 20 * i) + " float")) + ");\n");
@@ -144,6 +146,8 @@ namespace Tests.CustomerFiles
 
             Assert.Equal(1, Count("SELECT COUNT(*) FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'FORMULA' AND COLUMN_NAME = 'DATABASEPARTNUMBER'"));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'FORMULA' AND COLUMN_NAME = 'COLORANTFILE'"));
+            Assert.Equal(50, Count("SELECT CHARACTER_MAXIMUM_LENGTH FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'COLORANT' AND COLUMN_NAME = 'PIGMENTID'"));
+            Assert.Equal(255, Count("SELECT CHARACTER_MAXIMUM_LENGTH FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'PRODUCTINFO' AND COLUMN_NAME = 'PRODLINE'"));
             Assert.Equal(2, Count("SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_TYPE = 'VIEW' AND TABLE_NAME IN ('CustomerFormulaView', 'CanSizeView')"));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM COLOR WHERE R IS NULL AND B IS NULL AND G = 20"));
             Assert.Equal(16, Count(string.Format("SELECT COUNT(*) FROM REFLECTANCES WHERE ColorID = '{0}' AND Type = 2", colorId)));
@@ -341,7 +345,23 @@ namespace Tests.CustomerFiles
             Assert.Equal(32, Convert.ToInt32(Scalar("SELECT COLOR.G FROM COLOR INNER JOIN FORMULA ON FORMULA.COLORID = COLOR.COLORID WHERE FORMULACODE = 'F100'")));
             Assert.Equal(12, Convert.ToInt32(Scalar("SELECT COLORANT.MINOR FROM COLORANT INNER JOIN FORMULA ON FORMULA.FORMULAID = COLORANT.FORMULAID WHERE FORMULACODE = 'F100' AND PIGMENTID = 'B'")));
             Assert.Equal(4, Count("SELECT COUNT(*) FROM CANSIZE"));
-            Assert.Equal(0.5, Convert.ToDouble(Scalar("SELECT Value FROM REFLECTANCES")));
+            // The 16 values of F100's spectrum, in the wavelength order CustomerFileToFormulaItemCreator reads them in.
+            var wavelengths = new List<string>();
+            var values = new List<double>();
+            using (var connection = new SqlConnection(CustomerConnection))
+            {
+                connection.Open();
+                using (var reader = new SqlCommand("SELECT Wavelength, Value FROM REFLECTANCES ORDER BY Wavelength", connection).ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        wavelengths.Add(reader.GetString(0));
+                        values.Add(reader.GetDouble(1));
+                    }
+                }
+            }
+            Assert.Equal(Enumerable.Range(0, 16).Select(i => "R" + (400 + 20 * i)), wavelengths);
+            Assert.Equal(Enumerable.Range(1, 16).Select(i => i / 20.0), values);
         }
 
         private static string LegacyFormula(string code, string colorName, string rgb, string savedTime)
@@ -357,7 +377,7 @@ namespace Tests.CustomerFiles
                 + "<Product ID=\"0\">Interior</Product><Product ID=\"1\">Eggshell</Product><Product ID=\"2\">Premium</Product><BaseName>Deep</BaseName></DisplayData>"
                 + "<Delimiters>" + Unit("Major", "1", "oz") + Unit("Minor", "48", "48th") + Unit("SubMinor", "none", "") + Unit("SubSubMinor", "", "") + "<TerminationString></TerminationString></Delimiters>"
                 + "<SavedTime VariantTime=\"" + savedTime + "\"/>"
-                + (code == "F100" ? "<Spectral Type=\"Reflectance\"><R>0.5</R></Spectral>" : "")
+                + (code == "F100" ? "<Spectral Type=\"Reflectance\">" + string.Concat(Enumerable.Range(1, 16).Select(i => "<R>" + (i / 20.0).ToString(System.Globalization.CultureInfo.InvariantCulture) + "</R>")) + "</Spectral>" : "")
                 + "</FormulaInfo>";
         }
     }
