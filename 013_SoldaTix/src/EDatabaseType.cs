@@ -14,7 +14,6 @@ namespace SoldaTix
         PaintDatabase = ColorMatchingDB,
         Paint703 = ColorMatchingDB,
         Fandeck = 4,
-        FANDECK = Fandeck,
         Manual = 5,
         Waybase = 6,
         eBase = FormulaBook,

@@ -2,7 +2,8 @@
 // formula book, one XML file "formbook.xml" in the database folder. FormulaBookDatabase.AddRecord
 // adds flat-file load records to it; MRFormBook reads colours, formulas, product lines, cans and
 // colorant names back from it. A new book needs the schema file "formbook.dbd" in the folder
-// (GarroviaFandeckResources.CreateSourceDbdFiles writes it).
+// (GarroviaFandeckResources.CreateSourceDbdFiles writes it). Like the engine's, the book folder
+// holds "names.dat", here the book's product lines, one "use$sheen%quality" a line.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -15,6 +16,7 @@ namespace PriviDor {
 internal sealed class FormulaBookStore {
   public const string FileName = "formbook.xml";
   public const string SchemaFileName = "formbook.dbd";
+  public const string NamesFileName = "names.dat";
   private static readonly string[] Levels = { "Major", "Minor", "SubMinor", "SubSubMinor" };
 
   public readonly Dictionary<string, string> Header = new Dictionary<string, string>();
@@ -137,6 +139,7 @@ internal sealed class FormulaBookStore {
           new XAttribute("halfShot", Join(f.HalfShot)), new XAttribute("quarterShot", Join(f.QuarterShot)),
           new XAttribute("cost", Join(f.Cost))))))));
     new XDocument(root).Save(Path.Combine(directory, FileName));
+    File.WriteAllLines(Path.Combine(directory, NamesFileName), ProductLines.Select(p => p.ProductLine + "$" + p.Option2 + "%" + p.Option3));
   }
 
   internal static string Join<T>(EngineArray<T> a) where T : IFormattable {

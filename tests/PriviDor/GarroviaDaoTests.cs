@@ -85,11 +85,9 @@ namespace Tests.PriviDor
 
             _bookDao.CreateFormulaBook("Test Book", data, delimiters, new ListLogger(), true, true);
 
-            // NameDatBuilder writes NAME.DAT, NameDat reads name.dat: one file on Windows, two here
-            // (Mono 6.8 has no MONO_IOMAP). The book's amounts are read with the units of its
-            // name.dat, and its menus are named in ProductNames.xml.
-            File.Move(Path.Combine(dir, "NAME.DAT"), Path.Combine(dir, "name.dat"));
-            File.AppendAllText(Path.Combine(dir, "name.dat"), "major title=Ounces\nmajor unit=1\nminor title=32nds\nminor unit=32\nsub-minor title=Half\nsub-minor unit=2\n");
+            // The book's amounts are read with the units of the NAME.DAT that NameDatBuilder wrote,
+            // and its menus are named in ProductNames.xml.
+            File.AppendAllText(Path.Combine(dir, "NAME.DAT"), "major title=Ounces\nmajor unit=1\nminor title=32nds\nminor unit=32\nsub-minor title=Half\nsub-minor unit=2\n");
             File.WriteAllText(Path.Combine(dir, "ProductNames.xml"),
                 "<ProductNames><ProductName Name=\"Interior Flat\"><Option ID=\"1\">Interior</Option><Option ID=\"2\">Flat</Option></ProductName>" +
                 "<ProductName Name=\"Exterior\"><Option ID=\"1\">Exterior</Option></ProductName></ProductNames>");
@@ -189,7 +187,6 @@ namespace Tests.PriviDor
 
             _bookDao.CreateFormulaBook("Volumes", data, delimiters, logger, true, false);
             File.WriteAllText(Path.Combine(dir, "NAME.DAT"), "705-300\n1.0\nVolumes\nmajor unit=1\nminor unit=32\nsub-minor unit=2\n");
-            File.Move(Path.Combine(dir, "NAME.DAT"), Path.Combine(dir, "name.dat"));
             var book = _installed.GetFormulaBookDatabaseForPartNumber("705-300");
 
             Assert.Equal(new[] { "Green" }, _bookDao.GetColorsItemsForFormulaBook(book).Select(c => c.Name).ToArray());

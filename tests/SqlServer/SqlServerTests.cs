@@ -96,14 +96,14 @@ namespace Tests.SqlServer
         [Fact]
         public void RemoveAllPartNumberDatabasesKeepsTheOthers()
         {
-            var paintLine = CreatePaintLine(EApplicationType.Mrdc);
-            var other = CreatePaintLine(EApplicationType.Mrdc, "CUSTOMER-" + (DateTime.Now.Ticks % 1000000));
+            var book = CreatePaintLine(EApplicationType.Mrdc, "CFH705-" + (DateTime.Now.Ticks % 1000000));
+            var other = CreatePaintLine(EApplicationType.Mrdc);
             string connectionString = SqlConnectionProvider.GetConnectionString(EApplicationType.Mrdc);
 
             DatabaseUtility.RemoveAllSQLPartNumberDatabases(connectionString);
 
-            Assert.False(DatabaseUtility.IsDatabaseAttached(connectionString, paintLine.SqlServerDatabaseName()));
-            Assert.False(File.Exists(Path.Combine(paintLine.Path, "paintline.mdf")));
+            Assert.False(DatabaseUtility.IsDatabaseAttached(connectionString, book.SqlServerDatabaseName()));
+            Assert.False(File.Exists(Path.Combine(book.Path, "paintline.mdf")));
             Assert.True(DatabaseUtility.IsDatabaseAttached(connectionString, other.SqlServerDatabaseName()));
         }
 

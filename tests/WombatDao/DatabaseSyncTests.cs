@@ -54,7 +54,7 @@ namespace Tests.WombatDao
 
         /// <summary>
         /// A Garrovia formula book written through the formula-book engine stand-in, with its
-        /// name.dat units and ProductNames.xml.
+        /// NAME.DAT units and ProductNames.xml.
         /// </summary>
         private IDatabase CreateGarroviaBook()
         {
@@ -68,8 +68,7 @@ namespace Tests.WombatDao
             var delimiters = new Delimiters(new DelimiterUnit("Ounces", 1, "", "Y"), new DelimiterUnit("32nds", 32, "", ""),
                                             new DelimiterUnit("Half", 2, "", ""), null, dir, "", BookPart, "1.0");
             _bookDao.CreateFormulaBook("Sync Book", data, delimiters, new Tests.WombatLegacy.ListLogger(), true, true);
-            PaintLineTests.MatchFileNameCase(dir);
-            File.AppendAllText(Path.Combine(dir, "name.dat"), "major title=Ounces\nmajor unit=1\nminor title=32nds\nminor unit=32\nsub-minor title=Half\nsub-minor unit=2\n");
+            File.AppendAllText(Path.Combine(dir, "NAME.DAT"), "major title=Ounces\nmajor unit=1\nminor title=32nds\nminor unit=32\nsub-minor title=Half\nsub-minor unit=2\n");
             File.WriteAllText(Path.Combine(dir, "ProductNames.xml"),
                 "<ProductNames><ProductName Name=\"Interior Flat\"><Option ID=\"1\">Interior</Option><Option ID=\"2\">Flat</Option><Option ID=\"3\" /><Option ID=\"4\" /></ProductName>" +
                 "<ProductName Name=\"Exterior\"><Option ID=\"1\">Exterior</Option><Option ID=\"2\" /><Option ID=\"3\" /><Option ID=\"4\" /></ProductName></ProductNames>");

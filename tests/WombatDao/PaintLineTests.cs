@@ -54,18 +54,6 @@ namespace Tests.WombatDao
             SqlServerFixture.RemovePartNumberDatabase(Part, _dataDirectory);
         }
 
-        /// <summary>
-        /// NameDatBuilder writes NAME.DAT and NameDat reads name.dat: one file on Windows, two
-        /// names on this case-sensitive file system.
-        /// </summary>
-        internal static void MatchFileNameCase(string folder)
-        {
-            if (File.Exists(Path.Combine(folder, "NAME.DAT")) && !File.Exists(Path.Combine(folder, "name.dat")))
-            {
-                File.Move(Path.Combine(folder, "NAME.DAT"), Path.Combine(folder, "name.dat"));
-            }
-        }
-
         private static MatchriteDatabaseConverterData ConverterData()
         {
             var delimiters = new FormulaDisplaySettings { MajorTitle = "oz", MajorValue = "1", MajorSuffix = "Y", MinorTitle = "48th", MinorValue = "48", SubMinorTitle = "96th", SubMinorValue = "2" };
@@ -108,7 +96,6 @@ namespace Tests.WombatDao
             var factory = new PaintLineFactory();
             MatchriteDatabaseConverterData data = ConverterData();
             IDatabase database = factory.CreateDatabase("Spring Line", Part, "1.0", data.DelimiterSettings, folder);
-            MatchFileNameCase(folder);
             factory.PopulateDatabase(database, data, true, true);
 
             var installed = new InstalledDatabasesDao(_dataDirectory);

@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using ColorLibWrapper;
 using ColorLibWrapper.ColorMath16;
 using Ionic.Zip;
@@ -97,18 +98,6 @@ namespace Tests.WombatUpdate
             return Sql("SELECT COUNT(*) FROM sys.databases WHERE name = '" + part.Replace("-", "") + "'").ToString() == "1";
         }
 
-        private static string Install(string folder, string part)
-        {
-            var dir = Path.Combine(folder, part);
-            // The engine and the builders write NAME.DAT; the installed-database list reads name.dat
-            // (one file on Windows, two on Linux).
-            if (File.Exists(Path.Combine(dir, "NAME.DAT")))
-            {
-                File.Move(Path.Combine(dir, "NAME.DAT"), Path.Combine(dir, "name.dat"));
-            }
-            return dir;
-        }
-
         /// <summary>A formula book with two colours, written through the formula-book engine.</summary>
         private string FormulaBook(string folder, string part)
         {
@@ -126,8 +115,7 @@ namespace Tests.WombatUpdate
             var installed = new InstalledDatabasesDao(folder);
             new FormulaBookDaoGarrovia(new GarroviaDao(new Linker(), installed), null, installed)
                 .CreateFormulaBook("Book " + part, data, delimiters, new ListLogger(), true, true);
-            Install(folder, part);
-            File.AppendAllText(Path.Combine(dir, "name.dat"), "major unit=1\nminor unit=32\nsub-minor unit=2\n");
+            File.AppendAllText(Path.Combine(dir, "NAME.DAT"), "major unit=1\nminor unit=32\nsub-minor unit=2\n");
             File.WriteAllText(Path.Combine(dir, "ProductNames.xml"),
                 "<ProductNames><ProductName Name=\"Interior\"><Option ID=\"1\">Interior</Option></ProductName>" +
                 "<ProductName Name=\"Exterior\"><Option ID=\"1\">Exterior</Option></ProductName></ProductNames>");
@@ -161,7 +149,7 @@ namespace Tests.WombatUpdate
             var factory = new PaintLineFactory();
             factory.CreateDatabase("Line " + part, part, "1.0", null, dir);
             factory.DetachDatabase(part, dir);
-            return Install(_data, part);
+            return dir;
         }
 
         /// <summary>An empty fandeck database (fandeck.mdf), made and detached through WombatDao.</summary>
@@ -173,7 +161,7 @@ namespace Tests.WombatUpdate
                                         new List<IDatabase>(), new FandeckColorFactory(new ColorLib(), new ColorMath()));
             dao.CreateFandeck(dir, "Deck " + part, part, "1.0");
             dao.DetatchSQLDatabase(dir);
-            return Install(_data, part);
+            return dir;
         }
 
         private static int Formulas(string part)
@@ -207,7 +195,9 @@ namespace Tests.WombatUpdate
 
             Assert.Equal(0, Run("/path:" + book));
             Assert.True(File.Exists(Path.Combine(book, "formulabook.mdf")));
-            Assert.True(File.Exists(Path.Combine(book, "ProductNames.xml")));
+            // They hold the product lines written with the book.
+            Assert.Equal(new[] { "Exterior", "Interior" }, XDocument.Load(Path.Combine(book, "ProductNames.xml")).Root
+                .Elements("ProductName").Select(e => (string)e.Attribute("Name")).OrderBy(n => n));
             Assert.Equal(2, Formulas("CF705-9201"));
 
             // A folder that does not exist is only a warning; one without a formula book fails with 1.
@@ -264,7 +254,7 @@ namespace Tests.WombatUpdate
             Assert.Equal(0, Run("/DeleteDatabase:CF705-9401"));
             Assert.False(Attached("CF705-9401"));
             Assert.False(File.Exists(Path.Combine(book, "formulabook.mdf")));
-            Assert.True(File.Exists(Path.Combine(book, "name.dat")));
+            Assert.True(File.Exists(Path.Combine(book, "NAME.DAT")));
 
             // An unknown part number is a warning, not a failure.
             Assert.Equal(0, Run("/DeleteDatabase:CF705-0000"));
@@ -300,19 +290,23 @@ namespace Tests.WombatUpdate
         }
 
         [Fact]
-        public void DeleteAllDatabasesRemovesEveryPartNumberDatabase()
+        public void DeleteAllDatabasesRemovesTheFormulaBookDatabases()
         {
             FormulaBook(_data, "CF705-9701");
-            PaintLine("CF903-9701");
+            var line = PaintLine("CF903-9701");
+            var deck = Fandeck("CF706-9701");
             Assert.Equal(0, Run("/AttachAllPaintLineDatabases"));
+            Assert.Equal(0, Run("/AttachAllFandeckDatabases"));
             Assert.Equal(0, Run("/path:" + Path.Combine(_data, "CF705-9701")));
             Sql("IF DB_ID('UpdateKeep') IS NULL CREATE DATABASE [UpdateKeep] ON (NAME = k, FILENAME = '" + Path.Combine(_work, "keep.mdf") + "')");
 
             Assert.Equal(0, Run("/DeleteAllDatabases"));
 
             Assert.False(Attached("CF705-9701"));
-            Assert.False(Attached("CF903-9701"));
-            // Databases not named after a part number stay.
+            // Paint lines and fandecks, whose .mdf is their only copy, stay; so do databases not
+            // named after a part number.
+            Assert.True(Attached("CF903-9701") && File.Exists(Path.Combine(line, "paintline.mdf")));
+            Assert.True(Attached("CF706-9701") && File.Exists(Path.Combine(deck, "fandeck.mdf")));
             Assert.True(Attached("UpdateKeep"));
             Sql("DROP DATABASE [UpdateKeep]");
         }

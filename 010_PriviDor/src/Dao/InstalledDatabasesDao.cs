@@ -129,7 +129,7 @@ namespace PriviDor.Dao
             }
             foreach (var directory in Directory.GetDirectories(_dataDirectory).OrderBy(d => d, StringComparer.OrdinalIgnoreCase))
             {
-                if (!File.Exists(Path.Combine(directory, "name.dat")))
+                if (!File.Exists(Path.Combine(directory, "name.dat")) && !File.Exists(Path.Combine(directory, "NAME.DAT")))
                 {
                     continue;
                 }

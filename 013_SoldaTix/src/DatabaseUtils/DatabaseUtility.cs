@@ -19,10 +19,10 @@ namespace SoldaTix.DatabaseUtils
         private static readonly ILog Log = LogManager.GetLogger(typeof(DatabaseUtility));
 
         /// <summary>
-        /// A database named after a part number: the part's "CF", "CFL" or "CFH" prefix with the
-        /// part type (705, 706, 803, 903), dashes removed.
+        /// A formula book's database, named after its part number: the part's "CF", "CFL" or "CFH"
+        /// prefix with the formula-book part type (705), dashes removed.
         /// </summary>
-        private static readonly Regex PartNumberDatabaseName = new Regex(@"CF[LH]?\d{3}", RegexOptions.IgnoreCase);
+        private static readonly Regex PartNumberDatabaseName = new Regex(@"CF[LH]?" + Database.TypeFormulaBook, RegexOptions.IgnoreCase);
 
         private static SqlConnection Open(string connectionString)
         {
@@ -146,8 +146,8 @@ namespace SoldaTix.DatabaseUtils
         }
 
         /// <summary>
-        /// Removes every database named after a part number; MatchRite, CUSTOMER and the system
-        /// databases stay.
+        /// Removes every formula book's database (made again from its book); paint lines, fandecks,
+        /// MatchRite, CUSTOMER and the system databases stay.
         /// </summary>
         public static void RemoveAllSQLPartNumberDatabases(string connectionString)
         {

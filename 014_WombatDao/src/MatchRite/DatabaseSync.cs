@@ -60,7 +60,7 @@ namespace WombatDao.MatchRite
         public bool ForceOverwrite { get; set; }
 
         /// <summary>
-        /// Before a sync, removes the part-number databases of the SQL Server, so only the books
+        /// Before a sync, removes the formula-book databases of the SQL Server, so only the books
         /// synced now stay attached.
         /// </summary>
         public bool IsShouldRemoveDatabases { get; set; }
