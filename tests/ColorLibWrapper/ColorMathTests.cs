@@ -5,6 +5,7 @@ using ColorLibWrapper.ColorConverters;
 using ColorLibWrapper.ColorHarmonyMath;
 using ColorLibWrapper.ColorMath16;
 using ColorLibWrapper.ColorSpace;
+using SoldaTix.Fandeck;
 using Xunit;
 
 namespace Tests.ColorLibWrapper
@@ -29,6 +30,31 @@ namespace Tests.ColorLibWrapper
             Assert.InRange(colorMath.CalculateXYZfromRefls16(white, EColorMath16Illuminant.Incandescent).Z, 34.9, 35.5);
 
             Assert.Throws<ApplicationException>(() => colorMath.CalculateXYZfromRefls16(new float[31], EColorMath16Illuminant.D50));
+        }
+
+        [Fact]
+        public void D50BlockAgreesWithTheColorLibResultFor31Values()
+        {
+            // A smooth yellow (reflectance dipping around 450 nm): every 10 nm for ColorLib, every
+            // 20 nm for the D50/10 block.
+            var refls31 = Enumerable.Range(0, 31).Select(i => 90 - 80 * Math.Exp(-0.5 * Math.Pow((10 * i - 50) / 45.0, 2))).ToArray();
+            var refls16 = refls31.Where((r, i) => i % 2 == 0).ToArray();
+            var colorLib = new ColorLib();
+            var lab = colorLib.XYZtoCIELab(new ColorMath().CalculateXYZfromRefls16(refls16, EColorMath16Illuminant.D50), EIllumObs.D50_10);
+            Assert.True(colorLib.LabToDELab(lab, colorLib.ReflToCIELab(refls31, EIllumObs.D50_10)) < 0.25, lab.ToString());
+        }
+
+        [Fact]
+        public void FandeckWhiteIsNeutralUnderD50AndFluorescent()
+        {
+            var white = Enumerable.Repeat(100f, 16).ToArray();
+            foreach (var illuminant in new[] { EColorMath16Illuminant.D50, EColorMath16Illuminant.Flourescent })
+            {
+                var factory = new FandeckColorFactory(new ColorLib(), new ColorMath(), illuminant);
+                var lch = factory.CreateFandeckColor("White", "W-1", 0, EGeometry.Geometry450as0, white, null, null).LCh;
+                Assert.InRange(lch.L, 99.95, 100.05);
+                Assert.InRange(lch.C, 0, 0.05);
+            }
         }
 
         [Fact]

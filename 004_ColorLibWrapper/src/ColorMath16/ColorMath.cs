@@ -97,24 +97,27 @@ namespace ColorLibWrapper.ColorMath16
                                                                     0, 0, 0, 0, 0, 0
                                                                 },
                                                             },
-                                                            // D50/10: computed from the CIE 1964 colour matching functions and the CIE D50
-                                                            // distribution, reflectance linear between the 20 nm points.
+                                                            // D50/10: computed once by the ASTM E2022 method for 20 nm data, as the blocks above
+                                                            // (ASTM E308 Table 5): CIE 1964 colour matching functions and CIE D50 from the 5 nm data
+                                                            // of ColorLibWeights, taken to 1 nm (D50 linearly, the functions by cubic Lagrange
+                                                            // interpolation), reflectance Lagrange-interpolated between 20 nm points from 360 to
+                                                            // 780 nm, weights below 400 and above 700 nm added to the 400 and 700 nm weights.
                                                             {
                                                                 {
-                                                                    0.00328f, 0.02109f, 0.04681f, 0.04543f, 0.01552f,
-                                                                    0.00311f, 0.02259f, 0.06780f, 0.12323f, 0.17096f,
-                                                                    0.18613f, 0.14586f, 0.07627f, 0.02857f, 0.00817f,
-                                                                    0.00229f
+                                                                    0.00197f, 0.02062f, 0.04871f, 0.04734f, 0.01443f,
+                                                                    0.00065f, 0.02066f, 0.06698f, 0.12396f, 0.17344f,
+                                                                    0.19017f, 0.14804f, 0.07482f, 0.02656f, 0.00704f,
+                                                                    0.00174f
                                                                 },
                                                                 {
-                                                                    0.00034f, 0.00240f, 0.00853f, 0.02111f, 0.04264f,
-                                                                    0.07839f, 0.12958f, 0.16809f, 0.17245f, 0.14799f,
-                                                                    0.11125f, 0.06951f, 0.03228f, 0.01137f, 0.00319f,
-                                                                    0.00089f
+                                                                    0.00017f, 0.00207f, 0.00802f, 0.02044f, 0.04146f,
+                                                                    0.07736f, 0.13057f, 0.17059f, 0.17467f, 0.14896f,
+                                                                    0.11162f, 0.06919f, 0.03108f, 0.01039f, 0.00273f,
+                                                                    0.00068f
                                                                 },
                                                                 {
-                                                                    0.01505f, 0.10175f, 0.24237f, 0.26452f, 0.13479f,
-                                                                    0.04102f, 0.01158f, 0.00281f, 0.00021f, 0,
+                                                                    0.00855f, 0.09837f, 0.25061f, 0.27494f, 0.13326f,
+                                                                    0.03615f, 0.00981f, 0.00228f, 0.00003f, -0.00003f,
                                                                     0, 0, 0, 0, 0,
                                                                     0
                                                                 }

@@ -95,9 +95,9 @@ namespace SoldaTix.Fandeck
                 case EColorMath16Illuminant.Incandescent:
                     return EIllumObs.A_10;
                 case EColorMath16Illuminant.Flourescent:
-                    return EIllumObs.F2_10;
+                    return EIllumObs.F7_10;
                 case EColorMath16Illuminant.D50:
-                    return EIllumObs.D50_2;
+                    return EIllumObs.D50_10;
                 default:
                     return EIllumObs.D65_10;
             }
