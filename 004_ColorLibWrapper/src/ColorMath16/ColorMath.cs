@@ -98,8 +98,8 @@ namespace ColorLibWrapper.ColorMath16
                                                                 },
                                                             },
                                                             // D50/10: computed once by the ASTM E2022 method for 20 nm data, as the blocks above
-                                                            // (ASTM E308 Table 5): CIE 1964 colour matching functions and CIE D50 from the 5 nm data
-                                                            // of ColorLibWeights, taken to 1 nm (D50 linearly, the functions by cubic Lagrange
+                                                            // (ASTM E308 Table 5): CIE 1964 colour matching functions and CIE D50 from the same 5 nm data
+                                                            // as ColorLibWeights, taken to 1 nm (D50 linearly, the functions by cubic Lagrange
                                                             // interpolation), reflectance Lagrange-interpolated between 20 nm points from 360 to
                                                             // 780 nm, weights below 400 and above 700 nm added to the 400 and 700 nm weights.
                                                             {
