@@ -166,9 +166,7 @@ namespace Dymo
         {
             int iRet = 0;
 
-            // The block sent here is built from a new default GraphicAttributes, and oAttr does
-            // not reach the native call.
-            GraphicAttributes attrs = new GraphicAttributes();
+            GraphicAttributes attrs = oAttr;
             IntPtr ptr = Marshal.AllocCoTaskMem(Marshal.SizeOf(attrs));
             Marshal.StructureToPtr(attrs, ptr, true);
 

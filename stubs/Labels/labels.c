@@ -4,26 +4,38 @@
  * that lets the project's code run. Built with gcc into liblabels.so next to the test assembly
  * (see build.sh), where Mono's DllImport("labels") finds it.
  *
- * It keeps one current label (name, paper, size and a z-ordered list of objects) and offers the
- * exports the callers use: ReadLabelFile, GetLabelInfo, EnumLabelObjects, EnumVariableObjects,
- * FindObject, GetInfo, GetAttributesEx, SetAttributesEx, AddObject, DeleteLabelObject,
- * BringObjectToFront, PrintLabel and OutputXY. Records follow Dymo.Printer's Pack=1 layouts;
- * units are twips; an int result of -1 means success. An object's RECT is read as its callers fill
- * it: left, top, then width and height in the right and bottom fields.
+ * It keeps one current label (name, paper, size, margins, a z-ordered list of objects and a modified
+ * flag) and offers the exports the callers use: ReadLabelFile, WriteLabelFile, NewLabel,
+ * GetLabelInfo, GetLabelMargins, GetLabelNames, EnumLabelObjects, EnumVariableObjects, ObjectsAt,
+ * WhichObject, FindObject, GetInfo, SetInfo, GetAttributesEx, SetAttributesEx, AddObject,
+ * DeleteLabelObject, BringObjectToFront, SendObjectToBack, IsModified, SetModified, ValidateBarCode,
+ * PasteFromClipBoard, SaveLastLabel, LoadLastLabel, SetZoom, SetShadow, SetLabelBackground,
+ * SetPrinterModeState, PrintLabel, Output, OutputXY and DrawLabel. Records follow Dymo.Printer's
+ * Pack=1 layouts; units are twips; an int result of -1 means success. An object's RECT is read as its
+ * callers fill it: left, top, then width and height in the right and bottom fields.
  *
  * Label file format (its own, plain text, one line per item, fields separated by tabs):
  *   LABEL <label name, a Labels.def section>
  *   PAPER <paper name>
  *   SIZE <width> <height>                       paper size in twips
+ *   MARGINS <left> <top> <right> <bottom>       optional, the label's margins in twips
  *   TEXT <name> <left> <top> <width> <height> <rotation> <variable 0|1> <justify> <vjustify> <font> <text>
  *   GRAPHIC <name> <left> <top> <width> <height> <rotation> <image file>
  *   RECTANGLE <name> <left> <top> <width> <height> <rotation> <filled> <border> <border colour> <fill colour>
  *   LINE <name> <left> <top> <width> <height> <rotation> <thickness> <colour>
  * Fonts read "Name, size, Style". In text, \n stands for a line break, \t for a tab and \\ for \.
- * Lines starting with # are skipped.
+ * Lines starting with # are skipped. WriteLabelFile writes this format; SaveLastLabel writes the label
+ * to LastLabel.lbl in the current directory and LoadLastLabel reads it back.
+ *
+ * Label names are the sections of Labels.def in the current directory, the file the callers read:
+ * [name] sections with Width= and Height= in twips; the sections LABELS and Adjustments name no
+ * label. NewLabel starts an empty label of that name and size.
  *
  * OutputXY draws the label through the drawing context it is handed: under Mono an HDC from
- * Graphics.GetHdc is libgdiplus' GpGraphics, so the flat GDI+ API draws on it (x, y in twips). PrintLabel
+ * Graphics.GetHdc is libgdiplus' GpGraphics, so the flat GDI+ API draws on it (x, y in twips); Output
+ * draws it at 0, 0. DrawLabel draws it as an editor shows it: at the zoom of SetZoom, on the
+ * background colour of SetLabelBackground with a grey shadow while SetShadow has it on; in printer
+ * mode (SetPrinterModeState) it draws the objects only, as Output does. PrintLabel
  * writes the label's text and frames as PostScript and hands it to CUPS with
  * "lp -d <printer> -n <copies> -o media=<paper name>"; 0 copies prints nothing.
  */
@@ -67,9 +79,12 @@ typedef struct {
 static struct {
     char labelName[64], paperName[64];
     POINT_ paperSize;
+    RECT_ margins;
     OBJECT *objects;      /* z-order: first is at the back */
-    int count, capacity, nextId;
+    int count, capacity, nextId, modified;
 } label;
+
+static struct { int zoom, shadow, printerMode; unsigned background; } view = { 100, 0, 0, 0xFFFFFF };
 
 static void copy_name(char *dst, const char *src, size_t n)
 {
@@ -84,6 +99,8 @@ static void clear_label(void)
     label.nextId = 1;
     label.labelName[0] = label.paperName[0] = 0;
     label.paperSize.x = label.paperSize.y = 0;
+    memset(&label.margins, 0, sizeof label.margins);
+    label.modified = 0;
 }
 
 static OBJECT *new_object(int type, const char *name, RECT_ rect, int rotation)
@@ -166,6 +183,10 @@ int ReadLabelFile(const char *file)
         if (!strcmp(fl[0], "LABEL") && n >= 2) { copy_name(label.labelName, fl[1], 64); continue; }
         if (!strcmp(fl[0], "PAPER") && n >= 2) { copy_name(label.paperName, fl[1], 64); continue; }
         if (!strcmp(fl[0], "SIZE") && n >= 2) { ok = sscanf(fl[1], "%d %d", &label.paperSize.x, &label.paperSize.y) == 2; continue; }
+        if (!strcmp(fl[0], "MARGINS") && n >= 2) {
+            ok = sscanf(fl[1], "%d %d %d %d", &label.margins.left, &label.margins.top, &label.margins.right, &label.margins.bottom) == 4;
+            continue;
+        }
         RECT_ r;
         int type, rot;
         for (type = 0; type < 9 && strcmp(fl[0], TYPE_NAMES[type]); type++);
@@ -203,6 +224,122 @@ int ReadLabelFile(const char *file)
     return ok ? OK : FAIL;
 }
 
+static void put_escaped(FILE *f, const char *s)
+{
+    for (; *s; s++) {
+        if (*s == '\n') fputs("\\n", f);
+        else if (*s == '\t') fputs("\\t", f);
+        else if (*s == '\\') fputs("\\\\", f);
+        else fputc(*s, f);
+    }
+}
+
+int WriteLabelFile(const char *file)
+{
+    FILE *f = file ? open_file(file, "w") : NULL;
+    if (!f) return FAIL;
+    const RECT_ *m = &label.margins;
+    fprintf(f, "LABEL\t%s\nPAPER\t%s\nSIZE\t%d %d\nMARGINS\t%d %d %d %d\n", label.labelName, label.paperName,
+            label.paperSize.x, label.paperSize.y, m->left, m->top, m->right, m->bottom);
+    for (int i = 0; i < label.count; i++) {
+        const OBJECT *o = &label.objects[i];
+        fprintf(f, "%s\t%s\t%d %d %d %d\t%d\t", TYPE_NAMES[o->type], o->name, o->rect.left, o->rect.top, o->rect.right,
+                o->rect.bottom, o->rotation);
+        if (o->type == T_TEXT) {
+            fprintf(f, "%d\t%d\t%d\t%s\t", o->variable, (int)o->text.Justify, o->text.VertJustify, o->text.Font1);
+            put_escaped(f, o->text.Text);
+        } else if (o->type == T_GRAPHIC)
+            put_escaped(f, o->graphic.FileName);
+        else if (o->type == T_RECTANGLE)
+            fprintf(f, "%d\t%d\t0x%06X\t0x%06X", o->rectangle.Filled, o->rectangle.Border, o->rectangle.BorderColor, o->rectangle.FillColor);
+        else if (o->type == T_LINE)
+            fprintf(f, "%d\t0x%06X", o->line.Thickness, o->line.Color);
+        fputc('\n', f);
+    }
+    if (fclose(f) != 0) return FAIL;
+    label.modified = 0;
+    return OK;
+}
+
+/* The last label is kept beside Labels.def; saving it leaves the modified flag as it was. */
+void SaveLastLabel(void)
+{
+    int modified = label.modified;
+    WriteLabelFile("LastLabel.lbl");
+    label.modified = modified;
+}
+
+void LoadLastLabel(void) { ReadLabelFile("LastLabel.lbl"); }
+
+typedef struct { char name[64]; POINT_ size; } DEFINITION;
+
+/* Reads the labels of Labels.def (see the top); answers how many, in *defs (the caller frees it). */
+static int read_definitions(DEFINITION **defs)
+{
+    FILE *f = fopen("Labels.def", "r");
+    char line[512];
+    int n = 0, in = 0;
+    *defs = NULL;
+    if (!f) return 0;
+    while (fgets(line, sizeof line, f)) {
+        char *end = strchr(line, ']');
+        if (line[0] == '[') {
+            in = end && end - line >= 2 && (*end = 0, strcmp(line + 1, "LABELS") && strcmp(line + 1, "Adjustments"));
+            if (!in) continue;
+            *defs = realloc(*defs, (n + 1) * sizeof **defs);
+            memset(&(*defs)[n], 0, sizeof **defs);
+            copy_name((*defs)[n++].name, line + 1, 64);
+        } else if (in) {
+            sscanf(line, " Width = %d", &(*defs)[n - 1].size.x);
+            sscanf(line, " Height = %d", &(*defs)[n - 1].size.y);
+        }
+    }
+    fclose(f);
+    return n;
+}
+
+/* One 64-byte record a name and a closing 0 byte; with no buffer, answers the bytes needed. */
+int GetLabelNames(char *buffer, int nBytes)
+{
+    DEFINITION *defs;
+    int n = read_definitions(&defs);
+    if (buffer) {
+        memset(buffer, 0, nBytes);
+        for (int i = 0; i < n && (i + 1) * 64 <= nBytes; i++)
+            memcpy(buffer + i * 64, defs[i].name, 64);
+    }
+    free(defs);
+    return n * 64 + 1;
+}
+
+void NewLabel(const char *name)
+{
+    DEFINITION *defs;
+    int n = read_definitions(&defs);
+    clear_label();
+    copy_name(label.labelName, name, 64);
+    for (int i = 0; i < n; i++)
+        if (!strcmp(defs[i].name, label.labelName))
+            label.paperSize = defs[i].size;
+    free(defs);
+}
+
+int GetLabelMargins(RECT_ *margins)
+{
+    *margins = label.margins;
+    return OK;
+}
+
+int IsModified(void) { return label.modified; }
+
+/* Answers the flag as it was. */
+int SetModified(int state)
+{
+    int was = label.modified;
+    label.modified = state != 0;
+    return was;
+}
+
 void GetLabelInfo(LABELINFO *info)
 {
     memset(info, 0, sizeof *info);
@@ -223,13 +360,20 @@ static void fill_info(OBJECTINFO *info, const OBJECT *o)
     info->Rotate = o->rotation;
 }
 
-/* With no buffer, answers the bytes needed; else fills as many records as fit. */
-static int enum_objects(void *buffer, int nBytes, int variableOnly)
+static int hit(const OBJECT *o, int x, int y)
+{
+    return x >= o->rect.left && x <= o->rect.left + o->rect.right && y >= o->rect.top && y <= o->rect.top + o->rect.bottom;
+}
+
+/* With no buffer, answers the bytes needed; else fills as many records as fit. With a point, only
+   the objects whose rectangles hold it. */
+static int enum_objects(void *buffer, int nBytes, int variableOnly, const POINT_ *at)
 {
     int needed = 0, written = 0;
     for (int i = 0; i < label.count; i++) {
         const OBJECT *o = &label.objects[i];
         if (variableOnly && !(o->type == T_TEXT && o->variable)) continue;
+        if (at && !hit(o, at->x, at->y)) continue;
         needed += sizeof(OBJECTINFO);
         if (buffer && written + (int)sizeof(OBJECTINFO) <= nBytes) {
             fill_info((OBJECTINFO *)((char *)buffer + written), o);
@@ -239,8 +383,23 @@ static int enum_objects(void *buffer, int nBytes, int variableOnly)
     return buffer ? written : needed;
 }
 
-int EnumLabelObjects(void *buffer, int nBytes) { return enum_objects(buffer, nBytes, 0); }
-int EnumVariableObjects(void *buffer, int nBytes) { return enum_objects(buffer, nBytes, 1); }
+int EnumLabelObjects(void *buffer, int nBytes) { return enum_objects(buffer, nBytes, 0, NULL); }
+int EnumVariableObjects(void *buffer, int nBytes) { return enum_objects(buffer, nBytes, 1, NULL); }
+
+int ObjectsAt(int x, int y, void *buffer, int nBytes)
+{
+    POINT_ at = { x, y };
+    return enum_objects(buffer, nBytes, 0, &at);
+}
+
+/* The frontmost object at the point, 0 for none. */
+int WhichObject(int x, int y)
+{
+    for (int i = label.count - 1; i >= 0; i--)
+        if (hit(&label.objects[i], x, y))
+            return label.objects[i].id;
+    return 0;
+}
 
 int FindObject(const char *name)
 {
@@ -255,6 +414,19 @@ int GetInfo(OBJECTINFO *info)
     int i = index_of(info->ObjID);
     if (i < 0) return FAIL;
     fill_info(info, &label.objects[i]);
+    return OK;
+}
+
+/* Names, places and turns an object; its type stays. */
+int SetInfo(const OBJECTINFO *info)
+{
+    int i = index_of(info->ObjID);
+    if (i < 0) return FAIL;
+    OBJECT *o = &label.objects[i];
+    copy_name(o->name, info->ObjName, sizeof o->name);
+    o->rect = info->Size;
+    o->rotation = info->Rotate;
+    label.modified = 1;
     return OK;
 }
 
@@ -298,6 +470,7 @@ int SetAttributesEx(int id, void *attr)
     int i = index_of(id);
     if (i < 0 || !attr) return FAIL;
     OBJECT *o = &label.objects[i];
+    label.modified = 1;
     switch (o->type) {
     case T_TEXT: {
         TEXTATTR *ta = attr;
@@ -318,6 +491,7 @@ int AddObject(const char *type, const char *name, RECT_ rect, int rotation, void
     for (t = 0; t < 9 && strcmp(type, TYPE_NAMES[t]); t++);
     if (t != T_TEXT && t != T_GRAPHIC && t != T_RECTANGLE && t != T_LINE) return 0;
     OBJECT *o = new_object(t, name, rect, rotation);
+    label.modified = 1;
     if (attr) SetAttributesEx(o->id, attr);
     return o->id;
 }
@@ -329,6 +503,7 @@ int DeleteLabelObject(int id)
     free(label.objects[i].text.Text);
     memmove(&label.objects[i], &label.objects[i + 1], (label.count - i - 1) * sizeof(OBJECT));
     label.count--;
+    label.modified = 1;
     return OK;
 }
 
@@ -339,8 +514,60 @@ int BringObjectToFront(int id)
     OBJECT o = label.objects[i];
     memmove(&label.objects[i], &label.objects[i + 1], (label.count - i - 1) * sizeof(OBJECT));
     label.objects[label.count - 1] = o;
+    label.modified = 1;
     return OK;
 }
+
+int SendObjectToBack(int id)
+{
+    int i = index_of(id);
+    if (i < 0) return FAIL;
+    OBJECT o = label.objects[i];
+    memmove(&label.objects[1], &label.objects[0], i * sizeof(OBJECT));
+    label.objects[0] = o;
+    label.modified = 1;
+    return OK;
+}
+
+/* The stand-in keeps no clipboard: no public call of its callers copies to one, so there is never
+   anything to paste. */
+int PasteFromClipBoard(void) { return 0; }
+
+/* Answers the index of the callers' barcode error messages (0: no error) for the symbologies they
+   number 0 to 19, by the character sets and lengths of those symbologies. */
+int ValidateBarCode(const char *text, int type)
+{
+    static const char *DIGITS = "0123456789", *CODE39 = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ -.$/+%",
+                      *CODABAR = "0123456789-$:/.+";
+    /* longest text of each type (0: any) */
+    static const int MAX[20] = { 0, 0, 0, 0, 0, 0, 0, 12, 8, 8, 13, 0, 0, 0, 0, 0, 0, 14, 0, 14 };
+    size_t n = strlen(text);
+    if (type < 0 || type > 19) return 3;
+    for (const unsigned char *c = (const unsigned char *)text; *c; c++) {
+        if (*c >= 0x80) return 8;
+        if (*c < ' ' && type != 2 && type != 3 && type != 18) return 6;
+        if (*c >= 'a' && *c <= 'z' && (type <= 1 || type == 3 || type == 13 || type == 14)) return 7;
+        if (type == 3 && *c > '_') return 1;
+    }
+    if (type <= 1 || type == 13 || type == 14) {
+        if (strspn(text, CODE39) != n) return 1;
+    } else if (type == 11 || type == 15 || type == 16) {
+        if (n < 2 || !strchr("ABCDabcd", text[0]) || !strchr("ABCDabcd", text[n - 1])) return 9;
+        for (size_t i = 1; i + 1 < n; i++)
+            if (!strchr(CODABAR, text[i])) return 1;
+    } else if (type == 5 || (type >= 6 && type <= 10) || type == 12 || type == 17 || type == 19) {
+        if (strspn(text, DIGITS) != n) return 4;
+        if (type == 5 && n % 2) return 5;
+        if (type == 12 && n != 5 && n != 9 && n != 11) return 10;
+    }
+    if (type >= 13 && type <= 16 && n != 12 && n != 13) return 11;
+    return MAX[type] && (int)n > MAX[type] ? 2 : 0;
+}
+
+void SetZoom(int percent) { view.zoom = percent; }
+void SetShadow(int shadow) { view.shadow = shadow; }
+void SetLabelBackground(int color) { view.background = (unsigned)color; }
+void SetPrinterModeState(int state) { view.printerMode = state; }
 
 /* "Name, size, Style" -> parts; size in points. */
 static void parse_font(const char *spec, char *family, size_t n, float *size, int *bold, int *italic)
@@ -429,8 +656,13 @@ static unsigned argb(unsigned colorref) /* 0x00BBGGRR -> 0xFFRRGGBB */
 }
 
 static float dpiX, dpiY;   /* the caller's page units per inch */
+/* the surface's own units per inch, points on a print surface and pixels elsewhere: libgdiplus
+   converts lines and frames from page units but places text in these */
+static float textX, textY, zoom = 1;
 #define PX(t) ((t) * dpiX / 1440)
 #define PY(t) ((t) * dpiY / 1440)
+#define TX(t) ((t) * textX / 1440)
+#define TY(t) ((t) * textY / 1440)
 
 static void draw_text(void *g, const OBJECT *o, int x, int y)
 {
@@ -442,13 +674,13 @@ static void draw_text(void *g, const OBJECT *o, int x, int y)
     unsigned short *wfamily = widen(family), *wtext = widen(o->text.Text);
     if (gp.CreateFontFamilyFromName(wfamily, NULL, &fam) != 0)
         gp.GetGenericFontFamilySansSerif(&fam);
-    gp.CreateFont(fam, size, (bold ? 1 : 0) | (italic ? 2 : 0), 3 /* UnitPoint */, &font);
+    gp.CreateFont(fam, size * zoom, (bold ? 1 : 0) | (italic ? 2 : 0), 3 /* UnitPoint */, &font);
     gp.CreateSolidFill(argb(o->text.TextColor), &brush);
     gp.CreateStringFormat(0x4000 /* no clipping */, 0, &fmt);
     unsigned justify = o->text.Justify & 0xF;
     gp.SetStringFormatAlign(fmt, justify == 1 || justify == 3 ? 1 : justify == 2 ? 2 : 0);
     gp.SetStringFormatLineAlign(fmt, o->text.VertJustify == 0 ? 0 : o->text.VertJustify == 2 ? 2 : 1);
-    RECTF_ r = { PX(x + o->rect.left), PY(y + o->rect.top), PX(o->rect.right), PY(o->rect.bottom) };
+    RECTF_ r = { TX(x + o->rect.left), TY(y + o->rect.top), TX(o->rect.right), TY(o->rect.bottom) };
     gp.DrawString(g, wtext, -1, font, &r, fmt, brush);
     gp.DeleteStringFormat(fmt);
     gp.DeleteBrush(brush);
@@ -458,7 +690,8 @@ static void draw_text(void *g, const OBJECT *o, int x, int y)
     free(wtext);
 }
 
-int OutputXY(int x, int y, void *hdc)
+/* Draws the label at x, y; in an editor's view (see DrawLabel at the top) when asked. */
+static int draw(int x, int y, void *hdc, int editorView)
 {
     if (!hdc || !load_gdiplus()) return FAIL;
     /* libgdiplus refuses to draw while the DC is handed out: release it for the drawing and
@@ -474,6 +707,8 @@ int OutputXY(int x, int y, void *hdc)
     dpiX = dpiY = 96;
     gp.GetDpiX(hdc, &dpiX);
     gp.GetDpiY(hdc, &dpiY);
+    textX = dpiX >= 150 ? 72 : dpiX;
+    textY = dpiX >= 150 ? 72 : dpiY;
     gp.GetPageUnit(hdc, &unit);
     gp.GetPageScale(hdc, &scale);
     if (unit == 1 && dpiX >= 150)
@@ -483,6 +718,23 @@ int OutputXY(int x, int y, void *hdc)
     if (scale > 0) {
         dpiX /= scale;
         dpiY /= scale;
+    }
+    zoom = editorView ? view.zoom / 100.0f : 1;
+    dpiX *= zoom;
+    dpiY *= zoom;
+    textX *= zoom;
+    textY *= zoom;
+    if (editorView && !view.printerMode) {
+        int l = (int)PX(x), t = (int)PY(y), w = (int)PX(label.paperSize.x), h = (int)PY(label.paperSize.y), d = (int)PX(60);
+        void *brush = NULL;
+        if (view.shadow) {
+            gp.CreateSolidFill(0xFF808080, &brush);
+            gp.FillRectangleI(hdc, brush, l + d, t + d, w, h);
+            gp.DeleteBrush(brush);
+        }
+        gp.CreateSolidFill(argb(view.background), &brush);
+        gp.FillRectangleI(hdc, brush, l, t, w, h);
+        gp.DeleteBrush(brush);
     }
     for (int i = 0; i < label.count; i++) {
         const OBJECT *o = &label.objects[i];
@@ -529,6 +781,10 @@ int OutputXY(int x, int y, void *hdc)
     gp.GetDC(hdc, &again);
     return OK;
 }
+
+int OutputXY(int x, int y, void *hdc) { return draw(x, y, hdc, 0); }
+int Output(void *hdc) { return draw(0, 0, hdc, 0); }
+void DrawLabel(void *hdc) { draw(0, 0, hdc, 1); }
 
 /* ---- direct printing: PostScript through CUPS ---- */
 static void ps_string(FILE *f, const char *s, size_t n)

@@ -49,6 +49,13 @@ namespace Tests.Dymo
             Assert.Equal("TXT_Name_", Printer.EnumLabelObjects().Last().ObjName);
             Assert.Equal(Printer.BOOL.TRUE, Printer.DeleteLabelObject(added));
             Assert.Equal(0, Printer.FindObject("Extra"));
+            var logo = new Printer.GraphicAttributes { FileName = "logo.bmp", Border = 3 };
+            int graphic = Printer.AddObject("Logo", new Printer.RECT(0, 500, 0, 500), Printer.ROTATION.ROTATE_0, logo);
+            var logoRead = (Printer.GraphicAttributes)Printer.GetAttributes(graphic);
+            Assert.Equal("logo.bmp", logoRead.FileName);
+            Assert.Equal(3, logoRead.Border);
+            Assert.Equal(Printer.BOOL.TRUE, Printer.SendObjectToBack(graphic));
+            Assert.Equal("Logo", Printer.EnumLabelObjects().First().ObjName);
             Assert.Equal(Printer.BOOL.FALSE, Printer.ReadLabelFile(file + ".missing"));
 
             using (var bmp = new Bitmap(400, 150))
