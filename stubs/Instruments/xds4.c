@@ -136,7 +136,7 @@ int Measure(void)
 int IsDataReady(void)
 {
     if (!connected) return 0;
-    if (pressure && !data_ready) Measure();   /* the stand-in's button is pressed at once */
+    if ((pressure || DIALECT == 2) && !data_ready) Measure();   /* the stand-in's button (the MR552's always) is pressed at once */
     if (data_ready) { data_ready = 0; return 1; }
     return 0;
 }
@@ -206,20 +206,27 @@ static const char *vs205_command(const char *cmd)
     return "<01>";
 }
 
+/* The MR552's plaque reply: 21 values at these wavelengths (nm). */
+static const int mr552_plaque_nm[21] = { 390, 400, 410, 420, 430, 440, 450, 460, 480, 500, 520, 540, 560, 580, 600, 620, 640, 660, 680, 700, 710 };
+
 static const char *mr552_command(const char *cmd)
 {
     int i, n;
+    size_t len = strlen(cmd);
     char buf[64];
     if (strcmp(cmd, "SV") == 0) return "MR552 " MODEL " 2.10";
     if (strcmp(cmd, "BV") == 0) return "BOOT " MODEL " 1.00";
     if (strcmp(cmd, "12XD") == 0) return "PLQ552";
     if (strcmp(cmd, "06XD") == 0) {
         reply[0] = 0;
-        for (i = 0; i < 21; i++) { snprintf(buf, sizeof buf, "%s%.2f", i ? "," : "", plaque_at(i * 3 / 2)); strcat(reply, buf); }
+        for (i = 0; i < 21; i++) { snprintf(buf, sizeof buf, "%s%.2f", i ? "," : "", plaque_at((mr552_plaque_nm[i] - 400) / 10)); strcat(reply, buf); }
         return reply;
     }
-    if (sscanf(cmd, "%d02GM", &n) == 1) { if (!valid(n)) return ""; timestamp(n, reply, sizeof reply); return reply; }
     if (strcmp(cmd, "0101sm") == 0) return "OK";
+    if (len > 4 && len < sizeof buf && strspn(cmd, "0123456789") == len - 2 && strcmp(cmd + len - 4, "02GM") == 0) {   /* <sample>02GM */
+        snprintf(buf, sizeof buf, "%.*s", (int)(len - 4), cmd); n = atoi(buf);
+        if (!valid(n)) return ""; timestamp(n, reply, sizeof reply); return reply;
+    }
     return "";
 }
 

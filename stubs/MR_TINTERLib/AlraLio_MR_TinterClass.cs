@@ -3,14 +3,18 @@
 // It keeps the machine's state: the port (setPort opens it, ClosePort closes it), every formula
 // field set through the set* members, the colorant names and amounts by position, the colorant
 // levels in its canisters, colorants out of stock, the dispenses made. It answers from what it was
-// given: the brands and protocols it supports and the canister levels (ounces) are handed to its
-// constructor. WombatTint dispenses the formula from the canisters and raises LowColorant when a
-// canister falls to the low level; DispenserWarning reports a tint that cannot run.
+// given: the machine is read, when created, from the file that the environment variable
+// MR_TINTER_FILE names, one entry a line: `protocol,<brand>,<tinter id>,<protocol name>`,
+// `colorant,<name>,<ounces in its canister>` and `low,<ounces>` (the low level). Without the variable
+// the machine has no brands, protocols or canisters. WombatTint dispenses the formula from the
+// canisters and raises LowColorant when a canister falls to the low level; DispenserWarning reports a
+// tint that cannot run.
 namespace MR_TINTERLib
 {
     using System;
     using System.Collections.Generic;
     using System.Globalization;
+    using System.IO;
     using System.Linq;
     using System.Xml.Linq;
 
@@ -21,18 +25,19 @@ namespace MR_TINTERLib
         private readonly Dictionary<string, SortedDictionary<int, string>> _indexedFields = new Dictionary<string, SortedDictionary<int, string>>();
         private readonly HashSet<string> _outOfStock = new HashSet<string>();
 
-        public AlraLio_MR_TinterClass() : this(new Tuple<string, string, string>[0], new Dictionary<string, double>(), 0)
+        /// <summary>The machine of the file MR_TINTER_FILE names (see the top of this file).</summary>
+        public AlraLio_MR_TinterClass()
         {
-        }
-
-        /// <param name="protocols">brand, tinter id, protocol name</param>
-        /// <param name="colorantLevels">ounces in each colorant's canister</param>
-        /// <param name="lowLevel">level at or below which a colorant is low</param>
-        public AlraLio_MR_TinterClass(IEnumerable<Tuple<string, string, string>> protocols, IDictionary<string, double> colorantLevels, double lowLevel)
-        {
-            _protocols = protocols.ToList();
-            ColorantLevels = new Dictionary<string, double>(colorantLevels);
-            LowLevel = lowLevel;
+            _protocols = new List<Tuple<string, string, string>>();   // brand, tinter id, protocol name
+            ColorantLevels = new Dictionary<string, double>();
+            var file = Environment.GetEnvironmentVariable("MR_TINTER_FILE");
+            var lines = string.IsNullOrEmpty(file) ? new string[0] : File.ReadAllLines(file);
+            foreach (var parts in lines.Select(l => l.Split(',').Select(p => p.Trim()).ToArray()))
+            {
+                if (parts[0] == "protocol") _protocols.Add(Tuple.Create(parts[1], parts[2], parts[3]));
+                else if (parts[0] == "colorant") ColorantLevels[parts[1]] = double.Parse(parts[2], CultureInfo.InvariantCulture);
+                else if (parts[0] == "low") LowLevel = double.Parse(parts[1], CultureInfo.InvariantCulture);
+            }
             Dispenses = new List<IDictionary<string, string>>();
             TrackedDispenses = new List<object>();
             ErrorLog = new List<string>();

@@ -223,9 +223,13 @@ namespace Tests.InstrumentDrivers
         }
 
         [Fact]
-        public void Mr552FindsItsSerialPortAndReportsItsCalibration()
+        public void Mr552FindsItsSerialPortCalibratesMeasuresReadsItsPlaqueAndDownloadsTimedSamples()
         {
-            Write(_standIns.Folder, "552.txt", "port,COM2", PlaqueLine, Line(Curve(9)));
+            var plaque = Enumerable.Range(0, 31).Select(i => 80 + i * 0.5).ToArray();
+            Write(_standIns.Folder, "552.txt", "port,COM2", "plaque," + Line(plaque), Line(Curve(9)), Line(Curve(10)), Line(Curve(11)));
+            // The stand-in dates the last stored sample at its file's time, each earlier one a minute before.
+            var fileTime = new DateTime(2015, 6, 12, 14, 30, 5);
+            File.SetLastWriteTime(Path.Combine(_standIns.Folder, "552.txt"), fileTime);
             var settings = new Settings();
             var manager = new InstrumentDriverManager(_timer, settings);
             var reports = new Reports(manager);
@@ -235,6 +239,26 @@ namespace Tests.InstrumentDrivers
             manager.PerformSpotCalibration(ECalibrationType.White);
 
             Assert.Equal("success White", reports.NextCalibration());
+
+            Assert.Equal(EInstrumentActivationType.User, manager.GetMeasurementActivationType());
+            manager.ConnectForSpotMeasurement();
+            manager.PollForSpotMeasurement();
+            var measurement = reports.NextMeasurement();
+            manager.DisconnectSpotMeasurement();
+            Assert.Equal(Curve(9).Select(v => (float)v), Values(measurement.SpectralCurves.Single()));
+            Assert.Equal(fileTime, measurement.DateOfMeasurement);
+            Assert.Equal("PLQ552", measurement.CalPlaqueSerialNumber);
+
+            // Each plaque value belongs to its wavelength; 390 and 710 nm repeat the file's ends.
+            var expected = manager.GetCalWavelengths().Select(w => plaque[(Math.Min(Math.Max(int.Parse(w), 400), 700) - 400) / 10]);
+            Assert.Equal(expected, manager.GetCalPlaqueValues());
+
+            manager.CreatePortableDeviceConnection(InstrumentType.MR552);
+            manager.ConnectToPortableDevice(InstrumentType.MR552);
+            var stored = manager.RetrieveStoredMeasurementsFromPortableDevice().ToList();
+            manager.DisconnectPortableDevice();
+            Assert.Equal(new[] { fileTime, fileTime.AddMinutes(-1), fileTime.AddMinutes(-2) }, stored.Select(m => m.DateOfMeasurement));
+            Assert.Equal(Curve(10).Select(v => (float)v), Values(stored[1].SpectralCurves.Single()));
         }
 
         [Fact]

@@ -10,11 +10,22 @@ namespace Tests.WombatLegacy
 {
     public class TinterTests
     {
+        /// <summary>The machine as the wrappers' callers create it, given by the file MR_TINTER_FILE names.</summary>
         private static AlraLio_MR_TinterClass Machine()
         {
-            return new AlraLio_MR_TinterClass(
-                new[] { Tuple.Create("Lenteq", "7", "Integrated"), Tuple.Create("Lenteq", "8", "Serial"), Tuple.Create("Corob", "12", "FM - XML") },
-                new Dictionary<string, double> { { "B1", 10 }, { "Y3", 1.2 } }, 1.0);
+            using (var folder = new TempFolder())
+            {
+                Environment.SetEnvironmentVariable("MR_TINTER_FILE", folder.Write("tinter.txt", "protocol,Lenteq,7,Integrated\nprotocol,Lenteq,8,Serial\n" +
+                    "protocol,Corob,12,FM - XML\ncolorant,B1,10\ncolorant,Y3,1.2\nlow,1.0\n"));
+                try
+                {
+                    return (AlraLio_MR_TinterClass)new AlraLio_MR_Tinter();
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("MR_TINTER_FILE", null);
+                }
+            }
         }
 
         [Fact]
