@@ -406,6 +406,7 @@ namespace SoldaTix
             {
                 case EGeometry.GeoUnknown:
                 case EGeometry.GeoUserDefinedAccessory:
+                case EGeometry.DataColor:
                     return false;
                 case EGeometry.Geo0Degrees45DegreesRing:
                     return _refls045 != null || NativeGeometry == EGeometry.GeoUnknown;

@@ -2,8 +2,9 @@
 // which cannot be had). Only the members GMFormulationEngine calls. It reads the colorants and
 // bases of the IFS file (K and S per wavelength in each [Colorant] block), and fits recipes with
 // the Kubelka-Munk model of KubelkaMunk.cs: base plus up to three colorants for a match, the
-// mistint plus up to three additions for a correction. Colour differences are CIELAB 1976 under
-// the illuminant tables given by SetCustomIlluminant (the first one is primary).
+// mistint (measured, or mixed from its recipe) plus up to three additions for a correction.
+// Colour differences are CIELAB 1976 under the illuminant tables given by SetCustomIlluminant
+// (the first one is primary).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,7 +27,7 @@ namespace Formulation.FensaRel
         private double _minQty;
         private double _maxQty;
         private double[] _target;
-        private RecipeOut? _mistintRecipe;
+        private double[][] _mistint;
         private List<RecipeOut> _results = new List<RecipeOut>();
 
         public void CreateGMMathEngine(string dllFilesPath)
@@ -36,7 +37,7 @@ namespace Formulation.FensaRel
             _weights = null;
             _base = null;
             _target = null;
-            _mistintRecipe = null;
+            _mistint = null;
             _results = new List<RecipeOut>();
         }
 
@@ -150,6 +151,22 @@ namespace Formulation.FensaRel
             var mistint = Row(mistintRefl);
             var mistintS = _base.S;
             var mistintK = mistint.Select((r, w) => KubelkaMunk.KOverS(r) * mistintS[w]).ToArray();
+            var additions = AvailableColorants();
+            additions.Insert(0, _base);
+            Correct(mistint, mistintK, mistintS, additions, maxPct);
+        }
+
+        /// <summary>Correction of the mistint recipe set by SetMistintRecipe; only colorants are
+        /// added, as above.</summary>
+        public void Correct(double maxPct)
+        {
+            if (_mistint == null) throw new InvalidOperationException("No mistint recipe set");
+            CheckReady();
+            Correct(_mistint[0], _mistint[1], _mistint[2], AvailableColorants(), maxPct);
+        }
+
+        private void Correct(double[] mistint, double[] mistintK, double[] mistintS, List<KMComponent> additions, double maxPct)
+        {
             double p = maxPct / 100;
             double maxTotal = p >= 1 ? double.MaxValue : Math.Max(p, 0) / (1 - p);
 
@@ -160,8 +177,6 @@ namespace Formulation.FensaRel
             prefill.dThickness = 1;
             Score(ref prefill, mistint);
 
-            var additions = AvailableColorants();
-            additions.Insert(0, _base);
             var corrections = new List<RecipeOut>();
             foreach (var combo in KubelkaMunk.Combinations(additions, MaxColorants))
             {
@@ -189,18 +204,15 @@ namespace Formulation.FensaRel
             _results = new[] { prefill }.Concat(corrections.OrderBy(r => r.dDE).Take(MaxRecipes)).ToList();
         }
 
-        /// <summary>Correction of the mistint recipe set by SetMistintRecipe, from its spectrum.</summary>
-        public void Correct(double maxPct)
-        {
-            if (_mistintRecipe == null) throw new InvalidOperationException("No mistint recipe set");
-            var refl = new double[2, Points];
-            for (int w = 0; w < Points; w++) refl[0, w] = _mistintRecipe.Value.dSynthesizedSpectralData[w];
-            Correct(refl, 1, maxPct);
-        }
-
+        /// <summary>The mistint of the next Correct(maxPct): slot 0 the prefill of the base, then
+        /// the colorants, in percent. Its K and S are those of its components in its amounts, and
+        /// its colour the one they predict.</summary>
         public void SetMistintRecipe(RecipeOut r)
         {
-            _mistintRecipe = r;
+            var used = Enumerable.Range(0, r.nPigmentIDs.Length).Where(i => r.nPigmentIDs[i] != 0 && r.dPigmentQty[i] > 0).ToList();
+            double total = used.Sum(i => r.dPigmentQty[i]);
+            Func<Func<KMComponent, double[]>, double[]> mix = curve => Enumerable.Range(0, Points).Select(w => used.Sum(i => r.dPigmentQty[i] / total * curve(Component(r, i))[w])).ToArray();
+            _mistint = new[] { Synthesize(r), mix(c => c.K), mix(c => c.S) };
         }
 
         public RecipeOut[] GetResults()
@@ -219,8 +231,14 @@ namespace Formulation.FensaRel
         private double[] Synthesize(RecipeOut r)
         {
             var used = Enumerable.Range(0, r.nPigmentIDs.Length).Where(i => r.nPigmentIDs[i] != 0 && r.dPigmentQty[i] > 0).ToList();
-            var comps = used.Select(i => FindComponent(r.nPigmentIDs[i])).ToList();
+            var comps = used.Select(i => Component(r, i)).ToList();
             return KubelkaMunk.Reflectance(comps.Select(c => c.K).ToList(), comps.Select(c => c.S).ToList(), used.Select(i => r.dPigmentQty[i]).ToList());
+        }
+
+        /// <summary>Slot 0 of a recipe is the base of the run, also when it holds the prefill (id 1).</summary>
+        private KMComponent Component(RecipeOut r, int slot)
+        {
+            return slot == 0 && _base != null ? _base : FindComponent(r.nPigmentIDs[slot]);
         }
 
         private double[] Fit(double[] fixedK, double[] fixedS, List<KMComponent> combo, double maxTotal)

@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using ColorLibWrapper;
 using ColorLibWrapper.ColorMath16;
+using ColorLibWrapper.ColorSpace;
 using Formulation;
 using Formulation.Formulation703;
 using SoldaTix;
@@ -174,6 +177,24 @@ namespace Tests.Formulation
             // Any other database goes to the legacy COM formulation engine (not run here).
             Assert.IsType<Formulator>(_factory.GetFormulatorForDatabase(formulaBook));
             Assert.Same(_formulator, _factory.GetFormulatorForDatabase(_database));
+        }
+
+        [Fact]
+        public void LegacyMatchRequestCarriesEachSupportedGeometryOnce()
+        {
+            // Mono aborts on creating the legacy engine's COM object, so the request is taken as it
+            // is built for that call.
+            var formulaBook = new Database("Book", _root, "CF705001", "1", EDatabaseType.FormulaBook);
+            var refls045 = Mix(Part(White, 1), Part(Red, 0.01));
+            var reflectances = new ReflectanceSet(refls045, Mix(Part(White, 1), Part(Yellow, 0.01)), null, null, Mix(Part(White, 1), Part(Blue, 0.01)), EGeometry.Zero45);
+            var toRequest = typeof(Formulator).GetMethod("ToFormulaXmlString", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            var request = XDocument.Parse((string)toRequest.Invoke(_factory.GetFormulatorForDatabase(formulaBook), new object[] { reflectances, new List<string> { "Interior" },
+                formulaBook, "book.ifs", new BaseSelection(new Base("WHITE", "WHITE", 1)), new IlluminantSelection(EMatchriteIlluminant.Daylight, false), _gallon, "Line", new List<IBase>() }));
+
+            var spectra = request.Descendants("ColorMatch").Single().Elements("Spectral").ToList();
+            Assert.Equal(new[] { "Reflectance", "AlraLio Included", "Colorgen Excluded" }, spectra.Select(e => (string)e.Attribute("Type")));
+            Assert.Equal(refls045.Where((v, i) => i % 2 == 0), spectra[0].Elements().Select(e => (double)e));
         }
 
         [Fact]

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ColorLibWrapper;
+using ColorLibWrapper.ColorSpace;
 using Formulation;
 using Formulation.FensaRel;
 using Formulation.Formulation703;
@@ -170,6 +172,26 @@ namespace Tests.Formulation
             Assert.NotEmpty(results);
             Assert.Contains("YEL", Pigments(results[0]));
             Assert.True(results[0].MatchRating < 0.3, "DE " + results[0].MatchRating);
+        }
+
+        [Fact]
+        public void CorrectionFromAKnownFormulaAddsWhatBringsItCloserToTheTarget()
+        {
+            // The mistint is its formula (115.2 oz of white prefill, red and yellow); the target has more yellow.
+            var formula = new List<IPigmentQuantity> { new PigmentQuantity { PigmentName = "RED", Amount = 1.2 }, new PigmentQuantity { PigmentName = "YEL", Amount = 2.2 } };
+            var mistint = Mix(Part(White, 115.2), Part(Red, 1.2), Part(Yellow, 2.2));
+            var target = Mix(Part(White, 115.2), Part(Red, 1.2), Part(Yellow, 2.45));
+
+            var results = _factory.GetFormulatorForDatabase(_database).CorrectFromFormula(_database, Refls(mistint), Refls(target), new List<string>(), "", IfsFile, _gallon,
+                new BaseSelection(_white), new IlluminantSelection(EMatchriteIlluminant.Daylight, false), formula);
+
+            var additions = results[0].GetDefaultCanResult().GetPigmentList();
+            Assert.Contains("YEL", Pigments(results[0]));
+            Func<PaintSpectra.Component, Tuple<PaintSpectra.Component, double>> total = c => Part(c, formula.Concat(additions).Where(p => p.PigmentName == c.Name).Sum(p => p.Amount));
+            var corrected = Mix(new[] { Part(White, 115.2) }.Concat(Colorants.Select(total)).ToArray());
+            var colorLib = new ColorLib();
+            double before = colorLib.CalculateDE(target, mistint, EIllumObs.D65_2), after = colorLib.CalculateDE(target, corrected, EIllumObs.D65_2);
+            Assert.True(after < before / 3, string.Format("DE {0} before, {1} after", before, after));
         }
 
         [Fact]

@@ -574,8 +574,8 @@ namespace Formulation.FensaRel
                         throw new FormulationException(Properties.Strings.CorrectionCannotBeGenerated);
                     }
 
-                    // Shots are rounded before the results are built. CorrectFromFormula skips
-                    // this step and leaves MinQuantity unchanged.
+                    // Shots are rounded before the results are built. CorrectFromFormula rounds
+                    // them in RecalculateDEsCorrectionFromFormula and leaves MinQuantity unchanged.
                     formulator.ShotRoundOffCorrectionFromReflectance(recipesOut, selectedBase, GetDelimitersForPaintDatabase(paintDatabase));
                     var formulations = GetFormulationResultsFrom(recipesOut, selectedBase, canSize, paintDatabase, pathToColorantFile, targetReflectancesArray);
 
@@ -620,7 +620,7 @@ namespace Formulation.FensaRel
             return colorsTooClose;
         }
 
-        //correction from an existing formula, without rounding the correction shots
+        //correction from an existing formula: additions to the mistint's recipe, their shots rounded
         public List<FormulationResult> CorrectFromFormula(IDatabase paintDatabase, IReflectanceSet mistintReflectances, IReflectanceSet targetReflectances, IList<string> productOptionSelections, string productLine,
             string colorantFile, ICanSize canSize, BaseSelection baseSelection, IlluminantSelection illuminantSelection, IList<IPigmentQuantity> formula)
         {
@@ -656,7 +656,7 @@ namespace Formulation.FensaRel
                     var baseSettings = new BaseSettings(selectedBase, canSize);
 
                     var recipesOut = formulator.Correct(pathToColorantFile, mistintReflectancesArray,
-                        targetReflectancesArray, baseSettings, GetOutOfStockColorants(paintDatabase.Path, pathToColorantFile), selectedBase.FullCombinatorial);
+                        targetReflectancesArray, baseSettings, GetOutOfStockColorants(paintDatabase.Path, pathToColorantFile), formula, selectedBase.PrefillOz, selectedBase.MaxCorrectionVolumeOz, selectedBase.FullCombinatorial);
 
                     if (recipesOut.Length == 0)
                     {
@@ -664,6 +664,7 @@ namespace Formulation.FensaRel
                         throw new FormulationException(Properties.Strings.CorrectionCannotBeGenerated);
                     }
 
+                    formulator.RecalculateDEsCorrectionFromFormula(recipesOut, targetReflectancesArray, selectedBase, GetDelimitersForPaintDatabase(paintDatabase), formula, pathToColorantFile, baseSettings, selectedBase.FullCombinatorial);
                     var formulations = GetFormulationResultsFrom(recipesOut, selectedBase, canSize, paintDatabase, pathToColorantFile, targetReflectancesArray);
 
                     if (formulations.Count != 0)

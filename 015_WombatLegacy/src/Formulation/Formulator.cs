@@ -519,7 +519,7 @@ namespace WombatLegacy.Formulation
 
 		private static XElement CreateMistintReflectancesElement(IReflectanceSet mistintReflectances) {
 			XElement mistint = new XElement("CorrectionMistint");
-			foreach(EGeometry eGeometry in Enum.GetValues(typeof(EGeometry)).Cast<EGeometry>().Where(mistintReflectances.IsGeometrySupported)) {
+			foreach(EGeometry eGeometry in Enum.GetValues(typeof(EGeometry)).Cast<EGeometry>().Distinct().Where(mistintReflectances.IsGeometrySupported)) {
 				mistint.Add(GetReflectanceElement(eGeometry, mistintReflectances.GetReflectances16(eGeometry)));
 			}
 			return mistint;
@@ -527,7 +527,7 @@ namespace WombatLegacy.Formulation
 
 		private static XElement CreateTargetReflectancesElement(IReflectanceSet targetReflectances) {
 			XElement mistint = new XElement("CorrectionTarget");
-			foreach (var eGeometry in Enum.GetValues(typeof(EGeometry)).Cast<EGeometry>().Where(targetReflectances.IsGeometrySupported)) {
+			foreach (var eGeometry in Enum.GetValues(typeof(EGeometry)).Cast<EGeometry>().Distinct().Where(targetReflectances.IsGeometrySupported)) {
 				mistint.Add(GetReflectanceElement(eGeometry, targetReflectances.GetReflectances16(eGeometry)));
 			}
 			return mistint;
@@ -547,7 +547,7 @@ namespace WombatLegacy.Formulation
 			options.Add(option3);
 			XElement colorMatch = new XElement("ColorMatch");
 			formulation.Add(colorMatch);
-			foreach(EGeometry eGeometry in Enum.GetValues(typeof(EGeometry)).Cast<EGeometry>().Where(reflectances.IsGeometrySupported)) {
+			foreach(EGeometry eGeometry in Enum.GetValues(typeof(EGeometry)).Cast<EGeometry>().Distinct().Where(reflectances.IsGeometrySupported)) {
 				colorMatch.Add(GetReflectanceElement(eGeometry, reflectances.GetReflectances16(eGeometry)));
 			}
 			XElement paintdatabase = CreatePaintDatabaseElement(paintDatabase,
