@@ -38,7 +38,8 @@ if [ "${1:-}" = test ]; then
   fi
   lpstat -v PDF >/dev/null 2>&1 || lpadmin -p PDF -E -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd 2>/dev/null || true
   set +e
-  xvfb-run -a mono "$runner" tests/bin/Release/Tests.dll -noshadow -xml tests/bin/results.xml
+  # -noappdomain: unloading the tests' app domain at exit once left Mono's runner hung.
+  xvfb-run -a mono "$runner" tests/bin/Release/Tests.dll -noshadow -noappdomain -xml tests/bin/results.xml
   rc=$?
   [ -n "$cupspid" ] && kill "$cupspid"
   set -e
