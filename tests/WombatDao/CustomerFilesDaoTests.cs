@@ -73,7 +73,7 @@ namespace Tests.WombatDao
 
         /// <summary>
         /// A saved formula as the legacy import writes it (CreateColorRecord); the formula colour
-        /// items of AddFormula/GetFormula hold a WPF type that does not load under Mono.
+        /// items that GetFormula builds hold a WPF type that does not load under Mono.
         /// </summary>
         private static CustomerFiles.FORMULARow SaveFormula(ICustomerFilesDao dao, Guid customerId, string code, DateTime date)
         {
