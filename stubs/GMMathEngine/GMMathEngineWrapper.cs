@@ -211,8 +211,17 @@ namespace Formulation.FensaRel
         {
             var used = Enumerable.Range(0, r.nPigmentIDs.Length).Where(i => r.nPigmentIDs[i] != 0 && r.dPigmentQty[i] > 0).ToList();
             double total = used.Sum(i => r.dPigmentQty[i]);
-            Func<Func<KMComponent, double[]>, double[]> mix = curve => Enumerable.Range(0, Points).Select(w => used.Sum(i => r.dPigmentQty[i] / total * curve(Component(r, i))[w])).ToArray();
-            _mistint = new[] { Synthesize(r), mix(c => c.K), mix(c => c.S) };
+            double[] k = new double[Points], s = new double[Points];
+            foreach (var i in used)
+            {
+                var c = Component(r, i);
+                for (int w = 0; w < Points; w++)
+                {
+                    k[w] += r.dPigmentQty[i] / total * c.K[w];
+                    s[w] += r.dPigmentQty[i] / total * c.S[w];
+                }
+            }
+            _mistint = new[] { KubelkaMunk.Reflectance(new[] { k }, new[] { s }, new[] { 1.0 }), k, s };
         }
 
         public RecipeOut[] GetResults()
