@@ -659,6 +659,8 @@ static float dpiX, dpiY;   /* the caller's page units per inch */
 /* the surface's own units per inch, points on a print surface and pixels elsewhere: libgdiplus
    converts lines and frames from page units but places text in these */
 static float textX, textY, zoom = 1;
+/* libgdiplus sizes a point font for 96 units an inch: on a print surface (72) it is scaled back */
+static float fontScale = 1;
 #define PX(t) ((t) * dpiX / 1440)
 #define PY(t) ((t) * dpiY / 1440)
 #define TX(t) ((t) * textX / 1440)
@@ -674,7 +676,7 @@ static void draw_text(void *g, const OBJECT *o, int x, int y)
     unsigned short *wfamily = widen(family), *wtext = widen(o->text.Text);
     if (gp.CreateFontFamilyFromName(wfamily, NULL, &fam) != 0)
         gp.GetGenericFontFamilySansSerif(&fam);
-    gp.CreateFont(fam, size * zoom, (bold ? 1 : 0) | (italic ? 2 : 0), 3 /* UnitPoint */, &font);
+    gp.CreateFont(fam, size * zoom * fontScale, (bold ? 1 : 0) | (italic ? 2 : 0), 3 /* UnitPoint */, &font);
     gp.CreateSolidFill(argb(o->text.TextColor), &brush);
     gp.CreateStringFormat(0x4000 /* no clipping */, 0, &fmt);
     unsigned justify = o->text.Justify & 0xF;
@@ -709,6 +711,7 @@ static int draw(int x, int y, void *hdc, int editorView)
     gp.GetDpiY(hdc, &dpiY);
     textX = dpiX >= 150 ? 72 : dpiX;
     textY = dpiX >= 150 ? 72 : dpiY;
+    fontScale = dpiX >= 150 ? 72 / 96.0f : 1;
     gp.GetPageUnit(hdc, &unit);
     gp.GetPageScale(hdc, &scale);
     if (unit == 1 && dpiX >= 150)

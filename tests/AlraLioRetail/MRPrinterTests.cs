@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using AlraLio.Retail;
 using Dymo;
 using Xunit;
@@ -42,10 +44,26 @@ namespace Tests.AlraLioRetail
 
         private static int PrintJobs()
         {
-            var lpstat = Process.Start(new ProcessStartInfo("lpstat", "-W all -o PDF") { RedirectStandardOutput = true, UseShellExecute = false });
-            string output = lpstat.StandardOutput.ReadToEnd();
-            lpstat.WaitForExit();
-            return output.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Length;
+            return ReadAll("lpstat", "-W all -o PDF").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Length;
+        }
+
+        // The words of the newest PDF the CUPS PDF printer wrote (to ~/PDF) once its queue is empty,
+        // in the order they were drawn, so each text object's lines stay apart.
+        private static string[] PrintedWords()
+        {
+            for (int i = 0; i < 150 && ReadAll("lpstat", "-o PDF").Trim().Length > 0; i++)
+                Thread.Sleep(200);
+            string pdf = new DirectoryInfo(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF")).GetFiles("*.pdf")
+                .OrderBy(f => f.LastWriteTimeUtc).Last().FullName;
+            return ReadAll("pdftotext", "-raw \"" + pdf + "\" -").Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        private static string ReadAll(string program, string arguments)
+        {
+            var process = Process.Start(new ProcessStartInfo(program, arguments) { RedirectStandardOutput = true, UseShellExecute = false });
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            return output;
         }
 
         private static string Text(string objectName)
@@ -53,7 +71,7 @@ namespace Tests.AlraLioRetail
             return ((Printer.TextAttributes)Printer.GetAttributes(Printer.FindObject(objectName))).TBA.Text;
         }
 
-        private const string Pigment = "<Pigment ID=\"{0}\"><MajorAmount>{1}</MajorAmount><MinorAmount>{2}</MinorAmount><SubMinorAmount>0</SubMinorAmount>" +
+        private const string Pigment = "<Pigment ID=\"{0}\"><MajorAmount>{1}</MajorAmount><MinorAmount>{2}</MinorAmount><SubMinorAmount>{3}</SubMinorAmount>" +
                                        "<SubSubMinorAmount>0</SubSubMinorAmount><AmountString>x</AmountString><VolumeString>y</VolumeString><Amount>1</Amount></Pigment>";
 
         private static string PrintInfo(string printer, string delimiters)
@@ -62,7 +80,7 @@ namespace Tests.AlraLioRetail
                    "<LabelTemplate>Job.lbl</LabelTemplate><LabelSize>Narrow</LabelSize><ColorName>Harbour Blue</ColorName>" +
                    "<DisplayData><Product ID=\"0\">Interior</Product><Product ID=\"1\">Eggshell</Product><Product ID=\"2\">Base A</Product></DisplayData>" +
                    "<Formula Code=\"HB-12\"><CanSize default=\"TRUE\"><Name>Gallon</Name><Volume>3.78</Volume><Base>Deep</Base><Barcode>1</Barcode>" +
-                   string.Format(Pigment, "B", 1, 12) + string.Format(Pigment, "KX", 0, 5) + "</CanSize></Formula></PrintInfo>";
+                   string.Format(Pigment, "B", 1, 12, 1) + string.Format(Pigment, "KX", 0, 5, 0) + "</CanSize></Formula></PrintInfo>";
         }
 
         [Fact]
@@ -76,7 +94,7 @@ namespace Tests.AlraLioRetail
                 "TXT_FormulaC_\t100 1800 3700 1200\t0\t1\t0\t0\tVerdana, 8, Regular\t<formula>");
             int jobs = PrintJobs();
 
-            new MRPrinter().PrintTemplate(PrintInfo("PDF", "<Major><Title>Oz</Title><unit>1</unit></Major><Minor><Title>48th</Title><unit>48</unit></Minor>"));
+            new MRPrinter().PrintTemplate(PrintInfo("PDF", "<Major><Title>oz</Title><unit>1</unit></Major><Minor><Title>384ths</Title><unit>384</unit></Minor><SubMinor><unit>2</unit></SubMinor>"));
 
             Assert.Equal("Harbour Blue", Text("TXT_ColorName_"));
             Assert.Equal("Code: HB-12", Text("TXT_Code_"));
@@ -84,10 +102,14 @@ namespace Tests.AlraLioRetail
             Assert.Equal(DateTime.Now.ToShortDateString(), Text("TXT_Date_"));
             Assert.Equal(0, Printer.FindObject("TXT_FormulaC_"));
             Assert.Equal("\n\n\nB\nKX\n", Text("ColorantC"));
-            Assert.Equal("Oz\n\n\n1\n\n", Text("Major"));
-            Assert.Equal("48th\n\n\n12\n5\n", Text("Minor"));
+            Assert.Equal("oz\n\n\n1\n\n", Text("Major"));
+            // No SubMinor title: its amount (1 of 2) is added to Minor as a decimal.
+            Assert.Equal("384ths\n\n\n12.500\n5\n", Text("Minor"));
             // The printer has no "30258 Diskette" paper: one PrintDocument job a copy.
             Assert.Equal(jobs + 2, PrintJobs());
+            // Each column is as wide as its title measured at the font's point size: printed at
+            // that size, no value breaks.
+            Assert.Subset(new HashSet<string>(PrintedWords()), new HashSet<string> { "oz", "384ths", "12.500" });
         }
 
         [Fact]
