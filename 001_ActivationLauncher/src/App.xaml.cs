@@ -81,6 +81,7 @@ namespace ActivationLauncher
             {
                 Log.Error(ex.Message, ex);
                 System.Windows.MessageBox.Show(ex.Message);
+                ExitApplication();
             }
         }
 
