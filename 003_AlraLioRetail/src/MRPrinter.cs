@@ -326,7 +326,7 @@ namespace AlraLio.Retail
                     // Only the SubMinor unit is kept, because the Minor column later uses it to
                     // turn SubMinor amounts into a three-digit fraction. The cast truncates, so a
                     // unit of "48.9" counts as 48.
-                    subminorPigmentAmount = (int)float.Parse(unitString, cultureInfo);
+                    subminorPigmentAmount = unitString.Length > 0 ? (int)float.Parse(unitString, cultureInfo) : 0;
                     isSubMinorExist = true;
                     expectedNumDelimiters++;
                     delimiterStr += subMinorTitle + @"   ";
