@@ -35,12 +35,18 @@ namespace CustomerFiles
           }
 
           // CheckTables with RepairType.Rebuild needs the database in single-user mode. If
-          // CheckTables throws, the finally block only disconnects, so the database stays in
-          // single-user mode.
+          // CheckTables throws, the inner finally block still returns the database to
+          // multi-user mode.
           server.ConnectionContext.ExecuteNonQuery(SingleUserModeSQL);
-          Database db = server.Databases[CustomerFilesDatabaseName];
-          db.CheckTables(RepairType.Rebuild);
-          server.ConnectionContext.ExecuteNonQuery(MultiUserModeSQL);
+          try
+          {
+            Database db = server.Databases[CustomerFilesDatabaseName];
+            db.CheckTables(RepairType.Rebuild);
+          }
+          finally
+          {
+            server.ConnectionContext.ExecuteNonQuery(MultiUserModeSQL);
+          }
         }
         finally
         {
