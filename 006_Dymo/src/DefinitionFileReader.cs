@@ -43,6 +43,10 @@ namespace Dymo
                                     // section name throws here because Add rejects duplicates.
                                     _definitions.Add(name, new LabelInfo(Orientation.Landscape, 5040, 1584));
                                 }
+                                else
+                                {
+                                    name = null;
+                                }
                             }
                         }
                         // looking for properties
