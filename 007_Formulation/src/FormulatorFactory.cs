@@ -83,7 +83,27 @@ namespace Formulation
         public IFormulator GetOldFormulator()
         {
             //Load the Traditional Formulator for all other database types
-            return _oldFormulator ?? (_oldFormulator = new Formulator(_daoFactory.CreatePaintDatabaseDao(), _daoFactory.CreatePaintDatabaseDao803(), (IBaseSelectionMethod)_formulationSettings903));
+            return _oldFormulator ?? (_oldFormulator = new Formulator(_daoFactory.CreatePaintDatabaseDao(), _daoFactory.CreatePaintDatabaseDao803(), new CurrentBaseSelectionMethod(this)));
+        }
+
+        /// <summary>
+        /// Reads the factory's current settings, so the cached traditional formulator follows
+        /// UpdateFormulationSettings.
+        /// </summary>
+        private sealed class CurrentBaseSelectionMethod : IBaseSelectionMethod
+        {
+            private readonly FormulatorFactory _factory;
+
+            public CurrentBaseSelectionMethod(FormulatorFactory factory)
+            {
+                _factory = factory;
+            }
+
+            public EBaseSelectionMethod BaseSelectionMethod
+            {
+                get { return _factory._formulationSettings903.BaseSelectionMethod; }
+                set { _factory._formulationSettings903.BaseSelectionMethod = value; }
+            }
         }
     }
 }
