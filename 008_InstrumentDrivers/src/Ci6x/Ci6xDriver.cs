@@ -281,10 +281,10 @@ namespace InstrumentDrivers.Ci6x
             Console.WriteLine($"Device has {totalSamples} stored samples from device");
 
             // Sample indexes on the device start at 1, so the start is clamped to 1. The end is
-            // clamped to MaximumNumberOfSamples but not to the stored count, so indexes past the
-            // count are still requested.
+            // clamped to MaximumNumberOfSamples and to the stored count, so only stored indexes
+            // are requested.
             startSampleIndex = Math.Max(startSampleIndex, 1);
-            endSampleIndex = Math.Min(endSampleIndex, MaximumNumberOfSamples);
+            endSampleIndex = Math.Min(Math.Min(endSampleIndex, MaximumNumberOfSamples), totalSamples);
             Console.WriteLine($"Retrieving Samples {startSampleIndex} to {endSampleIndex}");
 
             // An empty range (start greater than end) runs no iterations and returns an empty
