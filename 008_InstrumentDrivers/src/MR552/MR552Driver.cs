@@ -315,9 +315,9 @@ namespace InstrumentDrivers.MR552
             var numStoredMeasurements = GetNumberOfStoredMeasurements();
             Console.WriteLine(string.Format("Device has {0} stored samples from device", numStoredMeasurements));
             // Indices are 1-based. The start is raised to 1 and the end lowered to
-            // MaximumNumberOfSamples; the end is not limited by numStoredMeasurements.
+            // numStoredMeasurements and MaximumNumberOfSamples.
             startSampleIndex = Math.Max(startSampleIndex, 1);
-            endSampleIndex = Math.Min(endSampleIndex, MaximumNumberOfSamples);
+            endSampleIndex = Math.Min(endSampleIndex, Math.Min(numStoredMeasurements, MaximumNumberOfSamples));
             Console.WriteLine(string.Format("Retrieving Samples {0} to {1}", startSampleIndex, endSampleIndex));
             for (var sampleIndex = startSampleIndex; sampleIndex <= endSampleIndex; sampleIndex++)
             {
