@@ -873,7 +873,7 @@ namespace InstrumentDrivers.VS205
                 double[] scaledValues = new double[splitValues.Length];
                 for (int i = 0; i < splitValues.Length; i++)
                 {
-                    scaledValues[i] = (Convert.ToDouble(StringUtils.TrimAtCR(splitValues[i])) / 100);
+                    scaledValues[i] = (Convert.ToDouble(StringUtils.TrimAtCR(splitValues[i]), CultureInfo.InvariantCulture) / 100);
                 }
                 return scaledValues;
             }
