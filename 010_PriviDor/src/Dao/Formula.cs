@@ -120,7 +120,18 @@ namespace PriviDor.Dao
         {
             if (ReferenceEquals(null, other)) return false;
             if (ReferenceEquals(this, other)) return true;
-            return Equals(other._productLine, _productLine) && ArePigmentQuantitiesSame(other) && Equals(other.Option1, Option1) && Equals(other.Option2, Option2) && Equals(other.Option3, Option3) && Equals(other.Cost, Cost) && other.MisFlags == MisFlags && other.MessageID == MessageID && Equals(other.CanSize, CanSize) && Equals(other.BaseName, BaseName) && Equals(other.Delimiters, Delimiters);
+            return Equals(other._productLine, _productLine) && ArePigmentQuantitiesSame(other) && Equals(other.Option1, Option1) && Equals(other.Option2, Option2) && Equals(other.Option3, Option3) && AreCostsSame(other.Cost, Cost) && other.MisFlags == MisFlags && other.MessageID == MessageID && Equals(other.CanSize, CanSize) && Equals(other.BaseName, BaseName) && Equals(other.Delimiters, Delimiters);
+        }
+
+        private static bool AreCostsSame(float[] a, float[] b)
+        {
+            if (ReferenceEquals(a, b)) return true;
+            if (a == null || b == null || a.Length != b.Length) return false;
+            for (var i = 0; i < a.Length; i++)
+            {
+                if (!a[i].Equals(b[i])) return false;
+            }
+            return true;
         }
 
         /// <summary>
@@ -172,7 +183,7 @@ namespace PriviDor.Dao
         private string GetPigmentList()
         {
             var sb = new StringBuilder();
-            foreach (var pigmentQuantity in PigmentQuantities)
+            foreach (var pigmentQuantity in PigmentQuantities ?? new List<IPigmentQuantity>())
             {
                 sb.Append(" " + pigmentQuantity.FormulaString);
             }
