@@ -109,8 +109,8 @@ namespace PriviDor.Dao {
 		}
 
 		/// <summary>
-		/// Hashes the list instance itself, so two designators equal by element-wise bases may hash
-		/// differently.
+		/// Hashes the bases element by element, so designators equal by element-wise bases hash
+		/// alike.
 		/// </summary>
 		public override int GetHashCode() {
 			int result = Name != null ? Name.GetHashCode() : 0;
@@ -121,7 +121,7 @@ namespace PriviDor.Dao {
 			result = (result * 397) ^ (DisplayedProductLine != null ? DisplayedProductLine.GetHashCode() : 0);
 			result = (result * 397) ^ (CanSize != null ? CanSize.GetHashCode() : 0);
 			result = (result * 397) ^ (PaintLine != null ? PaintLine.GetHashCode() : 0);
-			result = (result * 397) ^ (AvailableBases != null ? AvailableBases.GetHashCode() : 0);
+			result = (result * 397) ^ (AvailableBases != null ? AvailableBases.Aggregate(0, (h, b) => (h * 397) ^ (b != null ? b.GetHashCode() : 0)) : 0);
 			result = (result * 397) ^ Color.GetHashCode();
 			return result;
 		}
