@@ -222,10 +222,12 @@ namespace PriviDor.Dao
                         {
                             universalRecord.SetQuality(item.FormulaColorItem.Option3Value);
                         }
-                        // A fourth option cannot be stored. This throws out of the loop after the
-                        // records already added, and the close calls below are skipped.
+                        // A fourth option cannot be stored. The database is closed and the busy
+                        // flag cleared, then this throws out of the loop after the records already added.
                         if (!string.IsNullOrEmpty(item.FormulaColorItem.Option4Value))
                         {
+                            converter.CloseDatabase();
+                            WombatConstants.IsGarroviaBusy = false;
                             throw new ApplicationException("Formula Books do not support more than 3 menu options");
                         }
                         // A popup message that is missing or not numeric parses to 0, so the
@@ -1363,7 +1365,7 @@ namespace PriviDor.Dao
                 formBook.GetCans(canSizeVec);
                 var index = catalogureIndex;
                 var canList = canSizeVec
-                    .Select(vCan => new CanSize(vCan.getName(), vCan.getShortName(), vCan.getVolume(), index))
+                    .Select((vCan, i) => new CanSize(vCan.getName(), vCan.getShortName(), vCan.getVolume(), index + i))
                     .Where(canSize => (!canSizeList.Contains(canSize)));
                 foreach (var can in canList)
                 {
