@@ -76,13 +76,14 @@ namespace SoldaTix.MessageDialogs
 		/// </summary>
 		public static MessageBoxResult Show(Window mainWindow, string title, string message, string details, MessageBoxButtons buttonOption, EMessageBoxType messageType)
 		{
-			_messageBox = new NewMessageBox(mainWindow);
+			var messageBox = new NewMessageBox(mainWindow);
+			_messageBox = messageBox;
 			var viewModel = new NewMessageBoxViewModel(_messageBox, title, message, details, buttonOption, messageType);
 			_messageBox.DataContext = viewModel;
       // Topmost keeps the box above other windows, which matters when it has no owner.
       _messageBox.Topmost = true;
 			_messageBox.ShowDialog();
-			return _messageBox.Result;
+			return messageBox.Result;
 		}
 		#endregion
 
