@@ -283,6 +283,10 @@ namespace SoldaTix
             // AlraLio sphere-included data is preferred over Colorgen when both exist, and both
             // sphere-included geometries are served from this one source.
             var reflsSphereIncl = _reflsAlraLioSphereIncluded ?? _reflsColorgenSphereIncluded;
+            if (reflsSphereIncl == null && _refls045 == null)
+            {
+                throw new ApplicationException("Reflectance type " + reflectanceType + " cannot be converted from the available reflectances");
+            }
 
             switch (reflectanceType)
             {
