@@ -515,10 +515,10 @@ namespace WombatDao.CustomerFiles
             }
 
             //803 Data
-            if (!formulaRow.IsBASE803IDNull())
+            if (!formulaRow.IsBASE803IDNull() && formulaColorItem.FormulaFormulationInfo != null)
             {
                 // This line expects FormulaFormulationInfo to be set already. With an Unknown mode
-                // and a 803 base id, it is still null here.
+                // it is not set, and the 803 base is skipped.
                 formulaColorItem.FormulaFormulationInfo.Base = new Base803(formulaRow.BASE, formulaRow.BASE, 1, formulaRow.CALSETID, formulaRow.WHILECOLORANTID, formulaRow.TOPOFFCOLORANTID, (float)formulaRow.OVERFILLPERCENT, (float)formulaRow.PREFILLPERCENT);                
             }
             return formulaColorItem;
