@@ -134,10 +134,10 @@ namespace WombatDao.CustomerFiles
                         _connectString = connectionString;
                     }
                 }
-                else
+                else if (!Environment.GetCommandLineArgs().Any(str => str.Contains("/sqlconnect")))
                 {
                     // Once a value is cached, each later read replaces it with the
-                    // settings-derived string.
+                    // settings-derived string unless a "/sqlconnect" argument was given.
                     _connectString = connectionString;
                 }
 
@@ -270,8 +270,10 @@ namespace WombatDao.CustomerFiles
                 {
                     customerTableAdapter.Fill(_customerFiles.CUSTOMER);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Log.Error("Unable to load customers", ex);
+                    throw;
                 }
             }
             // The shared CUSTOMER table is returned, so every caller shares one instance.
@@ -282,7 +284,7 @@ namespace WombatDao.CustomerFiles
         {
             string currentConnection = ConnectionString;
            
-            using (var con = new SqlConnection(string.Format("server={0}; User ID=sa;password=''; CUSTOMER; Pooling=false", "localhost")))
+            using (var con = new SqlConnection(currentConnection))
             {
                 con.Open();
                 con.Close();
