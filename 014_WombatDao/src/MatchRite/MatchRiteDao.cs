@@ -85,6 +85,10 @@ namespace WombatDao.MatchRite
             }
             catch (Exception excp)
             {
+                if (colorantCost.RowState == System.Data.DataRowState.Added)
+                {
+                    _matchRiteDB.COLORANTCOSTS.Rows.Remove(colorantCost);
+                }
                 Log.Warn("Unable to update colorant cost table.", excp);
             }
         }
@@ -427,6 +431,10 @@ namespace WombatDao.MatchRite
             }
             catch (Exception excp)
             {
+                if (priceBandRow.RowState == System.Data.DataRowState.Added)
+                {
+                    _matchRiteDB.PRICEBANDS.Rows.Remove(priceBandRow);
+                }
                 Log.Warn("Unable to update PRICEBANDS table.", excp);
             }
             return true;
@@ -467,8 +475,8 @@ namespace WombatDao.MatchRite
                                           "WHERE        (NOT EXISTS (SELECT        1 AS Expr1 " +
                                           "                                FROM            FORMULAS " +
                                           "                                WHERE        (ColorId = COLORS.ColorId)));";
-                // No CommandTimeout is set here, so the 30-second SqlCommand default applies.
-                var numberCommand = new System.Data.SqlClient.SqlCommand(deleteCommand, conn);
+                // The long DefaultTimeout is used, as for the product-line delete.
+                var numberCommand = new System.Data.SqlClient.SqlCommand(deleteCommand, conn) { CommandTimeout = DefaultTimeout };
 
                 var numberRowsDeleted = numberCommand.ExecuteNonQuery();
 
@@ -616,6 +624,10 @@ namespace WombatDao.MatchRite
             }
             catch (Exception excp)
             {
+                if (colorHarmonyRow.RowState == System.Data.DataRowState.Added)
+                {
+                    _matchRiteDB.COLORHARMONYSETTINGS.Rows.Remove(colorHarmonyRow);
+                }
                 // The message names PRICEBANDS although this writes COLORHARMONYSETTINGS.
                 Log.Warn("Unable to update PRICEBANDS table.", excp);
             }
