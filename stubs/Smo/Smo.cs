@@ -92,6 +92,9 @@ namespace Microsoft.SqlServer.Management.Smo
         }
 
         public bool Contains(string name) => this[name] != null;
+
+        /// <summary>Nothing is cached here: every lookup above reads the server.</summary>
+        public void Refresh() { }
     }
 
     public class Database
@@ -112,6 +115,13 @@ namespace Microsoft.SqlServer.Management.Smo
         internal ServerConnection Connection => Parent.ConnectionContext;
 
         internal T Use<T>(Func<T> action) => Connection.InDatabase(Name, action);
+
+        /// <summary>Sends the recovery model to the server.</summary>
+        public void Alter()
+        {
+            string model = RecoveryModel == RecoveryModel.BulkLogged ? "BULK_LOGGED" : RecoveryModel == RecoveryModel.Simple ? "SIMPLE" : "FULL";
+            Names.Run("Alter failed for Database '" + Name + "'", () => Connection.Command("ALTER DATABASE " + Names.Quote(Name) + " SET RECOVERY " + model).ExecuteNonQuery());
+        }
 
         public void Drop()
         {

@@ -176,7 +176,10 @@ namespace WombatDao.MatchRite
                                                            Path.Combine(database.Path, FormulaBookFiles.FormulaBookLdfName), server, databaseName);
                 server.ConnectionContext.ExecuteNonQuery(string.Format(_writerFactory.GetCreateMatchriteSqlDatabaseScript(), databaseName, pathWithoutExtension));
                 server.ConnectionContext.ExecuteNonQuery(string.Format(_writerFactory.GetCreateSqlDatabaseVersion2Script(), databaseName, pathWithoutExtension));
-                server.Databases[databaseName].RecoveryModel = RecoveryModel.BulkLogged;
+                server.Databases.Refresh();
+                var createdDatabase = server.Databases[databaseName];
+                createdDatabase.RecoveryModel = RecoveryModel.BulkLogged;
+                createdDatabase.Alter();
                 connection.Close();
             }
         }

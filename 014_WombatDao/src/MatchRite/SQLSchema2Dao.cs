@@ -2603,7 +2603,10 @@ namespace WombatDao.MatchRite
                 Log.Info("Database created.");
 
                 // The recovery model is switched to bulk-logged only after both scripts succeed.
-                server.Databases[databaseName].RecoveryModel = RecoveryModel.BulkLogged;
+                server.Databases.Refresh();
+                var createdDatabase = server.Databases[databaseName];
+                createdDatabase.RecoveryModel = RecoveryModel.BulkLogged;
+                createdDatabase.Alter();
                 sqlConnection.Close();
             }
         }

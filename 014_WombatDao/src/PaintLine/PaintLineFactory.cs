@@ -133,7 +133,10 @@ namespace WombatDao.PaintLine
                 Log.Info("Database created.");
 
                 // Bulk-logged recovery is set only after both scripts have run.
-                server.Databases[databaseName].RecoveryModel = RecoveryModel.BulkLogged;
+                server.Databases.Refresh();
+                var createdDatabase = server.Databases[databaseName];
+                createdDatabase.RecoveryModel = RecoveryModel.BulkLogged;
+                createdDatabase.Alter();
                 connection.Close();
             }
         }
