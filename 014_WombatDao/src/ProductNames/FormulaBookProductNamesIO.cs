@@ -206,7 +206,7 @@ namespace WombatDao.ProductNames
             using (SqlConnection sqlConnection = database.CreateNewSqlConnection(ApplicationType))
             {
                 // Any exception, including one from Open, ends the loop with no error raised. The
-                // method still returns true.
+                // error is logged and the method returns false.
                 try
                 {
                     sqlConnection.Open();
@@ -254,8 +254,10 @@ namespace WombatDao.ProductNames
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Log.Error("UpdateSQLProducts failed", ex);
+                    return false;
                 }
             }
             return true;
