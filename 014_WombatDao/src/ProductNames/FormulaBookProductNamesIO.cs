@@ -197,8 +197,8 @@ namespace WombatDao.ProductNames
         }
 
         /// <summary>
-        /// Options that are empty are left out of the WHERE clause, so one update can rename every
-        /// row that matches the options that are set. Option1 is always part of the filter.
+        /// Options that are empty match NULL or empty columns, so one update renames only the rows
+        /// whose options are exactly these. Option1 is always part of the filter.
         /// </summary>
         public virtual bool UpdateSQLProducts(List<ProductOptions> products)
         {
@@ -218,13 +218,25 @@ namespace WombatDao.ProductNames
                         {
                             updateSql += "and Option2=@Option2 ";
                         }
+                        else
+                        {
+                            updateSql += "and (Option2 IS NULL or Option2='') ";
+                        }
                         if (!string.IsNullOrEmpty(productOption.Option3))
                         {
                             updateSql += "and Option3=@Option3 ";
                         }
+                        else
+                        {
+                            updateSql += "and (Option3 IS NULL or Option3='') ";
+                        }
                         if (!string.IsNullOrEmpty(productOption.Option4))
                         {
                             updateSql += "and Option4=@Option4 ";
+                        }
+                        else
+                        {
+                            updateSql += "and (Option4 IS NULL or Option4='') ";
                         }
                         using (var command = new SqlCommand(updateSql, sqlConnection))
                         {

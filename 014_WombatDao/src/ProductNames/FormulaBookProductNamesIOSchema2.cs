@@ -82,22 +82,33 @@ namespace WombatDao.ProductNames
                     connection.Open();
                     foreach (var row in products)
                     {
-                        // Option1 is always part of the match; Option2 to Option4 are added only
-                        // when non-empty, so an entry with empty trailing options renames every
-                        // row sharing its leading options. For example, Option1 "A" with other
-                        // options empty renames all rows whose Option1 is "A".
+                        // Option1 is always part of the match; Option2 to Option4 match by value
+                        // when non-empty, and match NULL or empty columns when empty, since
+                        // loading turns NULL into an empty string.
                         var query = "Update PRODUCTLINES set ProductName = @ProductName where Option1=@Option1 ";
                         if (!string.IsNullOrEmpty(row.Option2))
                         {
                             query += "and Option2=@Option2 ";
                         }
+                        else
+                        {
+                            query += "and (Option2 IS NULL or Option2='') ";
+                        }
                         if (!string.IsNullOrEmpty(row.Option3))
                         {
                             query += "and Option3=@Option3 ";
                         }
+                        else
+                        {
+                            query += "and (Option3 IS NULL or Option3='') ";
+                        }
                         if (!string.IsNullOrEmpty(row.Option4))
                         {
                             query += "and Option4=@Option4 ";
+                        }
+                        else
+                        {
+                            query += "and (Option4 IS NULL or Option4='') ";
                         }
                         using (var cmd = new System.Data.SqlClient.SqlCommand(query, connection))
                         {
