@@ -225,8 +225,7 @@ namespace WombatLegacy.BaseBarcode
 
         public string GetDefaultBarcodeSetName(IDatabase paintLineDb)
         {
-            var barcodePath = Path.Combine(_database.Path, BarcodeFileName);
-            // Uses the reader's own database path; the paintLineDb parameter is ignored.
+            var barcodePath = Path.Combine(paintLineDb.Path, BarcodeFileName);
             return File.Exists(barcodePath) ? ParseUPCSetName(barcodePath) ?? Strings.Default : Strings.Default;
         }
 

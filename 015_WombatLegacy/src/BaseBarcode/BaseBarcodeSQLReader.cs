@@ -81,7 +81,7 @@ namespace WombatLegacy.BaseBarcode
 
         public string GetDefaultBarcodeSetName(IDatabase paintLineDb)
         {
-            var connectionString = _connectionString.Replace("Catalog=Master", "Catalog=" + DatabaseUtility.GetDatabaseNameFromPartNumber(_database.Part));
+            var connectionString = _connectionString.Replace("Catalog=Master", "Catalog=" + DatabaseUtility.GetDatabaseNameFromPartNumber(paintLineDb.Part));
             using (var sqlConnection = new SqlConnection(connectionString))
             {
                 sqlConnection.Open();
