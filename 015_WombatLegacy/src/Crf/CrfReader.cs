@@ -686,9 +686,8 @@ namespace WombatLegacy.Crf
 
                         var newSubMinorAmount = (int)subMinorAmount;
 
-                        var newSubSubMinorAmount = (subMinorAmount - newSubMinorAmount)/
-                                                   matchriteConverterData.SubSubMinorUnit/
-                                                   equivalentUnit;
+                        var newSubSubMinorAmount = (subMinorAmount - newSubMinorAmount)*
+                                                   matchriteConverterData.SubSubMinorUnit;
 
                         subMinorAmount = newSubMinorAmount;
 
