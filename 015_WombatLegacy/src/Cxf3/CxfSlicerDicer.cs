@@ -22,7 +22,7 @@ namespace WombatLegacy.Cxf3
             // and once with the system default encoding for the embedded parts.
             byte[] bytes = File.ReadAllBytes(cxfFilename);
             
-            string tempStr = DecodeXMLBytes(bytes);
+            string tempStr = DecodeXMLBytes(bytes).TrimStart('\uFEFF');
             XDoc = XDocument.Parse(tempStr);
             IFSParts = DecodeIFSBytes(bytes, XDoc);
         }
