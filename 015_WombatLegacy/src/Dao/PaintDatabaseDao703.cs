@@ -65,8 +65,8 @@ namespace WombatLegacy.Dao
 
         /// <summary>
         /// Returns null when the database is of the "803" part type, because LoadPaintDatabase adds
-        /// nothing for it. Every GetBases/GetCanSizes/GetColorantFile method below dereferences
-        /// this result directly, so they throw NullReferenceException for such databases.
+        /// nothing for it. The GetBases/GetCanSizes/GetColorantFile methods below return an empty
+        /// result for such databases.
         /// </summary>
         public IPaintDatabase GetPaintDatabase(IDatabase database)
         {
@@ -209,65 +209,77 @@ namespace WombatLegacy.Dao
 
         public List<IBase> GetBasesForDatabase(IDatabase database)
         {
-            return GetPaintDatabase(database).GetAllBases();
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? new List<IBase>() : paintDatabase.GetAllBases();
         }
 
         public List<IBase> GetBasesForDatabaseAndCanSize(IDatabase database, ICanSize canSize)
         {
-            return GetPaintDatabase(database).GetBasesForCanSizeAndAllProductLines(canSize);
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? new List<IBase>() : paintDatabase.GetBasesForCanSizeAndAllProductLines(canSize);
         }
 
         public List<IBase> GetBasesForDatabaseAndProductLine(IDatabase database, string productName)
         {
             IList<string> selections = GetSelectionsForProductName(database, productName);
-            return GetPaintDatabase(database).GetBasesForProductAndAllCanSizes(selections);
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? new List<IBase>() : paintDatabase.GetBasesForProductAndAllCanSizes(selections);
         }
 
         public List<IBase> GetBasesFor(IDatabase database, string productName, ICanSize canSize)
         {
             IList<string> selections = GetSelectionsForProductName(database, productName);
-            return GetPaintDatabase(database).GetBasesFor(selections, canSize);
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? new List<IBase>() : paintDatabase.GetBasesFor(selections, canSize);
         }
 
         public List<IBase> GetBasesFor(IDatabase database, IList<string> selections, ICanSize canSize)
         {
-            return GetPaintDatabase(database).GetBasesFor(selections, canSize);
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? new List<IBase>() : paintDatabase.GetBasesFor(selections, canSize);
         }
 
         public List<IBase> GetBasesForColorantFile(IDatabase database, string colorantFile)
         {
-            return GetPaintDatabase(database).GetBasesForColorantFile(colorantFile);
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? new List<IBase>() : paintDatabase.GetBasesForColorantFile(colorantFile);
         }
 
         public List<Category> GetOptionCategoriesForDatabase(IDatabase database)
         {
-            return GetPaintDatabase(database).GetOptionCategories();
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? new List<Category>() : paintDatabase.GetOptionCategories();
         }
 
         public List<Option> GetFilteredOptionsForCategory(IDatabase database, List<string> selections)
         {
-            return GetPaintDatabase(database).GetFilteredOptionsForCategorySelections(selections);
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? new List<Option>() : paintDatabase.GetFilteredOptionsForCategorySelections(selections);
         }
 
         public List<ICanSize> GetCanSizesFor(IDatabase database, IList<string> selections)
         {
-            return GetPaintDatabase(database).GetCanSizesForSelections(selections);
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? new List<ICanSize>() : paintDatabase.GetCanSizesForSelections(selections);
         }
 
         public List<ICanSize> GetCanSizesFor(IDatabase database, string productLine)
         {
             IList<string> selections = GetSelectionsForProductName(database, productLine);
-            return GetPaintDatabase(database).GetCanSizesForSelections(selections);
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? new List<ICanSize>() : paintDatabase.GetCanSizesForSelections(selections);
         }
 
         public List<ICanSize> GetCanSizesFor(IDatabase database)
         {
-            return GetPaintDatabase(database).GetAllCanSizes();
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? new List<ICanSize>() : paintDatabase.GetAllCanSizes();
         }
 
         public List<ICanSize> GetUnsortedCanSizesFor(IDatabase database)
         {
-            return GetPaintDatabase(database).GetAllCanSizesUnsorted();
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? new List<ICanSize>() : paintDatabase.GetAllCanSizesUnsorted();
         }
 
         public List<IColorant> GetColorantsForDatabase(IDatabase database)
@@ -278,11 +290,13 @@ namespace WombatLegacy.Dao
         public string GetColorantFileFor(IDatabase database, string productName)
         {
             IList<string> selections = GetSelectionsForProductName(database, productName);
-            return GetPaintDatabase(database).GetColorantFileFor(selections);
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? "" : paintDatabase.GetColorantFileFor(selections);
         }
         public string GetColorantFileFor(IDatabase database, List<string> selections)
         {
-            return GetPaintDatabase(database).GetColorantFileForCategorySelections(selections);
+            IPaintDatabase paintDatabase = GetPaintDatabase(database);
+            return paintDatabase == null ? "" : paintDatabase.GetColorantFileForCategorySelections(selections);
         }
 
         /// <summary>
