@@ -473,6 +473,8 @@ namespace WombatLegacy.Dao
 	    /// </summary>
 	    public List<ICanSize> GetCanSizesFor(IDatabase database, IList<string> selections)
 	    {
+	        if (selections == null || selections.Count < 1) return GetCanSizesFor(database);
+
 	        var doc = GetDatabaseFor(database);
             var lastNode = GetLastMatchingMenuOptionNode(selections, doc);
             if (lastNode.Element(MenuOption) != null &&
