@@ -78,10 +78,10 @@ namespace WombatLegacy.Mif
         private static void AddMeasurementToColor(TextReader reader, MifColor mifColor)
         {
             string line;
-            while ((line = reader.ReadLine()) != null)
+            while (reader.Peek() != '[' && (line = reader.ReadLine()) != null)
             {
-                // A new section ends the search; that header line is consumed here and is not seen
-                // by Open.
+                // A new section ends the search; that header line is left unread so that Open
+                // sees it.
                 if (line.StartsWith("["))
                 {
                     return;
