@@ -9,9 +9,9 @@ namespace WombatLegacy {
     public static class WombatConfig {
         public static string GetInstallDirectory() {
             var installDirectory = "";
-            // CreateSubKey opens the key, or creates it if absent, so a missing InstallPath value
+            // OpenSubKey opens the key read-only, and a missing InstallPath value
             // makes the ToString call throw rather than return an empty path.
-            var colorDesignerRegKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("Software\\AlraLio\\MatchRite ColorDesigner");
+            var colorDesignerRegKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\AlraLio\\MatchRite ColorDesigner");
             if (colorDesignerRegKey != null) {
                 installDirectory = colorDesignerRegKey.GetValue("InstallPath").ToString();
                 colorDesignerRegKey.Close();
@@ -23,7 +23,7 @@ namespace WombatLegacy {
             var path = "";
             // Same pattern as the install directory: a key without an InstallPath value throws
             // instead of yielding an empty string.
-            var mrdcRegKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("Software\\AlraLio\\MatchRite Database Converter");
+            var mrdcRegKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\AlraLio\\MatchRite Database Converter");
             if (mrdcRegKey != null) {
                 path = mrdcRegKey.GetValue("InstallPath").ToString();
                 mrdcRegKey.Close();
@@ -57,7 +57,7 @@ namespace WombatLegacy {
         /// </summary>
         public static string GetPatchName() {
             var patchName = "";
-            var colorDesignerRegKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("Software\\AlraLio\\MatchRite ColorDesigner");
+            var colorDesignerRegKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\AlraLio\\MatchRite ColorDesigner");
             if (colorDesignerRegKey != null) {
                 var installDirectory = colorDesignerRegKey.GetValue("PatchName");
                 if (installDirectory != null) {
