@@ -465,9 +465,9 @@ namespace WombatLegacy.iMatch
                 // Joins the key's digits so the nickname can be matched to its Enabled line, for
                 // example CAN12Name gives "12".
                 string canNum = ExtractNumber(name);
-                // Any() is a substring test but First() needs an exact digit match, so "1" can
-                // pass Any on CAN12Enabled and then First throws.
-                if (enabled.Any(line => line.Contains(canNum)))
+                // Any() and First() both need an exact digit match, so "1" does not pair with
+                // CAN12Enabled.
+                if (enabled.Any(line => canNum == ExtractNumber(line)))
                 {
                     string isEnabled = enabled.First(line => canNum == ExtractNumber(line)).Split('=')[1].Trim();
                     // A nickname with no Enabled line counts as enabled.
