@@ -123,6 +123,9 @@ namespace Tests.AlraLioRetail
             var noPrinter = Assert.Throws<Exception>(() => printer.PrintTemplate(PrintInfo("Nowhere", "<Major><Title>Oz</Title></Major>")));
             Assert.Equal("InvalidLabelTemplateException", noPrinter.Message);
             Assert.Equal(jobs, PrintJobs());
+            // A SubMinor title with no unit is not refused.
+            printer.PrintTemplate(PrintInfo("PDF", "<Major><Title>oz</Title><unit>1</unit></Major><SubMinor><Title>1/2</Title></SubMinor>"));
+            Assert.Equal(jobs + 2, PrintJobs());
         }
 
         [Fact]

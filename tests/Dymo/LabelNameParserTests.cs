@@ -11,7 +11,7 @@ namespace Tests.Dymo
         public void DefinitionFileSectionsGiveLabelInfo()
         {
             string file = Path.GetTempFileName();
-            File.WriteAllText(file, "; comment\n[LABELS]\nx=1\n[Shipping]\nOrientation=Portrait\nWidth=3000\nHeight=abc\n");
+            File.WriteAllText(file, "; comment\n[LABELS]\nx=1\nWidth=100\n[Shipping]\nOrientation=Portrait\nWidth=3000\nHeight=abc\n");
             var parser = new LabelNameParser(new DefinitionFileReader(file));
 
             Assert.Equal(new LabelInfo(Orientation.Portrait, 3000, 1584), parser.GetLabelInfo("Shipping"));

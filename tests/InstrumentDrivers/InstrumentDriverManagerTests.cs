@@ -190,6 +190,8 @@ namespace Tests.InstrumentDrivers
             manager.ConnectToPortableDevice(InstrumentType.Ci6x);
             Assert.Equal(3, manager.GetNumberOfStoredMeasurements());
             Assert.Equal(new[] { 3, 2, 1 }, manager.RetrieveStoredSamplesFromPortableDevice().Select(s => s.SampleIndex));
+            // A range past the stored count gives only the stored samples.
+            Assert.Equal(new[] { 3, 2 }, manager.RetrievedStoredSamplesRanged(2, 10).Select(s => s.SampleIndex));
             var second = manager.RetrieveStoredMeasurementFromPortableDevice(2);
             Assert.Equal("Ci61", manager.GetPortableInstrumentPartNumber());
             manager.DisconnectPortableDevice();
@@ -255,6 +257,7 @@ namespace Tests.InstrumentDrivers
 
             manager.CreatePortableDeviceConnection(InstrumentType.MR552);
             manager.ConnectToPortableDevice(InstrumentType.MR552);
+            Assert.Equal(new[] { 3, 2 }, manager.RetrievedStoredSamplesRanged(2, 5).Select(s => s.SampleIndex));
             var stored = manager.RetrieveStoredMeasurementsFromPortableDevice().ToList();
             manager.DisconnectPortableDevice();
             Assert.Equal(new[] { fileTime, fileTime.AddMinutes(-1), fileTime.AddMinutes(-2) }, stored.Select(m => m.DateOfMeasurement));

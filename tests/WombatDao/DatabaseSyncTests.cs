@@ -10,6 +10,7 @@ using SoldaTix.DatabaseUtils;
 using SoldaTix.Fandeck;
 using SoldaTix.Linking;
 using SoldaTix.ProductNames;
+using SoldaTix.ProductOptions;
 using SoldaTix.Utility;
 using WombatDao;
 using WombatDao.MatchRite;
@@ -114,6 +115,11 @@ namespace Tests.WombatDao
             updater.RestoreBackedUpSQLDatabase(book, EApplicationType.Matchrite);
             Assert.True(updater.IsSqlSchemaCurrent(book, EApplicationType.Matchrite));
             Assert.Equal(new[] { "Exterior", "Interior Flat" }, dao.GetProductLinesForFormulaBook(book).GetAllProductNames());
+
+            // A renamed entry renames only the rows whose options are exactly its own.
+            new FormulaBookProductNamesIOFactory(EFormulaBookSchema.MR120, EApplicationType.Matchrite).CreateSQLProductNames(book.Path).UpdateSQLProducts(
+                new List<ProductOptions> { new ProductOptions("Interior", "", "", "", "Interior"), new ProductOptions("Exterior", "", "", "", "Outdoor") });
+            Assert.Equal(new[] { "Interior Flat", "Outdoor" }, dao.GetProductLinesForFormulaBook(book).GetAllProductNames().OrderBy(n => n));
         }
 
         [Fact]

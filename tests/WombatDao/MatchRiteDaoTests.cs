@@ -35,6 +35,17 @@ namespace Tests.WombatDao
         }
 
         [Fact]
+        public void AFailedColorantInsertIsNotSentAgainByTheNextOne()
+        {
+            IMatchRiteDao dao = MatchRiteDaoFactory.CreateMatchRiteDao();
+            // No colorant id: the insert fails and is only logged.
+            dao.UpdateColorant(null, "SetF", "CF705-9", "1.0", 1.0, "Y");
+            dao.UpdateColorant("FXX", "SetF", "CF705-9", "1.0", 2.0, "Y");
+
+            Assert.Equal(new[] { "FXX" }, new MatchRiteDao().GetColorants("SetF", null, null).Select(p => p.PigmentName));
+        }
+
+        [Fact]
         public void ColorantWithoutSetNameIsNamedOrDroppedWhenTheSetHasIt()
         {
             IMatchRiteDao dao = MatchRiteDaoFactory.CreateMatchRiteDao();

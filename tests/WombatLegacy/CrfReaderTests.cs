@@ -65,6 +65,13 @@ namespace Tests.WombatLegacy
                 Assert.Contains(logger.Errors, e => e.StartsWith("Color name field exceeds"));
                 Assert.Contains(logger.Errors, e => e.Contains("previous records in this file have message descriptions"));
                 Assert.Contains(logger.Errors, e => e.StartsWith("The Can Size Code [7] is invalid"));
+
+                // Half a sub-minor, with four sub-sub-minors to a sub-minor, is two sub-sub-minors.
+                var quarters = folder.Write("quarters.crf", Record("Frac", "F1", "0", "B1,0,0,0.5,0", "Stir well") + "\r\n");
+                var quarterData = new MatchriteDatabaseConverterData { MinorUnit = 48, SubMinorUnit = 2, SubSubMinorUnit = 4, CanNameVolumeList = data.CanNameVolumeList };
+                new CrfReader().ReadAllRecords(quarters, quarterData, true, new ListLogger(), new FormulaScaler(1, 48, 2, 4), true, false, out discarded);
+                var half = quarterData.MatchriteDatabaseColors.Single().FormulaColorItem.PigmentQuantityList.Single();
+                Assert.Equal(new[] { 0f, 0f, 0f, 2f }, new[] { half.MajorAmount, half.MinorAmount, half.SubMinorAmount, half.SubSubMinorAmount });
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using ColorLibWrapper.ColorSpace;
 using SoldaTix;
 using SoldaTix.CanSizes;
@@ -112,6 +113,9 @@ namespace Tests.WombatLegacy
 
                 var dicer = new CxfSlicerDicer(file);
                 Assert.Equal(new[] { "Interior Flat.ifs" }, dicer.IFSParts.Keys.ToArray());
+                // Saved with a UTF-8 byte order mark, the file reads the same.
+                File.WriteAllText(file, File.ReadAllText(file), new UTF8Encoding(true));
+                Assert.Equal(new[] { "Interior Flat.ifs" }, new CxfSlicerDicer(file).IFSParts.Keys.ToArray());
                 Assert.Contains("szProductName=Interior Flat", dicer.IFSParts["Interior Flat.ifs"]);
 
                 var paintLine = new Cxf3Parser().ParseCxf3PaintLine(file, logger, ref discarded);
@@ -212,6 +216,9 @@ namespace Tests.WombatLegacy
                 Assert.Equal("Interior Flat", ifs.GetProductName());
                 Assert.Equal(new[] { "Quart", "Gallon" }, ifs.GetEnabledCanSizes().ToArray());
                 Assert.Equal(new[] { "Pint" }, ifs.GetDisabledCanSizes().ToArray());
+                // A can with no Enabled line of its own counts as enabled, whatever other lines hold its digit.
+                var noQuartFlag = IfsText.Replace("CAN1Enabled=1\n", "");
+                Assert.Equal(new[] { "Quart", "Gallon" }, parser.ParseIFSFiles(new Dictionary<string, string> { { path, noQuartFlag } }).Single().GetEnabledCanSizes().ToArray());
                 Assert.Equal(EResinUnit.FlOz, ifs.ResinUnit);
                 Assert.True(ifs.FullCombinatorial);
                 Assert.Equal(new[] { true, false, false }, ifs.GetColorants().Select(c => c.IsBase).ToArray());

@@ -58,6 +58,13 @@ namespace Tests.WombatLegacy
                 Assert.Equal(new[] { "Std", "Trial" }, reader.Standards.Select(c => c.Name).ToArray());
                 Assert.Equal("Trial", reader.Standards[1].Description);
 
+                // A measurement with no usable curve leaves the next standard to be read.
+                var gap = folder.Write("gap.mif", "[STANDARD]\r\nNAME=A\r\n[MEASUREMENT]\r\nANGL=45 " + string.Join(" ", Enumerable.Repeat("0", 31)) +
+                    "\r\n[STANDARD]\r\nNAME=B\r\n[MEASUREMENT]\r\nANGL=45 " + values + "\r\n");
+                reader.Open(gap);
+                Assert.Equal(new[] { "A", "B" }, reader.Standards.Select(c => c.Name).ToArray());
+                Assert.Equal(20.5f, reader.Standards[1].Reflectance31[0]);
+
                 var shortCurve = folder.Write("short.mif", "[STANDARD]\r\nNAME=A\r\n[MEASUREMENT]\r\nANGL=45 1.0 2.0\r\n");
                 Assert.Throws<MifReaderException>(() => reader.Open(shortCurve));
                 var noValue = folder.Write("bad.mif", "[STANDARD]\r\nNAME\r\n");

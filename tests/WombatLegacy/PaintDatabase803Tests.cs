@@ -58,6 +58,7 @@ namespace Tests.WombatLegacy
                 Assert.Equal(new[] { "Quart", "Gallon", "5 Gallon" }, cans.Select(c => c.Name).ToArray());
                 Assert.Equal(640f, cans[2].Volume);
                 Assert.Equal(new[] { "Quart", "Gallon" }, dao.GetCanSizesFor(database, new List<string> { "Interior", "Premium" }).Select(c => c.Name).ToArray());
+                Assert.Equal(new[] { "Quart", "Gallon", "5 Gallon" }, dao.GetCanSizesFor(database, new List<string>()).Select(c => c.Name).ToArray());
 
                 Assert.Equal(new[] { "DEEP", "PASTEL" }, dao.GetBasesForDatabase(database).Select(b => b.Name).Distinct().ToArray());
                 var gallonBases = dao.GetBasesFor(database, new List<string> { "Interior", "Premium" }, new CanSize("Gallon", "Gallon", 128, 1));
