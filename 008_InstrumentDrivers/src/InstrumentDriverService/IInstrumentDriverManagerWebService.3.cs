@@ -7,8 +7,8 @@ namespace InstrumentDrivers.InstrumentDriverService {
     public partial class IInstrumentDriverManagerWebService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         /// <summary>
-        /// Each completion event stores its handlers in a private delegate field, here fh. The add
-        /// and remove accessors only combine and remove delegates on that field. Because custom
+        /// Each completion event stores its handlers in a private delegate field named after it. The
+        /// add and remove accessors only combine and remove delegates on that field. Because custom
         /// accessors are written out, the compiler adds no synchronization, so concurrent subscribe
         /// and unsubscribe calls from several threads can lose a handler. Removing a handler that
         /// was never added leaves the field unchanged, and removing the last one sets it back to
@@ -17,168 +17,167 @@ namespace InstrumentDrivers.InstrumentDriverService {
         public event createPortableDeviceConnectionCompletedEventHandler createPortableDeviceConnectionCompleted {
             // Adding the same handler twice makes it run twice per completion, and it needs two
             // removals to detach fully.
-            add { fh += value; }
-            remove { fh -= value; }
+            add { createPortableDeviceConnectionCompletedHandlers += value; }
+            remove { createPortableDeviceConnectionCompletedHandlers -= value; }
         }
         
         /// <summary>
-        /// Same pattern, backed by fi. A handler is raised only if it was attached before the
-        /// asynchronous call completes, so subscribe first and then start the call.
+        /// Same pattern. A handler is raised only if it was attached before the asynchronous call
+        /// completes, so subscribe first and then start the call.
         /// </summary>
         public event getSupportedDiagnosticTestNamesCompletedEventHandler getSupportedDiagnosticTestNamesCompleted {
-            add { fi += value; }
-            remove { fi -= value; }
+            add { getSupportedDiagnosticTestNamesCompletedHandlers += value; }
+            remove { getSupportedDiagnosticTestNamesCompletedHandlers -= value; }
         }
         
         public event testRuntimeExceptionCompletedEventHandler testRuntimeExceptionCompleted {
-            add { fj += value; }
-            remove { fj -= value; }
+            add { testRuntimeExceptionCompletedHandlers += value; }
+            remove { testRuntimeExceptionCompletedHandlers -= value; }
         }
         
         public event disableDiagnosticsCompletedEventHandler disableDiagnosticsCompleted {
-            add { fk += value; }
-            remove { fk -= value; }
+            add { disableDiagnosticsCompletedHandlers += value; }
+            remove { disableDiagnosticsCompletedHandlers -= value; }
         }
         
         public event isCalibrationRequiredCompletedEventHandler isCalibrationRequiredCompleted {
-            add { fl += value; }
-            remove { fl -= value; }
+            add { isCalibrationRequiredCompletedHandlers += value; }
+            remove { isCalibrationRequiredCompletedHandlers -= value; }
         }
         
         public event isWhiteSpotCalibrationSupportedCompletedEventHandler isWhiteSpotCalibrationSupportedCompleted {
-            add { fm += value; }
-            remove { fm -= value; }
+            add { isWhiteSpotCalibrationSupportedCompletedHandlers += value; }
+            remove { isWhiteSpotCalibrationSupportedCompletedHandlers -= value; }
         }
         
         /// <summary>
-        /// Backed by fn. The field is null while no handler is attached, so any code that raises it
-        /// has to check for null.
+        /// The field is null while no handler is attached, so any code that raises it has to check
+        /// for null.
         /// </summary>
         public event testStringCompletedEventHandler testStringCompleted {
-            add { fn += value; }
-            remove { fn -= value; }
+            add { testStringCompletedHandlers += value; }
+            remove { testStringCompletedHandlers -= value; }
         }
         
         public event resetDisabledComPortsCompletedEventHandler resetDisabledComPortsCompleted {
-            add { fo += value; }
-            remove { fo -= value; }
+            add { resetDisabledComPortsCompletedHandlers += value; }
+            remove { resetDisabledComPortsCompletedHandlers -= value; }
         }
         
         public event disableComPortsCompletedEventHandler disableComPortsCompleted {
-            add { fp += value; }
-            remove { fp -= value; }
+            add { disableComPortsCompletedHandlers += value; }
+            remove { disableComPortsCompletedHandlers -= value; }
         }
         
         public event getSpotDeviceInstrumentInfoDTOCompletedEventHandler getSpotDeviceInstrumentInfoDTOCompleted {
-            add { fq += value; }
-            remove { fq -= value; }
+            add { getSpotDeviceInstrumentInfoDTOCompletedHandlers += value; }
+            remove { getSpotDeviceInstrumentInfoDTOCompletedHandlers -= value; }
         }
         
         public event getMeasurementActivationTypeCompletedEventHandler getMeasurementActivationTypeCompleted {
-            add { fr += value; }
-            remove { fr -= value; }
+            add { getMeasurementActivationTypeCompletedHandlers += value; }
+            remove { getMeasurementActivationTypeCompletedHandlers -= value; }
         }
         
         public event doDiagnosticTestCompletedEventHandler doDiagnosticTestCompleted {
-            add { fs += value; }
-            remove { fs -= value; }
+            add { doDiagnosticTestCompletedHandlers += value; }
+            remove { doDiagnosticTestCompletedHandlers -= value; }
         }
         
         public event useSmallMeasurementSpotSizeCompletedEventHandler useSmallMeasurementSpotSizeCompleted {
-            add { ft += value; }
-            remove { ft -= value; }
+            add { useSmallMeasurementSpotSizeCompletedHandlers += value; }
+            remove { useSmallMeasurementSpotSizeCompletedHandlers -= value; }
         }
         
         public event isVerifyCalibrationSupportedCompletedEventHandler isVerifyCalibrationSupportedCompleted {
-            add { fu += value; }
-            remove { fu -= value; }
+            add { isVerifyCalibrationSupportedCompletedHandlers += value; }
+            remove { isVerifyCalibrationSupportedCompletedHandlers -= value; }
         }
         
         public event destroySpotDeviceConnectionCompletedEventHandler destroySpotDeviceConnectionCompleted {
-            add { fv += value; }
-            remove { fv -= value; }
+            add { destroySpotDeviceConnectionCompletedHandlers += value; }
+            remove { destroySpotDeviceConnectionCompletedHandlers -= value; }
         }
         
         public event isBlackSpotCalibrationSupportedCompletedEventHandler isBlackSpotCalibrationSupportedCompleted {
-            add { fw += value; }
-            remove { fw -= value; }
+            add { isBlackSpotCalibrationSupportedCompletedHandlers += value; }
+            remove { isBlackSpotCalibrationSupportedCompletedHandlers -= value; }
         }
         
         public event disableSpotCalibrationCompletedEventHandler disableSpotCalibrationCompleted {
-            add { fx += value; }
-            remove { fx -= value; }
+            add { disableSpotCalibrationCompletedHandlers += value; }
+            remove { disableSpotCalibrationCompletedHandlers -= value; }
         }
         
         public event isInstrumentUsingSmallMeasurementSpotSizeCompletedEventHandler isInstrumentUsingSmallMeasurementSpotSizeCompleted {
-            add { fy += value; }
-            remove { fy -= value; }
+            add { isInstrumentUsingSmallMeasurementSpotSizeCompletedHandlers += value; }
+            remove { isInstrumentUsingSmallMeasurementSpotSizeCompletedHandlers -= value; }
         }
         
         public event enableSpotMeasurementCompletedEventHandler enableSpotMeasurementCompleted {
-            add { fz += value; }
-            remove { fz -= value; }
+            add { enableSpotMeasurementCompletedHandlers += value; }
+            remove { enableSpotMeasurementCompletedHandlers -= value; }
         }
         
         public event enableDiagnosticsCompletedEventHandler enableDiagnosticsCompleted {
-            add { ga += value; }
-            remove { ga -= value; }
+            add { enableDiagnosticsCompletedHandlers += value; }
+            remove { enableDiagnosticsCompletedHandlers -= value; }
         }
         
         public event recreateSpotDeviceConnectionCompletedEventHandler recreateSpotDeviceConnectionCompleted {
-            add { gb += value; }
-            remove { gb -= value; }
+            add { recreateSpotDeviceConnectionCompletedHandlers += value; }
+            remove { recreateSpotDeviceConnectionCompletedHandlers -= value; }
         }
         
         public event destroyPortableDeviceConnectionCompletedEventHandler destroyPortableDeviceConnectionCompleted {
-            add { gc += value; }
-            remove { gc -= value; }
+            add { destroyPortableDeviceConnectionCompletedHandlers += value; }
+            remove { destroyPortableDeviceConnectionCompletedHandlers -= value; }
         }
         
         /// <summary>
-        /// Backed by gd. Fields gb, gc, gd, ge and gf continue the same two-letter sequence as the
-        /// events above. Each event pairs with exactly one field, so adding a new event means
-        /// adding a field that no other accessor already uses.
+        /// Each event pairs with exactly one field, so adding a new event means adding a field that
+        /// no other accessor already uses.
         /// </summary>
         public event createTCPVirtualInstrumentSpotDeviceAutoConnectionCompletedEventHandler createTCPVirtualInstrumentSpotDeviceAutoConnectionCompleted {
-            add { gd += value; }
-            remove { gd -= value; }
+            add { createTCPVirtualInstrumentSpotDeviceAutoConnectionCompletedHandlers += value; }
+            remove { createTCPVirtualInstrumentSpotDeviceAutoConnectionCompletedHandlers -= value; }
         }
         
         public event getWhiteCalibrationStepImageDTOCompletedEventHandler getWhiteCalibrationStepImageDTOCompleted {
-            add { ge += value; }
-            remove { ge -= value; }
+            add { getWhiteCalibrationStepImageDTOCompletedHandlers += value; }
+            remove { getWhiteCalibrationStepImageDTOCompletedHandlers -= value; }
         }
         
         public event getCurrentPortCompletedEventHandler getCurrentPortCompleted {
-            add { gf += value; }
-            remove { gf -= value; }
+            add { getCurrentPortCompletedHandlers += value; }
+            remove { getCurrentPortCompletedHandlers -= value; }
         }
         
         // The delegate fields behind the events above, one for each.
-        private createPortableDeviceConnectionCompletedEventHandler fh;
-        private getSupportedDiagnosticTestNamesCompletedEventHandler fi;
-        private testRuntimeExceptionCompletedEventHandler fj;
-        private disableDiagnosticsCompletedEventHandler fk;
-        private isCalibrationRequiredCompletedEventHandler fl;
-        private isWhiteSpotCalibrationSupportedCompletedEventHandler fm;
-        private testStringCompletedEventHandler fn;
-        private resetDisabledComPortsCompletedEventHandler fo;
-        private disableComPortsCompletedEventHandler fp;
-        private getSpotDeviceInstrumentInfoDTOCompletedEventHandler fq;
-        private getMeasurementActivationTypeCompletedEventHandler fr;
-        private doDiagnosticTestCompletedEventHandler fs;
-        private useSmallMeasurementSpotSizeCompletedEventHandler ft;
-        private isVerifyCalibrationSupportedCompletedEventHandler fu;
-        private destroySpotDeviceConnectionCompletedEventHandler fv;
-        private isBlackSpotCalibrationSupportedCompletedEventHandler fw;
-        private disableSpotCalibrationCompletedEventHandler fx;
-        private isInstrumentUsingSmallMeasurementSpotSizeCompletedEventHandler fy;
-        private enableSpotMeasurementCompletedEventHandler fz;
-        private enableDiagnosticsCompletedEventHandler ga;
-        private recreateSpotDeviceConnectionCompletedEventHandler gb;
-        private destroyPortableDeviceConnectionCompletedEventHandler gc;
-        private createTCPVirtualInstrumentSpotDeviceAutoConnectionCompletedEventHandler gd;
-        private getWhiteCalibrationStepImageDTOCompletedEventHandler ge;
-        private getCurrentPortCompletedEventHandler gf;
+        private createPortableDeviceConnectionCompletedEventHandler createPortableDeviceConnectionCompletedHandlers;
+        private getSupportedDiagnosticTestNamesCompletedEventHandler getSupportedDiagnosticTestNamesCompletedHandlers;
+        private testRuntimeExceptionCompletedEventHandler testRuntimeExceptionCompletedHandlers;
+        private disableDiagnosticsCompletedEventHandler disableDiagnosticsCompletedHandlers;
+        private isCalibrationRequiredCompletedEventHandler isCalibrationRequiredCompletedHandlers;
+        private isWhiteSpotCalibrationSupportedCompletedEventHandler isWhiteSpotCalibrationSupportedCompletedHandlers;
+        private testStringCompletedEventHandler testStringCompletedHandlers;
+        private resetDisabledComPortsCompletedEventHandler resetDisabledComPortsCompletedHandlers;
+        private disableComPortsCompletedEventHandler disableComPortsCompletedHandlers;
+        private getSpotDeviceInstrumentInfoDTOCompletedEventHandler getSpotDeviceInstrumentInfoDTOCompletedHandlers;
+        private getMeasurementActivationTypeCompletedEventHandler getMeasurementActivationTypeCompletedHandlers;
+        private doDiagnosticTestCompletedEventHandler doDiagnosticTestCompletedHandlers;
+        private useSmallMeasurementSpotSizeCompletedEventHandler useSmallMeasurementSpotSizeCompletedHandlers;
+        private isVerifyCalibrationSupportedCompletedEventHandler isVerifyCalibrationSupportedCompletedHandlers;
+        private destroySpotDeviceConnectionCompletedEventHandler destroySpotDeviceConnectionCompletedHandlers;
+        private isBlackSpotCalibrationSupportedCompletedEventHandler isBlackSpotCalibrationSupportedCompletedHandlers;
+        private disableSpotCalibrationCompletedEventHandler disableSpotCalibrationCompletedHandlers;
+        private isInstrumentUsingSmallMeasurementSpotSizeCompletedEventHandler isInstrumentUsingSmallMeasurementSpotSizeCompletedHandlers;
+        private enableSpotMeasurementCompletedEventHandler enableSpotMeasurementCompletedHandlers;
+        private enableDiagnosticsCompletedEventHandler enableDiagnosticsCompletedHandlers;
+        private recreateSpotDeviceConnectionCompletedEventHandler recreateSpotDeviceConnectionCompletedHandlers;
+        private destroyPortableDeviceConnectionCompletedEventHandler destroyPortableDeviceConnectionCompletedHandlers;
+        private createTCPVirtualInstrumentSpotDeviceAutoConnectionCompletedEventHandler createTCPVirtualInstrumentSpotDeviceAutoConnectionCompletedHandlers;
+        private getWhiteCalibrationStepImageDTOCompletedEventHandler getWhiteCalibrationStepImageDTOCompletedHandlers;
+        private getCurrentPortCompletedEventHandler getCurrentPortCompletedHandlers;
     }
 }
