@@ -72,30 +72,30 @@ namespace WombatDao.ProductNames
             {
                 productNameElement,
                 option1Node = productNameElement.Elements("Option").Where(c => (string)c.Attribute("ID") == "1").First()
-            }).Select(aa => new
+            }).Select(entry => new
             {
-                aa.productNameElement,
-                aa.option1Node,
-                option2Node = aa.productNameElement.Elements("Option").Where(c => (string)c.Attribute("ID") == "2").First()
-            }).Select(aa => new
+                entry.productNameElement,
+                entry.option1Node,
+                option2Node = entry.productNameElement.Elements("Option").Where(c => (string)c.Attribute("ID") == "2").First()
+            }).Select(entry => new
             {
-                aa.productNameElement,
-                aa.option1Node,
-                aa.option2Node,
-                option3Node = aa.productNameElement.Elements("Option").Where(c => (string)c.Attribute("ID") == "3").First()
-            }).Select(aa => new
+                entry.productNameElement,
+                entry.option1Node,
+                entry.option2Node,
+                option3Node = entry.productNameElement.Elements("Option").Where(c => (string)c.Attribute("ID") == "3").First()
+            }).Select(entry => new
             {
-                aa.productNameElement,
-                aa.option1Node,
-                aa.option2Node,
-                aa.option3Node,
-                option4Node = aa.productNameElement.Elements("Option").Where(c => (string)c.Attribute("ID") == "4").First()
-            }).Select(bb => new ProductOptions(
-                                bb.option1Node.Value,
-                                bb.option2Node.Value,
-                                bb.option3Node.Value,
-                                bb.option4Node.Value,
-                                XElementUtils.GetAttributeValue(bb.productNameElement, "Name")));
+                entry.productNameElement,
+                entry.option1Node,
+                entry.option2Node,
+                entry.option3Node,
+                option4Node = entry.productNameElement.Elements("Option").Where(c => (string)c.Attribute("ID") == "4").First()
+            }).Select(entry => new ProductOptions(
+                                entry.option1Node.Value,
+                                entry.option2Node.Value,
+                                entry.option3Node.Value,
+                                entry.option4Node.Value,
+                                XElementUtils.GetAttributeValue(entry.productNameElement, "Name")));
             // The query is lazy, so the XML is read and the options are looked up only here.
             productOptions.AddRange(productNames);
             return productOptions;
