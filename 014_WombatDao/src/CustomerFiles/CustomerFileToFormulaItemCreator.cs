@@ -83,7 +83,7 @@ namespace WombatDao.CustomerFiles
             return delimiters;
         }
 
-        private static void AddformulaFormulaInfo(string conStr, string colorantFile, CustomerFiles customerFiles,
+        private static void AddFormulaFormulationInfo(string conStr, string colorantFile, CustomerFiles customerFiles,
                                                   IFormulaColorItem formulaColorItem, CustomerFiles.CustomerFormulaViewRow formulaRow)
         {
             using (var adapter = new CustomerFilesTableAdapters.REFLECTANCESTableAdapter {Connection = {ConnectionString = conStr}})
@@ -92,16 +92,16 @@ namespace WombatDao.CustomerFiles
             }
             var illuminant = (SoldaTix.Formulation.EMatchriteIlluminant)formulaRow.ILLUMINANT;
 
-            double[] inc0 = null;
-            double[] exc8 = null;
-            double[] mac = null;
+            double[] refls045 = null;
+            double[] reflsSphereIncluded = null;
+            double[] reflsSphereExcluded = null;
 
             double[] rColorGenInc = null;
             double[] rColorGenExc = null;
 
-            string[] wavelengthInc0 = null;
-            string[] wavelengthExc8 = null;
-            string[] wavelengthMac = null;
+            string[] wavelengths045 = null;
+            string[] wavelengthsSphereIncluded = null;
+            string[] wavelengthsSphereExcluded = null;
             string[] wavelengthColorGenInc = null;
             string[] wavelengthColorGenExc = null;
 
@@ -156,16 +156,16 @@ namespace WombatDao.CustomerFiles
                 switch (geometry)
                 {
                     case EGeometry.D45__0:
-                        inc0 = values;
-                        wavelengthInc0 = wavelengths;
+                        refls045 = values;
+                        wavelengths045 = wavelengths;
                         break;
                     case EGeometry.Sphere_D8_I:
-                        exc8 = values;
-                        wavelengthExc8 = wavelengths;
+                        reflsSphereIncluded = values;
+                        wavelengthsSphereIncluded = wavelengths;
                         break;
                     case EGeometry.Sphere_D8_E:
-                        mac = values;
-                        wavelengthMac = wavelengths;
+                        reflsSphereExcluded = values;
+                        wavelengthsSphereExcluded = wavelengths;
                         break;
                     case EGeometry.Colorgen_D8_I:
                         rColorGenInc = values;
@@ -187,29 +187,29 @@ namespace WombatDao.CustomerFiles
 
                         var errorMsg = string.Format("Geometry set to type 'All' for customer [{0}] formula. Color: [{1}{2}] - Reflectances: [{3}]", customerName, formulaRow.COLORNAME, colorDescription, strValue);
                         Log.Info(string.Format(errorMsg));
-                        inc0 = values;
-                        wavelengthInc0 = wavelengths;
-                        exc8 = values;
-                        wavelengthExc8 = wavelengths;
-                        mac = values;
-                        wavelengthMac = wavelengths;
+                        refls045 = values;
+                        wavelengths045 = wavelengths;
+                        reflsSphereIncluded = values;
+                        wavelengthsSphereIncluded = wavelengths;
+                        reflsSphereExcluded = values;
+                        wavelengthsSphereExcluded = wavelengths;
                         break;
                 }
             }
             // Slots with no reflectance rows stay null.
-            var reflectanceSet = new ReflectanceSet(inc0, exc8, mac, rColorGenInc, rColorGenExc, geometry);
+            var reflectanceSet = new ReflectanceSet(refls045, reflsSphereIncluded, reflsSphereExcluded, rColorGenInc, rColorGenExc, geometry);
 
-            reflectanceSet.Wavelengths045 = wavelengthInc0;
-            reflectanceSet.WavelengthsAlraLioSphereInc = wavelengthExc8;
-            reflectanceSet.WavelengthsAlraLioSphereExc = wavelengthMac;
+            reflectanceSet.Wavelengths045 = wavelengths045;
+            reflectanceSet.WavelengthsAlraLioSphereInc = wavelengthsSphereIncluded;
+            reflectanceSet.WavelengthsAlraLioSphereExc = wavelengthsSphereExcluded;
             reflectanceSet.WavelengthsColorgenSphereInc = wavelengthColorGenInc;
             reflectanceSet.WavelengthsColorgenSphereExc = wavelengthColorGenExc;
 
 
 
-            var btc = new Base(formulaRow.BASE, formulaRow.BASE, 0);
-            var btcs = new SoldaTix.CanSizes.CanSize(formulaRow.CANSIZE, formulaRow.CANSIZE, (float)formulaRow.BASEAMT, 0);
-            formulaColorItem.FormulaFormulationInfo = new FormulaFormulationInfo(colorantFile, btc, illuminant, btcs, reflectanceSet);
+            var formulaBase = new Base(formulaRow.BASE, formulaRow.BASE, 0);
+            var canSize = new SoldaTix.CanSizes.CanSize(formulaRow.CANSIZE, formulaRow.CANSIZE, (float)formulaRow.BASEAMT, 0);
+            formulaColorItem.FormulaFormulationInfo = new FormulaFormulationInfo(colorantFile, formulaBase, illuminant, canSize, reflectanceSet);
         }
 
         /// <summary>
@@ -511,7 +511,7 @@ namespace WombatDao.CustomerFiles
             }
             if (formulaType != EDatabaseType.Unknown)
             {
-                AddformulaFormulaInfo(dao.ConnectionString, formulaRow.IsCOLORANTFILENull() ? "" : formulaRow.COLORANTFILE, customerFiles, formulaColorItem, formulaRow);
+                AddFormulaFormulationInfo(dao.ConnectionString, formulaRow.IsCOLORANTFILENull() ? "" : formulaRow.COLORANTFILE, customerFiles, formulaColorItem, formulaRow);
             }
 
             //803 Data
