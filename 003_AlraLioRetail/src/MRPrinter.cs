@@ -106,7 +106,7 @@ namespace AlraLio.Retail
         {
             var sNewTemplate = "";
 
-            var templatePath = BuildTemplateFilePath(strOldTemplate);
+            BuildTemplateFilePath(strOldTemplate);
             string strNewLanguageSubDir = "";
 
             //Create label file list in sub directory language
@@ -189,7 +189,7 @@ namespace AlraLio.Retail
                     }
                 }
 
-                templatePath = BuildTemplateFilePath(strOldTemplate);
+                BuildTemplateFilePath(strOldTemplate);
 
                 if (strLabelID != "")
                 {
