@@ -81,9 +81,7 @@ namespace WombatDao.PaintLine
 
             if (includeFormulasForLookup)
             {
-                // The cast throws if the SQL product names object does not also implement
-                // IProductNamesCollector.
-                adder.AddFormulas(data, (global::WombatDao.ProductNames.IProductNamesCollector)productNames, database);
+                adder.AddFormulas(data, productNames, database);
             }
 
             if (includeColorantData)
