@@ -384,7 +384,7 @@ namespace WombatLegacy.Tinters
         /// <summary>
         /// A fixed limit of 10 pigment slots for this tinter, independent of the COM object.
         /// </summary>
-        public int MaxNumberOfPigments => 10;
+        public int MaxNumberOfPigments => Tinter.MaxPigments;
 
         public void SetPath(string value)
         {
