@@ -226,7 +226,7 @@ namespace SqlServerStandIn
         void Execute(List<Tok> t, Dictionary<string, object> p)
         {
             var words = t.Where(x => x.Kind != K.Space).Take(3).Select(x => x.Kind == K.Word ? x.Text.ToUpperInvariant() : x.Text).ToArray();
-            string w0 = words[0], w1 = words.Length > 1 ? words[1] : "", w2 = words.Length > 2 ? words[2] : "";
+            string w0 = words[0], w1 = words.Length > 1 ? words[1] : "";
             switch (w0)
             {
                 case "USE":
