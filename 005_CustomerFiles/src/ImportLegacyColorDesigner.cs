@@ -409,10 +409,10 @@ namespace CustomerFiles
                         switch (node.InnerText)
                         {
                             case "DF100":
-                                reflectanceGravura.Type = (short)4;
+                                reflectanceGravura.Type = 4;
                                 break;
                             default:
-                                reflectanceGravura.Type = (short)1;
+                                reflectanceGravura.Type = 1;
                                 break;
                         }
                     }
@@ -424,19 +424,19 @@ namespace CustomerFiles
                             switch (node.InnerText)
                             {
                                 case "AlraLio Included":
-                                    reflectanceGravura.Type = (short)1;
+                                    reflectanceGravura.Type = 1;
                                     break;
                                 case "Reflectance":
-                                    reflectanceGravura.Type = (short)2;
+                                    reflectanceGravura.Type = 2;
                                     break;
                                 case "Colorgen Included":
-                                    reflectanceGravura.Type = (short)3;
+                                    reflectanceGravura.Type = 3;
                                     break;
                                 case "Unknown":
-                                    reflectanceGravura.Type = (short)0;
+                                    reflectanceGravura.Type = 0;
                                     break;
                                 default:
-                                    reflectanceGravura.Type = (short)0;
+                                    reflectanceGravura.Type = 0;
                                     break;
                             }
                         }
@@ -543,13 +543,13 @@ namespace CustomerFiles
                 switch (node.InnerText)
                 {
                     case "Daylight":
-                        formula.ILLUMINANT = (short)0;
+                        formula.ILLUMINANT = 0;
                         break;
                     case "Incandescent":
-                        formula.ILLUMINANT = (short)1;
+                        formula.ILLUMINANT = 1;
                         break;
                     case "Fluorescent":
-                        formula.ILLUMINANT = (short)2;
+                        formula.ILLUMINANT = 2;
                         break;
                     default:
                         formula.ILLUMINANT = -1;

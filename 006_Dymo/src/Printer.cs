@@ -284,7 +284,7 @@ namespace Dymo
                 oOIA[i] = (ObjectInfo)Marshal.PtrToStructure(pTemp, typeof(ObjectInfo));
                 // The pointer advances by one packed record at a time, so the read order is the
                 // order the library wrote the entries.
-                pTemp = (IntPtr)(pTemp + Marshal.SizeOf(oOIA[i]));
+                pTemp = pTemp + Marshal.SizeOf(oOIA[i]);
             }
             Marshal.FreeCoTaskMem(pBuf);
             return oOIA;
@@ -318,7 +318,7 @@ namespace Dymo
             for (i = 0; i < oOIA.Length; i++)
             {
                 oOIA[i] = (ObjectInfo)Marshal.PtrToStructure(pTemp, typeof(ObjectInfo));
-                pTemp = (IntPtr)(pTemp + Marshal.SizeOf(oOIA[i]));
+                pTemp = pTemp + Marshal.SizeOf(oOIA[i]);
             }
             Marshal.FreeCoTaskMem(pBuf);
             return oOIA;
@@ -358,7 +358,7 @@ namespace Dymo
             for (i = 0; i < oOIA.Length; i++)
             {
                 oOIA[i] = (ObjectInfo)Marshal.PtrToStructure(pTemp, typeof(ObjectInfo));
-                pTemp = (IntPtr)(pTemp + Marshal.SizeOf(oOIA[i]));
+                pTemp = pTemp + Marshal.SizeOf(oOIA[i]);
             }
             Marshal.FreeCoTaskMem(pBuf);
             return oOIA;

@@ -158,7 +158,7 @@ namespace SqlUpdate
 
         public static List<IDatabase> GetAllFormulaBookDatabases(IDaoFactory daoFactory)
         {
-            IInstalledDatabasesDao databasesDao = (IInstalledDatabasesDao)daoFactory.CreateInstalledDatabasesDao();
+            IInstalledDatabasesDao databasesDao = daoFactory.CreateInstalledDatabasesDao();
             return new List<IDatabase>(databasesDao.GetFormulaBookDatabases());
         }
 

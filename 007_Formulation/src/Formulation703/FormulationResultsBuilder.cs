@@ -164,8 +164,8 @@ namespace Formulation.Formulation703
                 var pigmentQuantity = new PigmentQuantity
                 {
                     PigmentName = piggy.Name,
-                    MajorAmount = (float)piggy.Ounces,
-                    MinorAmount = (float)piggy.Shots,
+                    MajorAmount = piggy.Ounces,
+                    MinorAmount = piggy.Shots,
                     Delimiters = delimiters
                 };
 

@@ -67,9 +67,9 @@ namespace WombatDao.CustomerFiles
             // GetUnits returns null when no units row has this id, and the next line then throws.
             var unitsRow = GetUnits(conStr, formulaRow.UNITID);
             var major = new DelimiterUnit(unitsRow.MAJORTITLE, (float)unitsRow.MAJORUNIT, unitsRow.MAJORPREFIX, unitsRow.MAJORSUFFIX);
-            var minor = new DelimiterUnit(unitsRow.MINORTITLE, (float)(float)unitsRow.MINORUNIT, unitsRow.MINORPREFIX, unitsRow.MINORSUFFIX);
-            var subMinor = new DelimiterUnit(unitsRow.SUBMINORTITLE, (float)(float)unitsRow.SUBMINORUNIT, unitsRow.SUBMINORPREFIX, unitsRow.SUBMINORSUFFIX);
-            var subSubMinor = new DelimiterUnit(unitsRow.SUBSUBMINORTITLE, (float)(float)unitsRow.SUBSUBMINORUNIT, unitsRow.SUBSUBMINORPREFIX, unitsRow.SUBSUBMINORSUFFIX);
+            var minor = new DelimiterUnit(unitsRow.MINORTITLE, (float)unitsRow.MINORUNIT, unitsRow.MINORPREFIX, unitsRow.MINORSUFFIX);
+            var subMinor = new DelimiterUnit(unitsRow.SUBMINORTITLE, (float)unitsRow.SUBMINORUNIT, unitsRow.SUBMINORPREFIX, unitsRow.SUBMINORSUFFIX);
+            var subSubMinor = new DelimiterUnit(unitsRow.SUBSUBMINORTITLE, (float)unitsRow.SUBSUBMINORUNIT, unitsRow.SUBSUBMINORPREFIX, unitsRow.SUBSUBMINORSUFFIX);
             var databasePartNumber = formulaRow.IsDATABASEPARTNUMBERNull() ? null : formulaRow.DATABASEPARTNUMBER;
             var databaseVersionNumber = formulaRow.IsDATABASEVERSIONNUMBERNull() ? null : formulaRow.DATABASEVERSIONNUMBER;
             var delimiters = new Delimiters(major,
@@ -474,10 +474,10 @@ namespace WombatDao.CustomerFiles
                 {
                     Delimiters=delimiters,
                     PigmentName = row.PIGMENTID,
-                    MajorAmount = (float)row.MAJOR,
-                    MinorAmount = (float)row.MINOR,
-                    SubMinorAmount = (float)row.SUBMINOR,
-                    SubSubMinorAmount = (float)row.SUBSUBMINOR,
+                    MajorAmount = row.MAJOR,
+                    MinorAmount = row.MINOR,
+                    SubMinorAmount = row.SUBMINOR,
+                    SubSubMinorAmount = row.SUBSUBMINOR,
                     IsColorSquareVisible = isColorSquareVisible,
                     ARGB = (row.IsRNull() ? null : (row.R < 0 || row.G < 0 || row.B < 0) ? ColorTranslator.ToHtml(Color.Empty) : ColorTranslator.ToHtml(Color.FromArgb(row.R, row.G, row.B)))
                 };
