@@ -17,7 +17,6 @@ internal sealed class FormulaBookStore {
   public const string FileName = "formbook.xml";
   public const string SchemaFileName = "formbook.dbd";
   public const string NamesFileName = "names.dat";
-  private static readonly string[] Levels = { "Major", "Minor", "SubMinor", "SubSubMinor" };
 
   public readonly Dictionary<string, string> Header = new Dictionary<string, string>();
   public readonly List<string> ConfigCanNames = new List<string>();

@@ -100,7 +100,6 @@ namespace SqlServerStandIn
         public string Database { get; private set; }
         public long TransactionId { get; private set; }
         Output _out;
-        string _server;
 
         public Executor(Instance instance, Session session) { _instance = instance; _catalog = instance.Catalog; _session = session; }
 
@@ -185,7 +184,6 @@ namespace SqlServerStandIn
         public void Run(string sql, Dictionary<string, object> parameters, TokenWriter w, string server, bool rpc)
         {
             _out = new Output(w, rpc);
-            _server = server;
             try
             {
                 foreach (var statement in Translator.Split(Translator.Lex(sql)))
@@ -200,7 +198,6 @@ namespace SqlServerStandIn
         public void RunProcedure(string proc, List<KeyValuePair<string, object>> args, TokenWriter w, string server)
         {
             _out = new Output(w, true);
-            _server = server;
             try { Procedure(proc, args); }
             catch (SqlError e) { _out.Error(e.Number, e.Message, server); }
             catch (SqliteException e) { var (n, m) = Map(e); _out.Error(n, m, server); }
