@@ -106,19 +106,19 @@ namespace ColorLibWrapper.ColorHarmonyMath
 
         private List<LCh>[] CalculateNearNeighbors(ACW acw)
         {
-            double d3, d4;
-            d3 = acw.GetHueAngleDegrees() + 30d;
-            d4 = acw.GetHueAngleDegrees() - 30d;
-            d3 = AdjustDegrees(d3);
-            d4 = AdjustDegrees(d4);
-            var newCIE30Plus = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), d3));
-            var newCIE30Minus = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), d4));
+            double huePlus30, hueMinus30;
+            huePlus30 = acw.GetHueAngleDegrees() + 30d;
+            hueMinus30 = acw.GetHueAngleDegrees() - 30d;
+            huePlus30 = AdjustDegrees(huePlus30);
+            hueMinus30 = AdjustDegrees(hueMinus30);
+            var newCIE30Plus = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), huePlus30));
+            var newCIE30Minus = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), hueMinus30));
             // Index 0 holds the +30 list and index 1 the -30 list; Harmonize relies on this order.
-            var lchLists = HandleBrownAndNonBronBrownHarmonization(newCIE30Plus, newCIE30Minus);
+            var lchLists = HandleBrownAndNonBrownHarmonization(newCIE30Plus, newCIE30Minus);
             return lchLists;
         }
 
-        private List<LCh>[] HandleBrownAndNonBronBrownHarmonization(LCh lchPlus, LCh lchMinus)
+        private List<LCh>[] HandleBrownAndNonBrownHarmonization(LCh lchPlus, LCh lchMinus)
         {
             var lchLists = new List<LCh>[2];
             lchLists[0] = HandleBrownAndNonBrownHarmonization(lchPlus);
@@ -128,27 +128,27 @@ namespace ColorLibWrapper.ColorHarmonyMath
 
         private List<LCh>[] CalculateFarNeighbors(ACW acw)
         {
-            double d5, d6;
-            d5 = acw.GetHueAngleDegrees() + 150d;
-            d6 = acw.GetHueAngleDegrees() - 150d;
-            d5 = AdjustDegrees(d5);
-            d6 = AdjustDegrees(d6);
-            var newCIE150Plus = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), d5));
-            var newCIE150Minus = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), d6));
-            var lchLists = HandleBrownAndNonBronBrownHarmonization(newCIE150Plus, newCIE150Minus);
+            double huePlus150, hueMinus150;
+            huePlus150 = acw.GetHueAngleDegrees() + 150d;
+            hueMinus150 = acw.GetHueAngleDegrees() - 150d;
+            huePlus150 = AdjustDegrees(huePlus150);
+            hueMinus150 = AdjustDegrees(hueMinus150);
+            var newCIE150Plus = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), huePlus150));
+            var newCIE150Minus = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), hueMinus150));
+            var lchLists = HandleBrownAndNonBrownHarmonization(newCIE150Plus, newCIE150Minus);
             return lchLists;
         }
 
         private List<LCh>[] CalculateTriadicNeighbors(ACW acw)
         {
-            double d8, d9;
-            d8 = acw.GetHueAngleDegrees() + 120d;
-            d9 = acw.GetHueAngleDegrees() - 120d;
-            d8 = AdjustDegrees(d8);
-            d9 = AdjustDegrees(d9);
-            var newCIETriadPlus = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), d8));
-            var newCIETriadMinus = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), d9));
-            var lchLists = HandleBrownAndNonBronBrownHarmonization(newCIETriadPlus, newCIETriadMinus);
+            double huePlus120, hueMinus120;
+            huePlus120 = acw.GetHueAngleDegrees() + 120d;
+            hueMinus120 = acw.GetHueAngleDegrees() - 120d;
+            huePlus120 = AdjustDegrees(huePlus120);
+            hueMinus120 = AdjustDegrees(hueMinus120);
+            var newCIETriadPlus = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), huePlus120));
+            var newCIETriadMinus = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), hueMinus120));
+            var lchLists = HandleBrownAndNonBrownHarmonization(newCIETriadPlus, newCIETriadMinus);
             return lchLists;
         }
 
@@ -162,16 +162,16 @@ namespace ColorLibWrapper.ColorHarmonyMath
 
         private IEnumerable<LCh> CalculateMonochromaticColor(ACW acw)
         {
-            double d7;
+            double hue;
             // Above 80 degrees the hue goes down by 10, otherwise up by 10, so the result stays
             // within 0 to 360 for any input in that range.
             if (acw.GetHueAngleDegrees() > 80d)
-                d7 = acw.GetHueAngleDegrees() - 10d;
+                hue = acw.GetHueAngleDegrees() - 10d;
             else
-                d7 = acw.GetHueAngleDegrees() + 10d;
-            d7 = AdjustDegrees(d7);
+                hue = acw.GetHueAngleDegrees() + 10d;
+            hue = AdjustDegrees(hue);
             var lchList = new List<LCh>(1);
-            var newCIE = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), d7));
+            var newCIE = _acw2Lch.Convert(new ACW(acw.GetLightness(), acw.GetChroma(), hue));
             lchList.Add(newCIE);
             return lchList;
         }
@@ -179,48 +179,48 @@ namespace ColorLibWrapper.ColorHarmonyMath
         private static IEnumerable<LCh> CalculateHueMonochromaticColor(LCh lch)
         {
             var lchList = new List<LCh>();
-            LCh l1, l2;
+            LCh lowerStep, upperStep;
             // Makes two lightness steps about 33 apart, for example L 20 gives 53 and 86, and L 50
             // gives 17 and 83.
             if (lch.L < 33)
             {
-                l1 = new LCh(lch.L + 33d, lch.C, lch.H);
-                l2 = new LCh(lch.L + 66d, lch.C, lch.H);
+                lowerStep = new LCh(lch.L + 33d, lch.C, lch.H);
+                upperStep = new LCh(lch.L + 66d, lch.C, lch.H);
             }
             else if (lch.L < 67)
             {
-                l1 = new LCh(lch.L - 33, lch.C, lch.H);
-                l2 = new LCh(lch.L + 33, lch.C, lch.H);
+                lowerStep = new LCh(lch.L - 33, lch.C, lch.H);
+                upperStep = new LCh(lch.L + 33, lch.C, lch.H);
             }
             else
             {
-                l1 = new LCh(lch.L - 66, lch.C, lch.H);
-                l2 = new LCh(lch.L - 33, lch.C, lch.H);
+                lowerStep = new LCh(lch.L - 66, lch.C, lch.H);
+                upperStep = new LCh(lch.L - 33, lch.C, lch.H);
             }
-            // Clamps only the lower step up to 10 and the upper step down to 90; l2 is never
-            // raised and l1 never lowered.
-            if (l1.L < 10)
+            // Clamps only the lower step up to 10 and the upper step down to 90; upperStep is never
+            // raised and lowerStep never lowered.
+            if (lowerStep.L < 10)
             {
-                l1.L = 10;
+                lowerStep.L = 10;
             }
-            if (l2.L > 90)
+            if (upperStep.L > 90)
             {
-                l2.L = 90;
+                upperStep.L = 90;
             }
             // A chroma variant is added only above 5: doubled up to 50, halved above it, for
             // example 30 becomes 60 and 80 becomes 40. It is placed first in the list.
             if (lch.C > 5)
             {
-                double d;
+                double chroma;
                 if (lch.C <= 50d)
-                    d = lch.C*2d;
+                    chroma = lch.C*2d;
                 else
-                    d = lch.C/2d;
-                var l3 = new LCh(lch.L, d, lch.H);
-                lchList.Add(l3);
+                    chroma = lch.C/2d;
+                var chromaVariant = new LCh(lch.L, chroma, lch.H);
+                lchList.Add(chromaVariant);
             }
-            lchList.Add(l1);
-            lchList.Add(l2);
+            lchList.Add(lowerStep);
+            lchList.Add(upperStep);
             return lchList;
         }
 
