@@ -205,8 +205,8 @@ namespace WombatDao.ProductNames
             var database = new Database(NameDat.Name, NameDat.NameDatDirectory, NameDat.PartNumber, NameDat.Version);
             using (SqlConnection sqlConnection = database.CreateNewSqlConnection(ApplicationType))
             {
-                // Any exception, including one from Open, ends the loop with no error raised. The
-                // error is logged and the method returns false.
+                // Any exception, including one from Open, ends the loop; it is logged and the method
+                // returns false.
                 try
                 {
                     sqlConnection.Open();
