@@ -189,7 +189,7 @@ namespace CustomerFiles
                     {
                         //failed to LoadXml or create customer.
                         customerProcessError++;
-                        break;
+                        continue;
                     }
 
                     recordIndexNode = xmlDoc.SelectSingleNode("//RecordIndex");
@@ -225,7 +225,7 @@ namespace CustomerFiles
                         }
 
                         formulaIndexNode = xmlDoc.SelectSingleNode("//SavedTime");
-                        string variantTime = ((XmlElement)formulaIndexNode).GetAttribute("VariantTime");
+                        string variantTime = formulaIndexNode == null ? "" : ((XmlElement)formulaIndexNode).GetAttribute("VariantTime");
 
                         recordIndexNode = xmlDocFormula.SelectSingleNode("../FormulaInfo/SavedTime[@VariantTime='" + variantTime + "']");
                         if (recordIndexNode != null)
@@ -238,7 +238,8 @@ namespace CustomerFiles
 
                         //We have to do this, otherwise the XML that we retrieve from the Legacy DB instance, and the 
                         //XML within the customer formula table will never be the same 
-                        formulaIndexNode.InnerText = "";
+                        if (formulaIndexNode != null)
+                            formulaIndexNode.InnerText = "";
                         formulaInfoList = xmlDocFormula.SelectNodes("Root/FormulaInfo");
                         bool isDuplicate = false;
                         for (int i = 0; i < formulaInfoList.Count; i++)

@@ -325,6 +325,9 @@ namespace Tests.CustomerFiles
                 + "<Street>1 Main St</Street><CityStateZip>Springfield</CityStateZip><EMail>ann@example.com</EMail><RecordIndex>1</RecordIndex></Customer>");
             records.AppendLine("F\t" + LegacyFormula("F100", "Sea Mist", "#102030", "45000.5"));
             records.AppendLine("F\t" + LegacyFormula("F101", "Côte d'Azur", "#405060", "45001.5"));
+            // A formula with no saved time is imported; a customer record that can't be read is passed over, the next one is not.
+            records.AppendLine("F\t" + LegacyFormula("F102", "Dune", "#708090", null));
+            records.AppendLine("C\t<Customer><LastName>Broken");
             records.AppendLine("C\t<Customer><LastName>Roe</LastName><FirstName>Bob</FirstName><RecordIndex>2</RecordIndex></Customer>");
             using (var zip = new ZipFile())
             {
@@ -337,14 +340,15 @@ namespace Tests.CustomerFiles
 
             Assert.True(completed);
             Assert.Equal(2, _manage.CustomerFilesDao.GetCustomerCount());
-            Assert.Equal(2, _manage.CustomerFilesDao.GetFormulaCount());
+            Assert.Equal(3, _manage.CustomerFilesDao.GetFormulaCount());
+            Assert.Equal("Bob", Scalar("SELECT FIRSTNAME FROM CUSTOMER WHERE LASTNAME = 'Roe'"));
             Assert.Equal("Ann", Scalar("SELECT FIRSTNAME FROM CUSTOMER WHERE LASTNAME = 'Lee'"));
             Assert.Equal("Côte d'Azur", Scalar("SELECT COLORNAME FROM FORMULA WHERE FORMULACODE = 'F101'"));
             Assert.Equal("Gallon", Scalar("SELECT DEFAULTCAN FROM FORMULA WHERE FORMULACODE = 'F100'"));
             Assert.Equal(128.0, Convert.ToDouble(Scalar("SELECT BASEAMT FROM FORMULA WHERE FORMULACODE = 'F100'")));
             Assert.Equal(32, Convert.ToInt32(Scalar("SELECT COLOR.G FROM COLOR INNER JOIN FORMULA ON FORMULA.COLORID = COLOR.COLORID WHERE FORMULACODE = 'F100'")));
             Assert.Equal(12, Convert.ToInt32(Scalar("SELECT COLORANT.MINOR FROM COLORANT INNER JOIN FORMULA ON FORMULA.FORMULAID = COLORANT.FORMULAID WHERE FORMULACODE = 'F100' AND PIGMENTID = 'B'")));
-            Assert.Equal(4, Count("SELECT COUNT(*) FROM CANSIZE"));
+            Assert.Equal(6, Count("SELECT COUNT(*) FROM CANSIZE"));
             // The 16 values of F100's spectrum, in the wavelength order CustomerFileToFormulaItemCreator reads them in.
             var wavelengths = new List<string>();
             var values = new List<double>();
@@ -376,7 +380,7 @@ namespace Tests.CustomerFiles
                 + "<ColorSource>Fandeck</ColorSource><Illuminant>Daylight</Illuminant><Mode>Match</Mode><PaintSource>Acme</PaintSource>"
                 + "<Product ID=\"0\">Interior</Product><Product ID=\"1\">Eggshell</Product><Product ID=\"2\">Premium</Product><BaseName>Deep</BaseName></DisplayData>"
                 + "<Delimiters>" + Unit("Major", "1", "oz") + Unit("Minor", "48", "48th") + Unit("SubMinor", "none", "") + Unit("SubSubMinor", "", "") + "<TerminationString></TerminationString></Delimiters>"
-                + "<SavedTime VariantTime=\"" + savedTime + "\"/>"
+                + (savedTime == null ? "" : "<SavedTime VariantTime=\"" + savedTime + "\"/>")
                 + (code == "F100" ? "<Spectral Type=\"Reflectance\">" + string.Concat(Enumerable.Range(1, 16).Select(i => "<R>" + (i / 20.0).ToString(System.Globalization.CultureInfo.InvariantCulture) + "</R>")) + "</Spectral>" : "")
                 + "</FormulaInfo>";
         }
