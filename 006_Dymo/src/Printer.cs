@@ -632,11 +632,12 @@ namespace Dymo
                         PTextBlockAttributes PTBA = new PTextBlockAttributes();
                         PCounterAttributes PCA = new PCounterAttributes();
                         iLen = GetPrivateAttributesEx(iObjectID, IntPtr.Zero);
-                        // The length query sizes the text buffer, which is freed once the result
-                        // has been copied out.
+                        // The length query sizes the text buffer, which passes to CA.TA with the
+                        // copied text block.
                         PTBA.m_Text = Marshal.AllocHGlobal(iLen);
 
                         PCA.TextInfo = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(PTextBlockAttributes)));
+                        Marshal.StructureToPtr(PTBA, PCA.TextInfo, true);
                         pData = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(PCounterAttributes)));
                         Marshal.StructureToPtr(PCA, pData, true);
 
@@ -645,7 +646,7 @@ namespace Dymo
                         CA.UnmanagedPtr = pData;
 
                         Marshal.FreeHGlobal(pData);
-                        Marshal.FreeHGlobal(PTBA.m_Text);
+                        Marshal.FreeHGlobal(PCA.TextInfo);
                         return CA;
                     }
                 case (int)OBJECT_TYPE.DATE_TIME:
@@ -659,6 +660,7 @@ namespace Dymo
                         PTBA.m_Text = Marshal.AllocHGlobal(iLen);
 
                         PDA.TextInfo = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(PTextBlockAttributes)));
+                        Marshal.StructureToPtr(PTBA, PDA.TextInfo, true);
                         pData = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(PDateTimeAttributes)));
                         Marshal.StructureToPtr(PDA, pData, true);
 
@@ -670,7 +672,7 @@ namespace Dymo
                         DA.UnmanagedPtr = pData;
 
                         Marshal.FreeHGlobal(pData);
-                        Marshal.FreeHGlobal(PTBA.m_Text);
+                        Marshal.FreeHGlobal(PDA.TextInfo);
                         return DA;
                     }
                 case (int)OBJECT_TYPE.CIRCULAR_TEXT:
@@ -681,9 +683,11 @@ namespace Dymo
                         // This length query is made before the fixed-size circular-text block is
                         // allocated.
                         lLen = GetPrivateAttributesEx(iObjectID, IntPtr.Zero);
-                        Marshal.AllocHGlobal(lLen);
+                        PCircularTextAttributes PCTA = new PCircularTextAttributes();
+                        PCTA.PText = Marshal.AllocHGlobal(lLen);
 
                         pData = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(PCircularTextAttributes)));
+                        Marshal.StructureToPtr(PCTA, pData, true);
 
                         iErr = GetPrivateAttributesEx(iObjectID, pData);
 
@@ -1598,8 +1602,8 @@ namespace Dymo
                                           "6/2/98", "2.6.98", "6.2.98", "1998-02-06", "1998-06-02", "6-Feb-98", "Feb 6, 1998"};
 
             /// <summary>
-            /// Date-time text settings are kept as a full TextAttributes, and its own UnmanagedPtr
-            /// builds the nested record.
+            /// Date-time text settings are kept as a full TextAttributes; the record points at its
+            /// text block, TA.TBA.
             /// </summary>
             public TextAttributes TA = new TextAttributes();
             private PDateTimeAttributes oDT = new PDateTimeAttributes();
@@ -1640,9 +1644,9 @@ namespace Dymo
                 get
                 {
                     IntPtr pData = IntPtr.Zero;
-                    // The nested text record is built before the outer block is allocated, so
+                    // The nested text block is built before the outer block is allocated, so
                     // TextInfo already holds its address when the copy is made.
-                    oDT.TextInfo = TA.UnmanagedPtr;
+                    oDT.TextInfo = TA.TBA.UnmanagedPtr;
                     pData = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(PDateTimeAttributes)));
                     Marshal.StructureToPtr(oDT, pData, true);
 
@@ -1650,8 +1654,10 @@ namespace Dymo
                 }
                 set
                 {
-                    // Only the date record is read back. TA is left as it was.
+                    // The date record is read back, and with it the text block it points at.
                     oDT = (PDateTimeAttributes)Marshal.PtrToStructure(value, typeof(PDateTimeAttributes));
+                    if (oDT.TextInfo != IntPtr.Zero)
+                        TA.TBA = (TextBlockAttributes)Marshal.PtrToStructure(oDT.TextInfo, typeof(TextBlockAttributes));
                 }
             }
         }
