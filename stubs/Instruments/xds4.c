@@ -155,7 +155,8 @@ static const char *text_command(const char *cmd)
     int i, n;
     double xyz[3];
     char buf[64];
-    if (strcmp(cmd, "version get") == 0) return "VERSION " MODEL " B1.00 F2.10";
+    /* The Ci4x00 answers in its own form: "Model <model> DSPBoot <boot> DSPFlashImage <firmware> CMPU <cmpu>". */
+    if (strcmp(cmd, "version get") == 0) return strncmp(MODEL, "Ci4", 3) ? "VERSION " MODEL " B1.00 F2.10" : "Model " MODEL " DSPBoot r1.00 DSPFlashImage r2.10 CMPU rM1.00";
     if (strcmp(cmd, "calplaque get serial") == 0) return "PLQ" MODEL;
     if (strcmp(cmd, "calplaque get spin") == 0) {
         reply[0] = 0;

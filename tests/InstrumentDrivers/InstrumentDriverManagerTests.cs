@@ -171,6 +171,30 @@ namespace Tests.InstrumentDrivers
         }
 
         [Fact]
+        public void Ci4x00CalibratesAndMeasuresWithTheBootAndFirmwareRevisionsOfItsVersionReply()
+        {
+            Write(_standIns.Folder, "Ci4100.txt", PlaqueLine, Line(Curve(2)));
+            var manager = NewManager();
+            var reports = new Reports(manager);
+            manager.GetSpotDeviceAutoConnection(InstrumentType.Ci4x00);
+            manager.EnableInstrumentConnectionInformation();
+            Assert.Equal("r2.10", manager.GetInstrumentFirmwareVersion());
+            manager.DisableInstrumentConnectionInformation();
+            manager.PerformSpotCalibration(ECalibrationType.White);
+            Assert.Equal("success White", reports.NextCalibration());
+            manager.PerformSpotCalibration(ECalibrationType.Black);
+            Assert.Equal("success Black", reports.NextCalibration());
+
+            manager.ConnectForSpotMeasurement();
+            manager.PerformSpotMeasurement();
+            var measurement = reports.NextMeasurement();
+            manager.DisconnectSpotMeasurement();
+            Assert.Equal(Curve(2).Select(v => (float)v), Values(measurement.SpectralCurves.Single()));
+            Assert.Equal("r1.00", measurement.BootVersion);
+            Assert.Equal("r2.10", measurement.SoftwareVersion);
+        }
+
+        [Fact]
         public void Ci6xCalibratesByPressureAndDownloadsStoredSamplesNewestFirst()
         {
             Write(_standIns.Folder, "Ci61.txt", PlaqueLine, Line(Curve(1), Curve(2)), Line(Curve(3), Curve(4)), Line(Curve(5), Curve(6)));

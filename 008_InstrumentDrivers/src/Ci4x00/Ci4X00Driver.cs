@@ -621,9 +621,9 @@ namespace InstrumentDrivers.Ci4x00
             //response is in the format:
             // Model x-xx64 DSPBoot r2344 DSPFloashImage r2344 CMPU rM23453453
             string[] tokens = result.Split(' ');
-            // The fields are split on single spaces; index 2 is the third token of the version
-            // reply shown above.
-            return tokens[2];
+            // The fields are split on single spaces; index 3 is the value after DSPBoot in the
+            // version reply shown above.
+            return tokens[3];
         }
 
         private string GetCalPlaqueSerialNumber()
@@ -667,7 +667,7 @@ namespace InstrumentDrivers.Ci4x00
             //response is in the format:
             // Model x-xx64 DSPBoot r2344 DSPFloashImage r2344 CMPU rM23453453
             string[] tokens = result.Split(' ');
-            return tokens[3];
+            return tokens[5];
         }
 
         public string GetModelNumber()
