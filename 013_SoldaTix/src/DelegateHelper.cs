@@ -75,10 +75,9 @@ namespace SoldaTix
                     }
                     catch (Exception ex)
                     {
-                        // EndInvoke rethrows the subscriber's exception; it is logged and then
-                        // rethrown on the pool thread.
+                        // EndInvoke rethrows the subscriber's exception; it is logged here, as
+                        // nothing on the pool thread could catch it.
                         Log.ErrorFormat("Error ending invocation of delegate:{0}{1}", Environment.NewLine, ex);
-                        throw;
                     }
                 };
             // A multicast delegate cannot be called asynchronously as a whole, so its invocation
@@ -101,7 +100,6 @@ namespace SoldaTix
                     catch (Exception ex)
                     {
                         Log.ErrorFormat("Error ending invocation of delegate:{0}{1}", Environment.NewLine, ex);
-                        throw;
                     }
                 };
             foreach (Action<T> d in del2.GetInvocationList())
@@ -122,7 +120,6 @@ namespace SoldaTix
                 catch (Exception ex)
                 {
                     Log.ErrorFormat("Error ending invocation of delegate:{0}{1}", Environment.NewLine, ex);
-                    throw;
                 }
             };
             foreach (Action<T1, T2> d in del2.GetInvocationList())
@@ -143,7 +140,6 @@ namespace SoldaTix
                     catch (Exception ex)
                     {
                         Log.ErrorFormat("Error ending invocation of delegate:{0}{1}", Environment.NewLine, ex);
-                        throw;
                     }
                 };
             foreach (Action<T1, T2, T3> d in del2.GetInvocationList())
@@ -164,7 +160,6 @@ namespace SoldaTix
                 catch (Exception ex)
                 {
                     Log.ErrorFormat("Error ending invocation of delegate:{0}{1}", Environment.NewLine, ex);
-                    throw;
                 }
             };
             foreach (Action<T1, T2, T3, T4> d in del2.GetInvocationList())

@@ -60,6 +60,8 @@ namespace Tests.InstrumentDrivers
             Write(_standIns.VirtualFolder, "Measurements.txt", Line(Curve(0)), Line(Curve(7)));
             var manager = NewManager();
             var reports = new Reports(manager);
+            // A listener that fails is logged; the program and the later reports go on.
+            manager.MeasurementCompleted += m => { throw new InvalidOperationException("listener fails"); };
             manager.GetSpotDeviceAutoConnection(InstrumentType.Virtual);
 
             Assert.True(manager.IsCalibrationSupported(ECalibrationType.White));
