@@ -66,9 +66,9 @@ namespace InstrumentDrivers
             }
             var textureValue = XElementUtils.GetChildValue(xdoc.Root, "Texture_DE").ToFloatEnglish();
             var xyzLabElement = xdoc.Root.Element("XYZ_Lab");
-            // The illuminant/observer is looked up even when XYZ_Lab is absent, so a missing or
-            // unknown value throws from GetIlluminantObserver.
-            var illumObs = GetIlluminantObserver(XElementUtils.GetAttributeValue(xyzLabElement, "IlluminantObserver"));
+            // The illuminant/observer is looked up only when XYZ_Lab is present, where a missing or
+            // unknown value throws from GetIlluminantObserver; without it the default is kept.
+            var illumObs = xyzLabElement == null ? default(EIllumObs) : GetIlluminantObserver(XElementUtils.GetAttributeValue(xyzLabElement, "IlluminantObserver"));
             Lab lab = null;
             XYZ xyz = null;
             var rgb = Color.Empty;

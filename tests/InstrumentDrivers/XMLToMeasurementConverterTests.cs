@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using ColorLibWrapper.ColorSpace;
 using InstrumentDrivers;
 using InstrumentDrivers.Measurement;
@@ -36,6 +37,11 @@ namespace Tests.InstrumentDrivers
             Assert.Equal(21.2, measurement.Xyz.Y, 4);
             Assert.Equal("RM61", measurement.InstrumentType);
             Assert.Equal("P1", measurement.CalPlaqueSerialNumber);
+
+            // A reading without its XYZ_Lab section keeps its curves and has no Lab.
+            var spectralOnly = new XMLToMeasurementConverter().ToMeasurement(Regex.Replace(Xml("D50/2"), "<XYZ_Lab.*</XYZ_Lab>", ""));
+            Assert.Equal(2, spectralOnly.SpectralCurves.Count);
+            Assert.Null(spectralOnly.Lab);
         }
 
         [Fact]
