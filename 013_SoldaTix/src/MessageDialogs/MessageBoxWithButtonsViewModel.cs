@@ -188,15 +188,10 @@ namespace SoldaTix.MessageDialogs
 			}
 
 			var msgBox = new MessageBoxWithButtons{ Owner = window, DataContext = viewModel };
-			// A modal ShowDialog blocks here, so closeAction is assigned only after that window
-			// closes; a button handler that calls closeAction meanwhile sees no value yet.
-			if (modal)
-				msgBox.ShowDialog();
-			else
-				msgBox.Show();
 
 			// Unhooks the callback first so a late click after closing does not reach the caller,
-			// then re-enables the owner.
+			// then re-enables the owner. It is assigned before the dialog shows, so a button
+			// handler can call it while a modal ShowDialog blocks.
 			closeAction = () =>
 			{
 				if (buttonClicked != null)
@@ -204,6 +199,10 @@ namespace SoldaTix.MessageDialogs
 				window.IsEnabled = true;
 				msgBox.Close();
 			};
+			if (modal)
+				msgBox.ShowDialog();
+			else
+				msgBox.Show();
 		}
 
 		/// <summary>
