@@ -38,11 +38,15 @@ namespace Tests.WombatLegacy
                 var avoided = Result("2", 0.5, "DEEP", "B1", "Y3");
                 var plain = Result("1", 1.0, "DEEP", "B1");
                 var otherBase = Result("4", 0.1, "PASTEL", "R2");
+                // A result with no cans, and one whose first can holds the forbidden mix.
+                var noCans = new FormulationResult("6", 0.4, 0.4, 0.4, 0.4, new Lab(50, 0, 0), 0, 0.4, EMatchriteIlluminant.Daylight);
+                var twoCans = Result("5", 0.3, "DEEP", "R2", "B1");
+                twoCans.AddFormulaCanResult(Result("5", 0.3, "DEEP", "B1").FormulaCanResults.Single());
 
                 var sorted = new ColorCombinationsSorter().SortFormulationResults(folder.Path, "ABC.XC",
-                    new List<FormulationResult> { forbidden, avoided, plain, otherBase });
+                    new List<FormulationResult> { noCans, forbidden, avoided, plain, otherBase, twoCans });
 
-                Assert.Equal(new[] { "1", "4", "2", "3" }, sorted.Select(r => r.ID).ToArray());
+                Assert.Equal(new[] { "6", "1", "4", "2", "3", "5" }, sorted.Select(r => r.ID).ToArray());
                 Assert.Equal("Better not", avoided.PopupMessage);
                 Assert.Equal(EFormulaColorantCombinationCategory.AvoidUsing, avoided.SortCategory);
                 // The "no" message is switched off: no message, category unchanged.

@@ -57,15 +57,14 @@ namespace WombatLegacy.Formulation
             var finalBaseToAssignments = new Dictionary<string, List<BaseToAssignment>>();
             List<BaseToAssignment> canBtaList = null;
             // Result IDs must be unique, because Dictionary.Add throws on a duplicate. A result
-            // with no cans adds a null list, which makes the later loop throw.
+            // with no cans adds an empty list.
             foreach (var t in results)
             {
+                // One list for each result keeps the entries of all its cans.
+                canBtaList = new List<BaseToAssignment>();
                 foreach (var can in t.FormulaCanResults)
                 {
                     var baseName = can.FormulaBase.Name;
-                    // A fresh list for each can means only the last can's entries are kept for the
-                    // result.
-                    canBtaList = new List<BaseToAssignment>();
                     // add pigments in result to list of BTA's
                     foreach (var baseToAssignment in baseToAssignments)
                     {
