@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -126,6 +127,16 @@ namespace Tests.WombatDao
             Assert.True(dao.SupportsFormulation(database));
             dao.ExtractIFSFile(database, "deep.ifs", folder);
             Assert.Equal("[Base]\nDeep", File.ReadAllText(Path.Combine(folder, "deep.ifs")));
+
+            // Colours whose curves are all of a geometry the colour maths can't use keep white.
+            using (var sql = new SqlConnection(SqlConnectionProvider.GetConnectionStringForDatabase(EApplicationType.Matchrite, DatabaseUtility.GetDatabaseNameFromPartNumber(Part))))
+            {
+                sql.Open();
+                new SqlCommand("UPDATE REFLECTANCES SET Geometry = 7", sql).ExecuteNonQuery();
+            }
+            var designators = dao.GetFormulaDesignatorsForPaintLine(Part, "Spring", "", "", null, new System.ComponentModel.BackgroundWorker());
+            Assert.Equal(5, designators.Count);
+            Assert.All(designators, d => Assert.Equal(Color.White.ToArgb(), d.Color.ToArgb()));
 
             factory.DetachDatabase(Part, folder);
             string connection = SqlConnectionProvider.GetConnectionString(EApplicationType.Matchrite);

@@ -639,11 +639,15 @@ namespace WombatDao.MatchRite
                 // sphere curve, others 0/45.
                 EGeometry geometry = SoldaTix.Utility.Utility.IsSphereDatabase(database.Part) ? EGeometry.Sphere8degreeIncluded : EGeometry.Geometry045as0;
                 ReflectanceSet reflectanceSet = GetReflectanceValuesFromReflectances(allReflectanceValues, geometry);
-                double[] refls = reflectanceSet.GetNativeReflectances();
-                // The array length picks the maths: 16 points go through the 16-point library with
-                // D65/10°, and anything else, such as 31 points, through ReflToXYZ with D65/2°.
-                XYZ xyz = refls.Length == 16 ? _colorLib16.CalculateXYZfromRefls16(refls, EColorMath16Illuminant.D65_10deg) : _colorLib.ReflToXYZ(refls, EIllumObs.D65_2deg);
-                rgb = _colorLib.XYZtoRGB(xyz);
+                // A group with none of the usable curves keeps white too.
+                if (reflectanceSet != null)
+                {
+                    double[] refls = reflectanceSet.GetNativeReflectances();
+                    // The array length picks the maths: 16 points go through the 16-point library with
+                    // D65/10°, and anything else, such as 31 points, through ReflToXYZ with D65/2°.
+                    XYZ xyz = refls.Length == 16 ? _colorLib16.CalculateXYZfromRefls16(refls, EColorMath16Illuminant.D65_10deg) : _colorLib.ReflToXYZ(refls, EIllumObs.D65_2deg);
+                    rgb = _colorLib.XYZtoRGB(xyz);
+                }
             }
 
             designators.Add(new FormulaDesignator(oldName, oldNumber, rgb, database, productLine, GetCanSizeForId(database, canSizeId), database.Type, database, productLine, new List<IBase>(), collectionName));
