@@ -54,7 +54,7 @@ namespace WombatLegacy.Mif
             // The angle and the reflectances share one line, separated by a space.
             _writer.Write("ANGL=" + AngleString + " ");
             var refls = fandeckColor.GetReflectances16(_geometry);
-            // Reflectances are read as 16 values and written as 32 interpolated floats, space
+            // Reflectances are read as 16 values and written as 31 interpolated floats, space
             // separated.
             var refls32 = ReflectanceConversion.Interpolate16To32AsFloat(refls);
             _writer.WriteLine(ListUtils.ToSeparatedString(refls32.ToList(), ' '));
